@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ClickResetCamera : MonoBehaviour {
+
+	void OnClick()
+	{
+		LevelManager.instance.SetCameraAI(null);
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// ミッションボードのリストスロット
+public class MissionPongListSlot : MonoBehaviour
+{
+
+    void OnClick()
+    {
+    }
+}

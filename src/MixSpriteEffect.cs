@@ -1,0 +1,41 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays a fade on the black overlay and a scale on the line; the finish callbacks hide each one
+/// again.
+/// </summary>
+public class MixSpriteEffect : MonoBehaviour {
+
+	public GameObject black;
+	public GameObject line;
+
+	public void Show()
+	{
+
+		black.SetActive (true);
+
+		line.SetActive (true);
+
+		TweenAlpha tweenAlpha = black.GetComponent<TweenAlpha>();
+		TweenScale tweenScale = line.GetComponent<TweenScale>();
+
+
+		// Reset before Play so a repeated Show starts both tweens from the beginning.
+		tweenAlpha.Reset ();
+		tweenAlpha.Play (true);
+
+		tweenScale.Reset ();
+		tweenScale.Play (true);
+
+	}
+
+	public void OnBlackFinished(System.Object obj)
+	{
+		black.SetActive (false);
+	}
+
+	public void OnLineFinished(System.Object obj)
+	{
+		line.SetActive (false);
+	}
+}
