@@ -1,5 +1,4 @@
 using UnityEngine;
-using Util;
 
 [System.Serializable]
 public class AIData {

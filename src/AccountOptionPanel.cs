@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Security.Cryptography;
-using Network;
 
 /// <summary>
 /// Account settings panel. Button labels follow the Facebook and game-service sign-in state, and

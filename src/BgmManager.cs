@@ -23,6 +23,7 @@ public class BgmManager {
         EventExo,
         EventExoBoss,
         EventDano,
+        BossNature = StageBoss, BossSwamp = StageBoss, BossDark = StageBoss, BossFire = StageBoss, BossStar = StageBoss,
     }
 
     /// <summary>

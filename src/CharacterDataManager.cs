@@ -1695,7 +1695,7 @@ public class CharacterDataManager {
         return list;
     }
 	
-	public static List<int> GetRandomCharacterIds(int fromGrade, int toGrade, int count) {
+	public static List<int> GetRandomCharacterIds(int fromGrade, int toGrade, int count = int.MaxValue) {
 		List<int> list = new List<int>();
 		
 		// Character table keys are stored as strings, so they are parsed back to ints here.

@@ -203,7 +203,7 @@ public static class CommonUtil
 	/// Keeps only the ASCII digits in their order, so "a1b23" gives 123. Returns -1 when there are
 	/// none. A long run of digits overflows int.Parse and throws.
 	/// </summary>
-	static public int GetNumberFromString(string name)
+	static public int GetNumberFromString(this string name)
 	{
 		System.Text.StringBuilder builder = new System.Text.StringBuilder(10);
 		
@@ -518,7 +518,7 @@ public static class CommonUtil
 		tweenAlpha.delay		= delay;
 	}
 	
-	static public void AddTweenScale(GameObject obj, Vector2 a1, Vector2 a2, float duration, float delay) {
+	static public void AddTweenScale(GameObject obj, Vector2 a1, Vector2 a2, float duration, float delay = 0f) {
 		TweenScale tweenScale	= obj.AddComponent<TweenScale>();
 		tweenScale.from			= a1;
 		tweenScale.to			= a2;
@@ -538,7 +538,7 @@ public static class CommonUtil
 		}
 	}
 	
-	static public void ResetTweens(GameObject obj, bool tweenStart) {
+	static public void ResetTweens(GameObject obj, bool tweenStart = false) {
 		ResetTweens(obj.GetComponents<UITweener>(), tweenStart);
 	}
 	

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GameDataEditor;
 /// <summary>
 /// Lists the characters that may be used as material for the current EnchantMain target and mode,
 /// rebuilding the pooled slot grid when needed.
@@ -89,7 +88,7 @@ public class EnchantCharacterList : MonoBehaviour
 		if(FriendManager.instance.IsTutorialPlaying(TUTORIAL_STEP.ENCHANT) == true)
 		{
 			CharacterData tutorialData = new CharacterData();
-			tutorialData.character = GameDataEditor.CharacterId.TutorialEnchant;
+			tutorialData.character = CharacterId.TutorialEnchant;
 			tutorialData.level = 1;
 			tutorialData.enchant_lv = 0;
 			dataList_.Insert(0, tutorialData);
@@ -98,7 +97,7 @@ public class EnchantCharacterList : MonoBehaviour
 		if(FriendManager.instance.IsTutorialPlaying(TUTORIAL_STEP.EVOLVE) == true)
 		{
 			CharacterData tutorialData = new CharacterData();
-			tutorialData.character = GameDataEditor.CharacterId.TutorialEvolve;
+			tutorialData.character = CharacterId.TutorialEvolve;
 			tutorialData.level = 1;
 			tutorialData.enchant_lv = 0;
 			dataList_.Insert(0, tutorialData);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LitJson;
 
 /// <summary>
 /// One inventory row with equip, sell and set buttons; the server replies drive the inventory

@@ -104,7 +104,7 @@ public class LevelBase : UnityEngine.MonoBehaviour
 		{
 			base.gameObject.AddComponent<LevelManager_Tutorial>();
 		}
-		else if (SharedData.GetGameMode() == GameMode.STORY || SharedData.GetGameMode() == GameMode.Hell)
+		else if (SharedData.GetGameMode() == GameMode.Story || SharedData.GetGameMode() == GameMode.Hell)
 		{
 			base.gameObject.AddComponent<LevelManager>();
 		}

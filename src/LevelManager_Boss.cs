@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using GALSATO;
-using GALSATO.Support;
+using NMSGSV;
 
 /// <summary>
 /// Boss mode level flow: play time accrues only after the final spawn wave ends, and only boss hits

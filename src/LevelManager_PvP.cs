@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
-using Proud;
-using IFacebook;
-using Kakera;
 using System.Collections.Generic;
-using GALSATO;
+using NMSGSV;
 
 public class LevelManager_PvP : LevelManager {
 

@@ -1,11 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Proud;
-using IFacebook;
-using MobAIData;
-using GALSATO.Support;
 using LitJson;
-using QUASAREN;
 
 public class LevelManager_Survivor : LevelManager {
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using LitJson;
-using Plugins;
+using static Plugins;
 
 public class LevelResultUIPanel : MonoBehaviour
 {
@@ -226,7 +226,7 @@ public class LevelResultUIPanel : MonoBehaviour
                 coinModify = JsonUtil.GetValueInt(reader);
                 // The coin delta is stored for the reward screen as well as reported.
                 LevelScoreData.instance.coin = coinModify;
-                GameCenter.ReportEvent(PluginsGameCenter.eEventID.TotalNumberofAquired, coinModify);
+                GameCenter.ReportEvent((int)PluginsGameCenter.eEventID.TotalNumberofAquired, coinModify);
 			}
 			else if (JsonUtil.IsPropertyName(reader, "now"))
 			{
@@ -472,7 +472,7 @@ public class LevelResultUIPanel : MonoBehaviour
             else if (JsonUtil.IsPropertyName(reader, "addcoin"))
             {
                 coinModify = JsonUtil.GetValueInt(reader);   
-                GameCenter.ReportEvent(PluginsGameCenter.eEventID.TotalNumberofAquired, coinModify);     
+                GameCenter.ReportEvent((int)PluginsGameCenter.eEventID.TotalNumberofAquired, coinModify);     
             }
 			else if (JsonUtil.IsPropertyName(reader, "play_cnt"))
 			{

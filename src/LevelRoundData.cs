@@ -20,12 +20,12 @@ public class LevelRoundData : MonoBehaviour
     /// <summary>
     /// Rounds completed in earlier themes.
     /// </summary>
-    private GALSATO.CSecureVar<int> accumulatedRound_ = new GALSATO.CSecureVar<int>(0); //不正値の暗号化
+    private NMSGSV.CSecureVar<int> accumulatedRound_ = new NMSGSV.CSecureVar<int>(0); //不正値の暗号化
 
     /// <summary>
     /// Round index within the current theme. -1 means no round has started yet.
     /// </summary>
-    private GALSATO.CSecureVar<int> currentRound_ = new GALSATO.CSecureVar<int>(-1); //不正値の暗号化
+    private NMSGSV.CSecureVar<int> currentRound_ = new NMSGSV.CSecureVar<int>(-1); //不正値の暗号化
 
     private List<AI> roundMobList_;
     private List<AI> preloadedMobList_;

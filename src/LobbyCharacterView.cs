@@ -105,7 +105,7 @@ public class LobbyCharacterView : MonoBehaviour {
 		}
 	}
 	
-	public void LoadCharacter(int slot, int character, bool hideShadow)
+	public void LoadCharacter(int slot, int character, bool hideShadow = false)
 	{
 		// Slots are 1-based; slot 1 maps to dataList[0].
 		CharacterViewData data = dataList[slot - 1];

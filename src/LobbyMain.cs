@@ -688,7 +688,7 @@ public class LobbyMain : MonoBehaviour
     void OnStepStart(TutorialData data)
     {
         Debug.Log("LobbyMain TutorialOnStepStart : " + data.step);
-        switch (data.step)
+        switch ((TUTORIAL_STEP)data.step)
         {
             case TUTORIAL_STEP.CHARACTER:
                 break;
@@ -737,7 +737,7 @@ public class LobbyMain : MonoBehaviour
                 TutorialUI.instance.arrow.gameObject.transform.localPosition = pos;
                 TutorialUI.OnCutout0(true, new Vector3(170f, 52, 0), this.stageButton.transform.position, "Black_16by16");
                 break;
-            case TUTORIAL_STEP.PVP_INFO:
+            case (TUTORIAL_STEP)STEP.PVP_INFO:
                 // The 0.4 second delay gives the button layout time before the arrow and cutout
                 // are placed on it.
                 Invoke("OnTutorialPvpInfoStep", 0.4f);
@@ -763,14 +763,14 @@ public class LobbyMain : MonoBehaviour
     void OnStepEnd(TutorialData data)
     {
         Debug.Log("LobbyMain TutorialOnStepEnd : " + data.step);
-        switch (data.step)
+        switch ((TUTORIAL_STEP)data.step)
         {
             case TUTORIAL_STEP.INODIO3:
                 // Ending INODIO3 clicks the stage button for the player, continuing the tutorial
                 // into stage selection.
                 this.stageButton.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                 break;
-            case TUTORIAL_STEP.PVP_INFO:
+            case (TUTORIAL_STEP)STEP.PVP_INFO:
                 // Unlocks the game mode button locally before the server confirms the tutorial
                 // end; the scene switch waits for TutorialEndPVPInfo.
                 UIButton btn = gameModeButton.GetComponent<UIButton>();

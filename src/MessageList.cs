@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
-using Plugins;
+using static Plugins;
 
 /// <summary>
 /// Inbox panel: fetches messages, filters them into the gift or friendship-point tab and claims
@@ -350,7 +350,7 @@ public class MessageList : MonoBehaviour
 				if(coin > FriendManager.instance.myData.coin)
 				{
 					AudioManager.PlaySFX( "event_cash", 0.0f );
-					GameCenter.ReportEvent( (int)GameCenter.eEventIdentifier.GetGoldCount, coin - FriendManager.instance.myData.coin );
+					GameCenter.ReportEvent( (int)PluginsGameCenter.eEventID.TotalNumberofAquired, coin - FriendManager.instance.myData.coin );
 				}
 				FriendManager.instance.myData.coin = coin;
 			}
@@ -523,7 +523,7 @@ public class MessageList : MonoBehaviour
 			}
 			else if(JsonUtil.IsPropertyName(reader, "total_coin"))
 			{
-				GameCenter.ReportScore(GameCenter.eLeaderBoardID.CumulativeGold, JsonUtil.GetValueInt(reader));
+				GameCenter.ReportScore(PluginsGameCenter.eLeaderBoardID.CumulativeGold, JsonUtil.GetValueInt(reader));
 			}		
 		}
 		

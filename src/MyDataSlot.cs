@@ -28,7 +28,7 @@ public class MyDataSlot : MonoBehaviour
         string name;
         // On the Facebook tab, the Facebook name is shown in brackets after the game nick, for
         // example "nick(name)".
-        if (curTab == FRIEND_TAB.FACEBOOK_FRIENDS && !string.IsNullOrEmpty(FriendManager.instance.myData.data.nickName))
+        if (curTab == FRIEND_TAB.FACEBOOK_FRIEND && !string.IsNullOrEmpty(FriendManager.instance.myData.data.nickName))
         {
             name = string.Format("{0}({1})", myData.nick, myData.data.nickName);
         }
@@ -55,7 +55,7 @@ public class MyDataSlot : MonoBehaviour
         size = scoreLabel.printSize;
         scoreStaticLabel.cachedTransform.localPosition = scoreLabel.cachedTransform.localPosition + new Vector3(size.x, 0);
 
-        if (FRIEND_TAB.FACEBOOK_FRIENDS == curTab)
+        if (FRIEND_TAB.FACEBOOK_FRIEND == curTab)
         {
             texture.gameObject.SetActive(true);
             sprite.gameObject.SetActive(false);

@@ -43,7 +43,7 @@ public class PlayerImage : MonoBehaviour {
 	public void SetStrategy(StrategyType strategyType)
 	{
 		// An unlisted strategy leaves the previous icon sprite.
-		if(strategyType == StrategyType.Offense)
+		if(strategyType == StrategyType.Attack)
 		{
 			icon.spriteName = "ico_attack";
 		}

@@ -41,6 +41,17 @@ public abstract class PluginsGameCenter
 		TotalNumberOfSendingFriendPoint	= 12,
 	}
 
+	// Game events reported through ReportEvent
+	public enum eEventID
+	{
+		/// <summary>
+		/// Keys looked up in the event id table. Coins gained are event 1, the id that RewardItemUI
+		/// and ClickPausePanelButton also report by number.
+		/// </summary>
+		TotalNumberofAquired			= 1,
+		DropItem						= 2,
+	}
+
 	// 리더보드에 등록할 스테이지 항목 정의
 	public eLeaderBoardID GetDungeonLeaderBoardID(int theme)
 	{

@@ -43,6 +43,6 @@ public class RewardItemSlot : MonoBehaviour
         // Coin rewards are reported to Game Center each time a slot is filled, so filling the same
         // slot again reports again.
         if( pair.Key == REWARD_TYPE.COIN )
-            Plugins.GameCenter.ReportEvent(Plugins.GameCenterEvent.COIN, pair.Value);
+            Plugins.GameCenter.ReportEvent((int)PluginsGameCenter.eEventID.TotalNumberofAquired, pair.Value);
     }
 }

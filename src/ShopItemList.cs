@@ -411,7 +411,7 @@ public class ShopItemList : MonoBehaviour {
 				// their object.
 				if (hidden == true) continue;
 
-				if (FriendManager.instance.lobbyBg == LOBBY_BACKGROUND_TYPE.WHITE_WALL && slotType == SHOP_SLOT_TYPE.CHAR_CARD) continue; // if WHITE WALL can't equip CHAR_CARD
+				if (FriendManager.instance.lobbyBg == LobbyBg.WHITE_WALL && slotType == SHOP_SLOT_TYPE.CHAR_CARD) continue; // if WHITE WALL can't equip CHAR_CARD
 
 				if (itemData.id == ShopItemId.LuckBox && showLuckbox_ == false) continue;
 

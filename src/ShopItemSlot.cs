@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using Com.Moble.Net;
-using Com.Net.Mobile;
-using Plugins;
 
 public class ShopItemSlot : MonoBehaviour
 {

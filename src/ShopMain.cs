@@ -1,6 +1,4 @@
 using UnityEngine;
-using Com.Moble.Net;
-using Com.Net.Mobile;
 
 public class ShopMain : MonoBehaviour
 {

@@ -113,7 +113,7 @@ public class StageResult : MonoBehaviour
 
             // Exactly three drops counts as the drop event.
             if (receiveList.Count == 3)
-                Plugins.GameCenter.ReportEvent(Plugins.GameCenter.EventType.DropItem, 1);
+                Plugins.GameCenter.ReportEvent((int)PluginsGameCenter.eEventID.DropItem, 1);
         }
 
         if (LevelScoreData.instance.isCleared)

@@ -87,7 +87,7 @@ public class SurvivalBossHPBar : MonoBehaviour {
 		profile_.gameObject.SetActive(true);
 		profileEmpty_.gameObject.SetActive(true);
 
-		SingletonMono<ImageCacheLoader>.Instance.LoadImage(profile_url, (UIWidget)profile_, null, -1);	
+		SingletonMono<ImageCacheLoader>.Instance.LoadImage(profile_url, profile_, null, -1);	
 
 		linkedAI_.SetProfile(profile_url, null);
 	}

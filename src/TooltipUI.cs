@@ -64,7 +64,7 @@ public class TooltipUI : MonoBehaviour {
 	/// A positive timeout hides the tooltip after that many seconds. With zero timeout, Update
 	/// hides it on the next mouse or touch press.
 	/// </summary>
-	public static void Show(string title, string desc, float x, float y, float iconSize, TextAnchor alignment, float timeout = 0f, float addY = 0f) {
+	public static void Show(string title, string desc, float x, float y, float iconSize, TextAnchor alignment = TextAnchor.UpperLeft, float timeout = 0f, float addY = 0f) {
 		instance.gameObject.SetActive(true);
 		instance.darkObj.SetActive(true);
 		instance.lightObj.SetActive(false);

@@ -367,7 +367,7 @@ public class UserInfoMain : MonoBehaviour {
 				userData.level = CharacterDataManager.GetLevel(JsonUtil.GetValueInt(reader), userData.character);
 			}
 			else if(JsonUtil.IsPropertyName(reader, "mission_list")) {
-				MissionManager.UpdateMissionList(reader, updateMissionData:true);
+				MissionManager.UpdateMissionList(reader, update:true);
 			}
 		}
 		
@@ -426,7 +426,7 @@ public class UserInfoMain : MonoBehaviour {
 				blocked = JsonUtil.GetValueBoolean(reader);
 			}
 			else if(JsonUtil.IsPropertyName(reader, "mission_list")) {
-				MissionManager.UpdateMissionList(reader, updateMissionData:true);
+				MissionManager.UpdateMissionList(reader, update:true);
 			}
 			else if(JsonUtil.IsPropertyName(reader, "friendship_send_cnt")) {
 				Plugins.GameCenter.ReportScore(PluginsGameCenter.eLeaderBoardID.TotalNumberOfSendingFriendPoint, JsonUtil.GetValueInt(reader));

@@ -1,0 +1,8 @@
+public enum AttackType
+{
+	None,
+	Attack,
+	Defense,
+	Complex,
+	Support
+}

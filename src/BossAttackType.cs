@@ -1,0 +1,8 @@
+public enum BossAttackType
+{
+	Normal,
+	Ground,
+	Object,
+	Recall,
+	Wide
+}

@@ -1,0 +1,6 @@
+public enum ClearRewardNoticeType
+{
+	None,
+	Notify,
+	Reward
+}

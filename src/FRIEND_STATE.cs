@@ -1,0 +1,7 @@
+public enum FRIEND_STATE
+{
+	NOT,
+	REQUEST,
+	REQUESTED,
+	ISFRIEND
+}

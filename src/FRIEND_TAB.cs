@@ -1,0 +1,7 @@
+public enum FRIEND_TAB
+{
+	FACEBOOK_FRIEND,
+	FRIEND,
+	REQUESTED,
+	INVITE
+}

@@ -1,0 +1,7 @@
+public enum HitType
+{
+	None,
+	Weak,
+	ForcedWeak,
+	KnockBack
+}

@@ -1,0 +1,6 @@
+public enum MultiTargetType
+{
+	None,
+	Target,
+	Player
+}

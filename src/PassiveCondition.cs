@@ -1,0 +1,6 @@
+public enum PassiveCondition
+{
+	Hit,
+	Strike,
+	IsCritical
+}

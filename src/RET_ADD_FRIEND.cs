@@ -1,0 +1,4 @@
+public enum RET_ADD_FRIEND
+{
+	SUCCESS
+}

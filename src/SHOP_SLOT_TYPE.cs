@@ -1,0 +1,5 @@
+public enum SHOP_SLOT_TYPE
+{
+	NONE,
+	CHAR_CARD
+}

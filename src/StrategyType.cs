@@ -1,0 +1,6 @@
+public enum StrategyType
+{
+	Attack,
+	Defense,
+	Support
+}

@@ -1,0 +1,15 @@
+public enum TUTORIAL_TYPE
+{
+	NONE,
+	MOVE,
+	FREE_MOVE,
+	MOVE_DRAG,
+	ATTACK,
+	ATTACK_BOX,
+	SKILL,
+	SKIP,
+	TAG,
+	FRIEND_TAG,
+	EXP,
+	KEEP
+}

@@ -1,0 +1,141 @@
+// Part of the stand-in for Unity's engine (UnityEngine.dll): Transform, the hierarchy and its position, rotation and scale.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform m_Parent;
+		internal readonly List<Transform> m_Children = new List<Transform>();
+		public Vector3 localPosition { get; set; }
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
+
+		internal Transform() { }
+
+		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
+		public int childCount { get { return m_Children.Count; } }
+		public Transform GetChild(int index) { return m_Children[index]; }
+		public bool IsChildOf(Transform parent) { for (Transform t = this; t != null; t = t.m_Parent) if (t == parent) return true; return false; }
+		public int GetSiblingIndex() { return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0; }
+		public void SetAsLastSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Add(this); } }
+		public void SetAsFirstSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Insert(0, this); } }
+
+		// Setting the parent keeps the world position, rotation and (as far as it can) scale.
+		public Transform parent
+		{
+			get { return m_Parent; }
+			set { SetParent(value, true); }
+		}
+
+		public void SetParent(Transform value) { SetParent(value, true); }
+
+		public void SetParent(Transform value, bool worldPositionStays)
+		{
+			if (value != null && value.m_Destroyed) value = null;
+			if (value == m_Parent) return;
+			if (value != null && value.IsChildOf(this)) { Debug.LogError("Cannot make " + name + " a child of its own descendant " + value.name); return; }
+			Vector3 p = position, s = lossyScale;
+			Quaternion r = rotation;
+			bool was = m_GameObject.IsRunning;
+			if (m_Parent != null) m_Parent.m_Children.Remove(this);
+			m_Parent = value;
+			if (value != null) value.m_Children.Add(this);
+			if (worldPositionStays)
+			{
+				position = p;
+				rotation = r;
+				Vector3 ps = value != null ? value.lossyScale : Vector3.one;
+				localScale = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
+			}
+			EngineHost.ActivationChanged(m_GameObject, was);
+		}
+
+		static float Div(float a, float b) { return b != 0f ? a / b : a; }
+
+		public void DetachChildren() { foreach (Transform t in m_Children.ToArray()) t.parent = null; }
+
+		public Vector3 position
+		{
+			get { return m_Parent != null ? m_Parent.TransformPoint(localPosition) : localPosition; }
+			set { localPosition = m_Parent != null ? m_Parent.InverseTransformPoint(value) : value; }
+		}
+
+		public Quaternion rotation
+		{
+			get { return m_Parent != null ? m_Parent.rotation * localRotation : localRotation; }
+			set { localRotation = m_Parent != null ? Quaternion.Inverse(m_Parent.rotation) * value : value; }
+		}
+
+		public Vector3 lossyScale { get { return m_Parent != null ? Vector3.Scale(m_Parent.lossyScale, localScale) : localScale; } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 v = localPosition + localRotation * Vector3.Scale(localScale, p);
+			return m_Parent != null ? m_Parent.TransformPoint(v) : v;
+		}
+
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 v = m_Parent != null ? m_Parent.InverseTransformPoint(p) : p;
+			v = Quaternion.Inverse(localRotation) * (v - localPosition);
+			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
+		}
+
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+
+		public void Translate(Vector3 v) { Translate(v, Space.Self); }
+		public void Translate(Vector3 v, Space space) { position += space == Space.Self ? TransformDirection(v) : v; }
+		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
+		public void Rotate(Vector3 euler, Space space)
+		{
+			Quaternion q = Quaternion.Euler(euler);
+			if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
+		}
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
+		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { Vector3 d = worldPosition - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp); }
+
+		// A child by name, or by a path of names ("a/b/c"), whether active or not.
+		public Transform Find(string name)
+		{
+			Transform t = this;
+			foreach (string part in name.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform c in t.m_Children) if (c.m_GameObject.name == part) { next = c; break; }
+				if (next == null) return null;
+				t = next;
+			}
+			return t;
+		}
+
+		public Transform FindChild(string name) { return Find(name); }
+
+		// Walks the children by index, as Unity does, so that a child removed meanwhile does not break the loop.
+		public IEnumerator GetEnumerator() { return new Enumerator(this); }
+
+		sealed class Enumerator : IEnumerator
+		{
+			readonly Transform m_Outer;
+			int m_Index = -1;
+			public Enumerator(Transform outer) { m_Outer = outer; }
+			public object Current { get { return m_Outer.GetChild(m_Index); } }
+			public bool MoveNext() { return ++m_Index < m_Outer.childCount; }
+			public void Reset() { m_Index = -1; }
+		}
+	}
+}

@@ -1,0 +1,162 @@
+// Part of the stand-in for Unity's engine (UnityEngine.dll): WWW and WWWForm - real HTTP through HttpClient, and file:// URLs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	// The request runs on a task; the frame loop (EngineHost.Step) is what sees it finish, so the code stays single-threaded.
+	public class WWW : IDisposable
+	{
+		static readonly HttpClient s_Client = new HttpClient();
+		static readonly List<WWW> s_Pending = new List<WWW>();
+		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
+		Task m_Task;
+		volatile bool m_Finished;
+		bool m_Done;
+		byte[] m_Bytes = new byte[0];
+		string m_Error;
+		Texture2D m_Texture;
+		Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+
+		public string url { get; private set; }
+
+		public WWW(string url) : this(url, (byte[])null, null) { }
+		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+
+		public WWW(string url, byte[] postData, Hashtable headers)
+		{
+			this.url = url;
+			s_Pending.Add(this);
+			m_Task = Task.Run(() => Fetch(url, postData, headers));
+		}
+
+		async Task Fetch(string url, byte[] postData, Hashtable headers)
+		{
+			try
+			{
+				if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+				{
+					string path = Uri.UnescapeDataString(url.Substring(7));
+					if (path.StartsWith("//") || (path.Length > 3 && path[0] == '/' && path[2] == ':')) path = path.Substring(1);
+					m_Bytes = File.ReadAllBytes(path);
+					return;
+				}
+				HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+				if (postData != null) req.Content = new ByteArrayContent(postData);
+				if (headers != null)
+					foreach (DictionaryEntry h in headers)
+						if (!req.Headers.TryAddWithoutValidation(h.Key.ToString(), h.Value.ToString()) && req.Content != null)
+						{
+							req.Content.Headers.Remove(h.Key.ToString());
+							req.Content.Headers.TryAddWithoutValidation(h.Key.ToString(), h.Value.ToString());
+						}
+				using (HttpResponseMessage res = await s_Client.SendAsync(req, m_Cancel.Token))
+				{
+					m_Bytes = await res.Content.ReadAsByteArrayAsync();
+					foreach (var h in res.Headers.Concat(res.Content.Headers)) m_Headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+					m_Headers["STATUS"] = "HTTP/" + res.Version + " " + (int)res.StatusCode + " " + res.ReasonPhrase;
+					if (!res.IsSuccessStatusCode) m_Error = (int)res.StatusCode + " " + res.ReasonPhrase;
+				}
+			}
+			catch (Exception e) { m_Error = e is FileNotFoundException || e is DirectoryNotFoundException ? "Couldn't open file " + url : e.Message; }
+			finally { m_Finished = true; }
+		}
+
+		internal static void Poll()
+		{
+			foreach (WWW w in s_Pending.ToArray()) if (w.m_Finished) { w.m_Done = true; s_Pending.Remove(w); }
+		}
+
+		internal static void Clear()
+		{
+			foreach (WWW w in s_Pending) w.m_Cancel.Cancel();
+			s_Pending.Clear();
+		}
+
+		public bool isDone { get { return m_Done; } }
+		public float progress { get { return m_Done ? 1f : 0f; } }
+		public float uploadProgress { get { return m_Done ? 1f : 0f; } }
+		public string error { get { return m_Done ? m_Error : null; } }
+		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
+		public int size { get { return bytes.Length; } }
+		public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
+		public Dictionary<string, string> responseHeaders { get { return m_Done ? m_Headers : new Dictionary<string, string>(); } }
+		public AssetBundle assetBundle { get { return AssetBundle.FromBytes(bytes); } }
+
+		// A texture of the image's size (an unreadable image gives Unity's 8x8 placeholder).
+		public Texture2D texture
+		{
+			get
+			{
+				if (m_Texture == null)
+				{
+					m_Texture = new Texture2D(2, 2);
+					if (!m_Texture.LoadImage(bytes)) m_Texture.Resize(8, 8);
+				}
+				return m_Texture;
+			}
+		}
+
+		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
+
+		public void Dispose()
+		{
+			if (!m_Finished) m_Cancel.Cancel();
+			s_Pending.Remove(this);
+		}
+
+		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
+	}
+
+	public sealed class WWWForm
+	{
+		readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
+		readonly List<KeyValuePair<string, byte[]>> m_Files = new List<KeyValuePair<string, byte[]>>();
+		readonly string m_Boundary = "----UnityBoundary" + Guid.NewGuid().ToString("N");
+
+		public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
+		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+		public void AddBinaryData(string fieldName, byte[] contents) { m_Files.Add(new KeyValuePair<string, byte[]>(fieldName, contents)); }
+
+		// URL-encoded, or multipart when it holds binary data.
+		public Hashtable headers
+		{
+			get
+			{
+				Hashtable h = new Hashtable();
+				h["Content-Type"] = m_Files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=\"" + m_Boundary + "\"";
+				return h;
+			}
+		}
+
+		public byte[] data
+		{
+			get
+			{
+				if (m_Files.Count == 0)
+					return Encoding.UTF8.GetBytes(string.Join("&", m_Fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value))));
+				MemoryStream s = new MemoryStream();
+				Action<string> w = t => { byte[] b = Encoding.UTF8.GetBytes(t); s.Write(b, 0, b.Length); };
+				foreach (var f in m_Fields) w("--" + m_Boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n");
+				foreach (var f in m_Files)
+				{
+					w("--" + m_Boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"; filename=\"" + f.Key + ".dat\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+					s.Write(f.Value, 0, f.Value.Length);
+					w("\r\n");
+				}
+				w("--" + m_Boundary + "--\r\n");
+				return s.ToArray();
+			}
+		}
+	}
+}
