@@ -1,9 +1,9 @@
-// Part of the stand-in for Unity's engine (UnityEngine.dll): the Java bridge. The game's Android plugins live on a device, not here:
-// each call is logged and gives the empty value of its type ("" for a string, 0, false, null).
+// Part of the stand-in for Unity's engine (UnityEngine.dll): the Java bridge, whose plugins live on a device, not here.
 using System;
 
 namespace UnityEngine
 {
+	// Each call is logged and gives the empty value of its type ("" for a string, 0, false, null).
 	public class AndroidJavaObject : IDisposable
 	{
 		readonly string m_ClassName;

@@ -27,7 +27,6 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float time { get { return m_Playing ? m_TimeAtStart + (Time.time - m_Start) * speed : m_TimeAtStart; } set { m_TimeAtStart = value; m_Start = Time.time; } }
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		bool Loops { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever; } }
 		internal bool IsPlaying { get { return m_Playing && (Loops || time < length); } }
 		internal void Start(float from) { m_Playing = true; time = from; }
@@ -42,7 +41,6 @@ namespace UnityEngine
 
 		AnimationState Find(string name) { return m_States.Find(s => s.name == name); }
 		public AnimationState this[string name] { get { return Find(name); } }
-		public int GetClipCount() { return m_States.Count; }
 		public AnimationClip GetClip(string name) { AnimationState s = Find(name); return s != null ? s.clip : null; }
 
 		public void AddClip(AnimationClip clip, string newName)
@@ -70,7 +68,6 @@ namespace UnityEngine
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-		public void Blend(string animation) { AnimationState s = Find(animation); if (s != null && !s.m_Playing) s.Start(0f); }
 		public void Stop() { foreach (AnimationState s in m_States) s.m_Playing = false; }
 		public void Stop(string name) { AnimationState s = Find(name); if (s != null) s.m_Playing = false; }
 		public void Rewind() { foreach (AnimationState s in m_States) s.time = 0f; }
@@ -142,17 +139,6 @@ namespace UnityEngine
 			Keyframe a = m_Keys[i], b = m_Keys[i + 1];
 			float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
 			return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float s = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 		}
 	}
 }

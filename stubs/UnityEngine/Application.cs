@@ -9,21 +9,11 @@ namespace UnityEngine
 		// Android: the only platform the game's plugins cover.
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static string loadedLevelName { get; private set; } = "";
-		public static int loadedLevel { get; private set; } = -1;
-		public static bool isLoadingLevel { get; private set; }
-		public static string dataPath { get { return Dir(""); } }
 		public static string persistentDataPath { get { return Dir(""); } }
 		public static string temporaryCachePath { get { return Dir("cache"); } }
-		public static string streamingAssetsPath { get { return Dir("StreamingAssets"); } }
 		public static string bundleIdentifier { get; set; } = "com.example.game";
-		public static string unityVersion { get { return "4.6.9f1"; } }
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		static string Dir(string sub)
 		{
@@ -33,28 +23,15 @@ namespace UnityEngine
 		}
 
 		// Loads take effect at the end of the frame: EngineHost.Step asks EngineHost.SceneBuilder for the scene.
-		public static void LoadLevel(string name) { isLoadingLevel = true; EngineHost.QueueLoad(name, false); }
-		public static void LoadLevelAdditive(string name) { isLoadingLevel = true; EngineHost.QueueLoad(name, true); }
-		public static AsyncOperation LoadLevelAsync(string name) { isLoadingLevel = true; return EngineHost.QueueLoad(name, false); }
-		public static AsyncOperation LoadLevelAdditiveAsync(string name) { isLoadingLevel = true; return EngineHost.QueueLoad(name, true); }
+		public static void LoadLevel(string name) { EngineHost.QueueLoad(name, false); }
+		public static void LoadLevelAdditive(string name) { EngineHost.QueueLoad(name, true); }
+		public static AsyncOperation LoadLevelAsync(string name) { return EngineHost.QueueLoad(name, false); }
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); EngineHost.QuitRequested = true; }
 
-		internal static void SetLoaded(string name)
-		{
-			loadedLevelName = name;
-			loadedLevel++;
-			isLoadingLevel = false;
-			Time.LevelLoaded();
-		}
-
-		internal static void Reset()
-		{
-			loadedLevelName = "";
-			loadedLevel = -1;
-			isLoadingLevel = false;
-		}
+		internal static void SetLoaded(string name) { loadedLevelName = name; }
+		internal static void Reset() { loadedLevelName = ""; }
 	}
 
 	public sealed class Screen
@@ -63,13 +40,8 @@ namespace UnityEngine
 		public static int width { get { return s_Res.width; } }
 		public static int height { get { return s_Res.height; } }
 		public static Resolution currentResolution { get { return s_Res; } }
-		public static Resolution[] resolutions { get { return new[] { s_Res }; } }
-		public static bool fullScreen { get; set; } = true;
-		public static float dpi { get { return 320f; } }
 		public static int sleepTimeout { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static void SetResolution(int width, int height, bool fullscreen) { s_Res.width = width; s_Res.height = height; fullScreen = fullscreen; }
-		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) { SetResolution(width, height, fullscreen); }
+		public static void SetResolution(int width, int height, bool fullscreen) { s_Res.width = width; s_Res.height = height; }
 	}
 
 	public sealed class SleepTimeout
@@ -81,16 +53,10 @@ namespace UnityEngine
 	public sealed class SystemInfo
 	{
 		public static int systemMemorySize { get { return 2048; } }
-		public static int graphicsMemorySize { get { return 512; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static string deviceModel { get { return "Headless Android"; } }
 		public static string deviceName { get { return Environment.MachineName; } }
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
 		public static string operatingSystem { get { return "Android OS"; } }
-		public static string deviceUniqueIdentifier { get { return "00000000000000000000000000000000"; } }
-		public static string graphicsDeviceName { get { return "Headless"; } }
-		public static bool supportsImageEffects { get { return false; } }
-		public static bool supportsRenderTextures { get { return false; } }
 	}
 
 	// No touch screen, keys or mouse here: nothing is ever pressed.
@@ -99,15 +65,9 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static int touchCount { get { return 0; } }
-		public static bool anyKey { get { return false; } }
-		public static bool anyKeyDown { get { return false; } }
-		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
 	}
 }

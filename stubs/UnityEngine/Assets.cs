@@ -21,9 +21,6 @@ namespace UnityEngine
 		internal int m_Width, m_Height;
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public class RenderTexture : Texture
@@ -51,17 +48,7 @@ namespace UnityEngine
 			m_Encoded = null;
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, m_Width - 1); y = Mathf.Clamp(y, 0, m_Height - 1);
-			return m_Width > 0 && m_Height > 0 ? (Color)Pixels[y * m_Width + x] : Color.clear;
-		}
-
-		public Color32[] GetPixels32() { return (Color32[])Pixels.Clone(); }
-		public void SetPixels32(Color32[] colors) { Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length)); m_Encoded = null; }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		// Reads the screen: a headless one, all black.
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -70,7 +57,7 @@ namespace UnityEngine
 				for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.black);
 		}
 
-		public bool Resize(int width, int height) { m_Width = width; m_Height = height; m_Pixels = null; m_Encoded = null; return true; }
+		internal void Resize(int width, int height) { m_Width = width; m_Height = height; m_Pixels = null; m_Encoded = null; }
 
 		// Reads the size from a PNG, JPEG or GIF header and keeps the bytes.
 		public bool LoadImage(byte[] data)
@@ -166,36 +153,25 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = -1;
+		public Color color { get; set; } = Color.white;
 
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
 		public Material(Material source)
 		{
-			shader = source.shader; name = source.name; renderQueue = source.renderQueue;
+			shader = source.shader; name = source.name; color = source.color;
 			foreach (var p in source.m_Textures) m_Textures[p.Key] = p.Value;
-			foreach (var p in source.m_Colors) m_Colors[p.Key] = p.Value;
-			foreach (var p in source.m_Floats) m_Floats[p.Key] = p.Value;
 		}
 
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { Texture t; return m_Textures.TryGetValue(propertyName, out t) ? t : null; }
-		public void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }
-		public Color GetColor(string propertyName) { Color c; return m_Colors.TryGetValue(propertyName, out c) ? c : Color.white; }
-		public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
-		public float GetFloat(string propertyName) { float f; return m_Floats.TryGetValue(propertyName, out f) ? f : 0f; }
-		public bool HasProperty(string propertyName) { return true; }
 	}
 
 	public sealed class AudioClip : Object
 	{
 		internal byte[] m_Bytes;
 		public float length { get; internal set; }
-		public bool isReadyToPlay { get { return true; } }
 	}
 
 	public class Font : Object

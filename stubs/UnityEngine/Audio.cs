@@ -6,19 +6,13 @@ namespace UnityEngine
 		bool m_Playing;
 		float m_StartTime;
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
-		public int priority = 128;
+		public float volume = 1f;
+		public bool loop;
 		// A clip plays for its length of game time (or until stopped when it loops).
 		public bool isPlaying { get { return m_Playing && (loop || clip == null || Time.time - m_StartTime < clip.length); } }
-		public float time { get { return m_Playing ? Time.time - m_StartTime : 0f; } set { m_StartTime = Time.time - value; } }
 		public void Play() { m_Playing = true; m_StartTime = Time.time; }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { m_Playing = false; }
-		public void Pause() { m_Playing = false; }
 		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 	}
 
 	public class AudioListener : Behaviour

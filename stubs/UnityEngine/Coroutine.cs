@@ -14,15 +14,12 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_Done;
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -116,22 +113,22 @@ namespace UnityEngine
 
 	static class Invoker
 	{
-		sealed class Entry { public MonoBehaviour owner; public string name; public float time, repeat; public int frame; public bool done; }
+		sealed class Entry { public MonoBehaviour owner; public string name; public float time; public int frame; public bool done; }
 		static readonly List<Entry> s_All = new List<Entry>();
 
-		public static void Add(MonoBehaviour owner, string name, float delay, float repeat)
+		public static void Add(MonoBehaviour owner, string name, float delay)
 		{
-			s_All.Add(new Entry { owner = owner, name = name, time = Time.time + delay, repeat = repeat, frame = Time.frameCount });
+			s_All.Add(new Entry { owner = owner, name = name, time = Time.time + delay, frame = Time.frameCount });
 		}
 
 		public static bool IsInvoking(MonoBehaviour owner, string name)
 		{
-			return s_All.Exists(e => !e.done && e.owner == (object)owner && (name == null || e.name == name));
+			return s_All.Exists(e => !e.done && e.owner == (object)owner && e.name == name);
 		}
 
 		public static void Cancel(MonoBehaviour owner, string name)
 		{
-			foreach (Entry e in s_All) if (e.owner == (object)owner && (name == null || e.name == name)) e.done = true;
+			foreach (Entry e in s_All) if (e.owner == (object)owner && e.name == name) e.done = true;
 		}
 
 		public static void RunPass()
@@ -141,7 +138,7 @@ namespace UnityEngine
 				if (e.done) continue;
 				if (e.owner.m_Destroyed) { e.done = true; continue; }
 				if (e.frame >= Time.frameCount || e.time > Time.time) continue;
-				if (e.repeat > 0f) e.time += e.repeat; else e.done = true;
+				e.done = true;
 				Messages.InvokeByName(e.owner, e.name);
 			}
 			s_All.RemoveAll(e => e.done);

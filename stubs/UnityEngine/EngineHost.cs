@@ -89,6 +89,7 @@ namespace UnityEngine
 		{
 			s_Loads.Clear();
 			s_DestroyQueue.Clear();
+			s_Loading = false;
 			for (int i = 0; i < 10 && s_Objects.Exists(g => !g.m_Destroyed); i++)
 				foreach (GameObject go in s_Objects.ToArray()) if (!go.m_Destroyed && go.transform.m_Parent == null) DestroyNow(go);
 			s_Objects.Clear();
@@ -124,6 +125,7 @@ namespace UnityEngine
 			return s_Objects.Where(g => g.IsLive).ToArray();
 		}
 
+		// A clone's components come as they are: no required components added, no messages until the copy is whole.
 		internal static Component AddComponent(GameObject go, Type type, bool messages)
 		{
 			if (go.m_Destroyed || type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform))
@@ -131,9 +133,10 @@ namespace UnityEngine
 				Debug.LogError("AddComponent: cannot add " + (type == null ? "null" : type.Name) + " to " + go.name);
 				return null;
 			}
-			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && go.GetComponent(t) == null) AddComponent(go, t, messages);
+			if (messages)
+				foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+					foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+						if (t != null && go.GetComponent(t) == null) AddComponent(go, t, true);
 			Component c;
 			try { c = (Component)Activator.CreateInstance(type, true); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }

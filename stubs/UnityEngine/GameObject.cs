@@ -44,12 +44,6 @@ namespace UnityEngine
 			EngineHost.ActivationChanged(this, was);
 		}
 
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in m_Transform.m_Children.ToArray()) t.m_GameObject.SetActiveRecursively(state);
-			SetActive(state);
-		}
-
 		public Component AddComponent(Type type) { return EngineHost.AddComponent(this, type, true); }
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -82,14 +76,6 @@ namespace UnityEngine
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return (Component[])ToArray(Collect(type, true, includeInactive), type); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return (T[])ToArray(Collect(typeof(T), true, includeInactive), typeof(T)); }
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-				if (t.m_GameObject.activeInHierarchy) { Component c = t.m_GameObject.GetComponent(type); if (c != null) return c; }
-			return null;
-		}
-		public T GetComponentInParent<T>() where T : Component { return (T)GetComponentInParent(typeof(T)); }
 
 		// Depth first, this object first; without includeInactive only objects active in the hierarchy.
 		List<Component> Collect(Type type, bool children, bool includeInactive)
@@ -133,13 +119,12 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
 		// Searches active objects of the scene; "a/b" is a path from a root object.
 		public static GameObject Find(string name)
 		{
-			if (name == null) return null;
-			int slash = name.IndexOf('/', 1);
+			if (string.IsNullOrEmpty(name)) return null;
+			int slash = name.Length > 1 ? name.IndexOf('/', 1) : -1;
 			foreach (GameObject go in EngineHost.SceneObjects())
 			{
 				if (!go.activeInHierarchy) continue;
@@ -157,13 +142,5 @@ namespace UnityEngine
 			foreach (GameObject go in EngineHost.SceneObjects()) if (go.activeInHierarchy && go.m_Tag == tag) l.Add(go);
 			return l.ToArray();
 		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 	}
 }

@@ -26,20 +26,12 @@ namespace UnityEngine
 			return false;
 		}
 
-		public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int passableMask)
-		{
-			hit = new NavMeshHit { position = targetPosition, distance = Vector3.Distance(sourcePosition, targetPosition) };
-			return false;
-		}
-
 		public static int GetNavMeshLayerFromName(string layerName) { return layerName == "Default" ? 0 : layerName == "Not Walkable" ? 1 : layerName == "Jump" ? 2 : -1; }
 	}
 
 	public class NavMeshObstacle : Behaviour
 	{
 		public float height = 2f, radius = 0.5f;
-		public bool carving;
-		public Vector3 velocity;
 	}
 
 	// Moves its simulated position straight to the destination at its speed each frame (EngineHost.Step, after Update).
@@ -49,9 +41,9 @@ namespace UnityEngine
 		[System.NonSerialized] bool m_Placed;
 		Vector3 m_Position, m_Destination, m_Velocity;
 		bool m_HasPath, m_Stopped;
-		public float speed = 3.5f, acceleration = 8f, angularSpeed = 120f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
-		public bool updatePosition = true, updateRotation = true, autoBraking = true, autoRepath = true;
-		public int avoidancePriority = 50, walkableMask = -1;
+		public float speed = 3.5f, acceleration = 8f, angularSpeed = 120f, stoppingDistance, radius = 0.5f, height = 2f;
+		public bool updatePosition = true, updateRotation = true;
+		public int avoidancePriority = 50;
 		public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
 
 		public NavMeshAgent() { s_All.Add(this); }
@@ -61,14 +53,10 @@ namespace UnityEngine
 		public Vector3 nextPosition { get { return Position; } set { m_Position = value; m_Placed = true; } }
 		public Vector3 destination { get { return m_Destination; } set { SetDestination(value); } }
 		public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-		public Vector3 desiredVelocity { get { return m_Velocity; } }
 		public bool hasPath { get { return m_HasPath; } }
 		public bool pathPending { get { return false; } }
-		public bool isOnNavMesh { get { return true; } }
-		public bool isStopped { get { return m_Stopped; } }
 		public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
 		public float remainingDistance { get { return m_HasPath ? Vector3.Distance(Position, m_Destination) : 0f; } }
-		public Vector3 steeringTarget { get { return m_Destination; } }
 
 		public bool SetDestination(Vector3 target) { m_Position = Position; m_Destination = target; m_HasPath = true; return true; }
 		public void ResetPath() { m_HasPath = false; m_Velocity = Vector3.zero; }

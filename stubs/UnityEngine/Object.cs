@@ -14,8 +14,6 @@ namespace UnityEngine
 		public string name { get { return GetName(); } set { SetName(value); } }
 		internal virtual string GetName() { return m_Name; }
 		internal virtual void SetName(string value) { m_Name = value; }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return m_Id; }
 		public override int GetHashCode() { return m_Id; }
 		public override bool Equals(object o) { Object other = o as Object; return (o == null || other != null) && this == other; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -50,8 +48,6 @@ namespace UnityEngine
 			return Cloner.Instantiate(original, new KeyValuePair<Vector3, Quaternion>(position, rotation));
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-
 		// Only objects of active GameObjects in the scene; the array has the element type asked for.
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -67,15 +63,11 @@ namespace UnityEngine
 			return (Object[])a;
 		}
 
-		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
-
 		public static Object FindObjectOfType(Type type)
 		{
 			Object[] all = FindObjectsOfType(type);
 			return all.Length > 0 ? all[0] : null;
 		}
-
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
 		internal Object CloneAsset()
 		{

@@ -9,8 +9,6 @@ namespace UnityEngine
 		public bool enabled = true, castShadows = true, receiveShadows = true;
 		public Material sharedMaterial;
 		public Material[] sharedMaterials = new Material[0];
-		public int sortingOrder;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		[NonSerialized] bool m_OwnMaterial;
 		// The renderer's own copy of its material, made on first use, as Unity does.
 		public Material material
@@ -40,20 +38,17 @@ namespace UnityEngine
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture;
 		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		float m_Aspect = -1f;
 
 		public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
 		public float aspect { get { return m_Aspect > 0f ? m_Aspect : pixelWidth / pixelHeight; } set { m_Aspect = value; } }
-		public void ResetAspect() { m_Aspect = -1f; }
 		public float pixelWidth { get { return Screen.width * rect.width; } }
 		public float pixelHeight { get { return Screen.height * rect.height; } }
 		public Rect pixelRect { get { return new Rect(Screen.width * rect.x, Screen.height * rect.y, pixelWidth, pixelHeight); } }
 
 		// The first enabled camera tagged MainCamera.
 		public static Camera main { get { foreach (Camera c in allCameras) if (c.CompareTag("MainCamera")) return c; return null; } }
-		public static Camera current { get { return null; } }
 		public static Camera[] allCameras { get { return Array.FindAll((Camera[])FindObjectsOfType(typeof(Camera)), c => c.enabled); } }
 
 		// Viewport: (0,0) lower left to (1,1) upper right; z is the distance along the camera's forward axis.
@@ -84,17 +79,13 @@ namespace UnityEngine
 			Vector3 far = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane + 1f));
 			return new Ray(orthographic ? near : transform.position, far - near);
 		}
-
-		public void Render() { }
 	}
 
 	public class Light : Behaviour
 	{
 		public LightType type = LightType.Point;
 		public Color color = Color.white;
-		public float intensity = 1f, range = 10f, spotAngle = 30f;
-		public LightShadows shadows;
-		public int cullingMask = -1;
+		public float intensity = 1f;
 	}
 
 	public sealed class LightmapData
@@ -111,41 +102,19 @@ namespace UnityEngine
 	public sealed class RenderSettings
 	{
 		public static bool fog { get; set; }
-		public static Color fogColor { get; set; } = Color.gray;
-		public static float fogDensity { get; set; } = 0.01f;
-		public static float fogStartDistance { get; set; }
-		public static float fogEndDistance { get; set; } = 300f;
 		public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
 	}
 
 	public sealed class QualitySettings
 	{
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-		static int s_Level = 3;
-		public static int GetQualityLevel() { return s_Level; }
-		public static void SetQualityLevel(int index) { s_Level = Mathf.Clamp(index, 0, names.Length - 1); }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
-		public static int vSyncCount { get; set; }
-		public static int antiAliasing { get; set; }
 	}
 
 	public class ParticleSystem : Component
 	{
-		bool m_Playing = true;
-		public bool playOnAwake = true, loop = true;
-		public float duration = 5f, startDelay, playbackSpeed = 1f;
-		public bool isPlaying { get { return m_Playing; } }
-		public bool isStopped { get { return !m_Playing; } }
-		public int particleCount { get { return 0; } }
-		public void Play() { m_Playing = true; }
-		public void Play(bool withChildren) { foreach (ParticleSystem p in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) p.m_Playing = true; }
-		public void Stop() { m_Playing = false; }
-		public void Stop(bool withChildren) { foreach (ParticleSystem p in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) p.m_Playing = false; }
-		public void Pause() { m_Playing = false; }
+		public bool isPlaying { get; private set; } = true;
+		public void Play() { isPlaying = true; }
+		public void Stop() { isPlaying = false; }
 		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public void Simulate(float t) { }
-		public bool IsAlive() { return m_Playing; }
-		public bool IsAlive(bool withChildren) { return m_Playing; }
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal static void Clear() { s_Files.Clear(); s_Registered.Clear(); }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
 		// path has no extension; the first file of that name whose asset is of the type asked for.
 		public static Object Load(string path, Type systemTypeInstance)
@@ -43,7 +42,6 @@ namespace UnityEngine
 		}
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
-		public static void UnloadAsset(Object assetToUnload) { }
 
 		// The same file gives the same object until it is destroyed.
 		internal static Object FromFile(string file)
@@ -79,24 +77,14 @@ namespace UnityEngine
 		AssetBundle() { }
 		internal static AssetBundle FromBytes(byte[] bytes) { return bytes != null && bytes.Length > 0 ? new AssetBundle() : null; }
 		public static AssetBundle CreateFromFile(string path) { return File.Exists(path) ? new AssetBundle { name = Path.GetFileName(path) } : null; }
-		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) { return new AssetBundleCreateRequest { assetBundle = FromBytes(binary), m_Done = true }; }
-		public Object mainAsset { get { return null; } }
 		public bool Contains(string name) { return false; }
-		public Object Load(string name) { return null; }
 		public Object Load(string name, Type type) { return null; }
-		public Object[] LoadAll() { return new Object[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { }
-	}
-
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		public AssetBundle assetBundle { get; internal set; }
 	}
 
 	public sealed class Caching
 	{
 		public static bool ready { get { return true; } }
-		public static bool enabled { get; set; } = true;
 		public static bool CleanCache() { return true; }
 	}
 }
