@@ -1,5 +1,6 @@
 /// <summary>
-/// Equal to stageIndex / 10000: boss stages are 7xxxx, the event stage 90102.
+/// Equal to stageIndex / 10000: the dungeon themes 1 to 6 and the event stages (90102). GetStageTheme
+/// accepts Ascend beside 1..Hero and LevelManager plays the event music for Event, so both name id 9.
 /// </summary>
 public enum StageTheme
 {
@@ -10,6 +11,6 @@ public enum StageTheme
 	Fire,
 	Star,
 	Hero,
-	Ascend,
-	Event = 9
+	Event = 9,
+	Ascend = Event
 }

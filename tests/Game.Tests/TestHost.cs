@@ -2,15 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
 
-// What the tests share: a fresh engine in its own data folder, frames stepped in engine time, and the
-// blank UI prefabs that WWWUtil's progress overlay and the popup load.
+// What the tests share: a fresh engine in its own data folder with empty game data tables (a test
+// writes the rows it needs over them), frames stepped in engine time, and the blank UI prefabs that
+// WWWUtil's progress overlay and the popup load.
 public static class TestHost
 {
 	public static StringWriter Log;
+
+	static readonly string[] Tables = { "characterList", "statusDefense", "statusAttack", "statusComplex", "statusSupport",
+		"levelUpGoldList", "TB_M_CHAR_SELL_PRICE", "partyBuffList", "levelBalance", "enhanceList", "equipList", "setItemList" };
 
 	public static void Reset()
 	{
@@ -18,6 +23,13 @@ public static class TestHost
 		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		EngineHost.LogWriter = Log = new StringWriter();
 		EngineHost.SceneBuilder = name => false;
+		foreach (string table in Tables)
+			WriteResource("text/data/" + table + ".txt", "[]");
+		// The game's data managers load their tables once and keep them in statics: they load again.
+		typeof(CharacterDataManager).GetField("instance_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		foreach (string cache in new[] { "equips_", "sets_", "danoEquips_" })
+			typeof(EquipDataManager).GetField(cache, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		FriendManager.instance.Clear();
 	}
 
 	public static void Run(float seconds, float step = 0.02f)
