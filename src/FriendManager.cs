@@ -1090,8 +1090,8 @@ public class FriendManager
         int boss_score = 0;
         int hunt_score = 0;
         bool message_blocked = false;
-        // Each timer object is created once and then assigned to every user. All friends parsed in
-        // one call share the same TimerData instances, which hold the values of the last Setup.
+        // Each timer is set up once per field and copied to every user, so a user whose object
+        // lacks a time field gets the value of the last Setup.
         TimerData login_timer = new TimerData(0, 0);
         TimerData send_timer = new TimerData(0, 0);
         TimerData recv_timer = new TimerData(0, 0);

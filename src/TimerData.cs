@@ -2,9 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// A span in seconds taken from two server timestamps, held against the local real-time clock.
-/// remainTime is the span as of timeStamp (Time.realtimeSinceStartup at Setup or Elapse).
+/// remainTime is the span as of timeStamp (Time.realtimeSinceStartup at Setup or Elapse). A value:
+/// a field of this type needs no construction and each assignment copies it.
 /// </summary>
-public class TimerData
+public struct TimerData
 {
 	public float remainTime;
 	public float timeStamp;

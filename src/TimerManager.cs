@@ -59,7 +59,7 @@ public class TimerManager
 	{
 		MyData myData = FriendManager.instance.myData;
 		int life = myData.life;
-		int remain = Charge(lifeCharge_, life_cooltime, ref life, max_life);
+		int remain = Charge(ref lifeCharge_, life_cooltime, ref life, max_life);
 		myData.life = life;
 		return remain;
 	}
@@ -68,7 +68,7 @@ public class TimerManager
 	{
 		MyData myData = FriendManager.instance.myData;
 		int life = myData.survivor_life;
-		int remain = Charge(survivorCharge_, survivor_cooltime, ref life, myData.max_survivor_life);
+		int remain = Charge(ref survivorCharge_, survivor_cooltime, ref life, myData.max_survivor_life);
 		myData.survivor_life = life;
 		return remain;
 	}
@@ -77,7 +77,7 @@ public class TimerManager
 	{
 		MyData myData = FriendManager.instance.myData;
 		int life = myData.pvp_life;
-		int remain = Charge(pvpCharge_, pvp_cooltime, ref life, myData.max_pvp_life);
+		int remain = Charge(ref pvpCharge_, pvp_cooltime, ref life, myData.max_pvp_life);
 		myData.pvp_life = life;
 		return remain;
 	}
@@ -86,7 +86,7 @@ public class TimerManager
 	{
 		MyData myData = FriendManager.instance.myData;
 		int life = myData.newbiepvp_life;
-		int remain = Charge(newbiePvpCharge_, newbiepvp_cooltime, ref life, myData.max_newbiepvp_life);
+		int remain = Charge(ref newbiePvpCharge_, newbiepvp_cooltime, ref life, myData.max_newbiepvp_life);
 		myData.newbiepvp_life = life;
 		return remain;
 	}
@@ -116,7 +116,7 @@ public class TimerManager
 	/// <summary>
 	/// Below max, each run-out of the timer charges one life and starts the next cool time.
 	/// </summary>
-	private static int Charge(TimerData timer, float cooltime, ref int life, int max)
+	private static int Charge(ref TimerData timer, float cooltime, ref int life, int max)
 	{
 		if (life >= max)
 		{

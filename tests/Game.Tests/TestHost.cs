@@ -25,11 +25,16 @@ public static class TestHost
 		EngineHost.SceneBuilder = name => false;
 		foreach (string table in Tables)
 			WriteResource("text/data/" + table + ".txt", "[]");
-		// The game's data managers load their tables once and keep them in statics: they load again.
+		// The game's data managers load their tables once and keep them in statics, as WWWUtil keeps its
+		// cached replies: they start again.
 		typeof(CharacterDataManager).GetField("instance_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		foreach (string cache in new[] { "equips_", "sets_", "danoEquips_" })
 			typeof(EquipDataManager).GetField(cache, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		((System.Collections.IDictionary)typeof(WWWUtil).GetField("cacheTable_", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		FriendManager.instance.Clear();
+		// A round's score data left undisposed would, once finalized, clear the next test's instance.
+		if (LevelScoreData.instance != null)
+			LevelScoreData.instance.Dispose();
 	}
 
 	public static void Run(float seconds, float step = 0.02f)
@@ -85,7 +90,8 @@ public static class TestHost
 }
 
 // The game server is not here: this answers the game's HTTP requests on this machine from the replies a
-// test gives it, and keeps the requests it saw. ServerInfo points the game at it, without packet encoding.
+// test gives it, and keeps the requests it saw (a posted form follows a space). ServerInfo points the
+// game at it, without packet encoding.
 public sealed class TestGameServer : IDisposable
 {
 	readonly HttpListener listener = new HttpListener();
@@ -119,10 +125,10 @@ public sealed class TestGameServer : IDisposable
 			try { context = listener.GetContext(); }
 			catch (Exception) { return; }
 			string path = context.Request.Url.AbsolutePath.TrimStart('/');
-			string reply;
+			string form = new StreamReader(context.Request.InputStream).ReadToEnd(), reply;
 			lock (Requests)
 			{
-				Requests.Add(path + context.Request.Url.Query);
+				Requests.Add(path + context.Request.Url.Query + (form.Length > 0 ? " " + form : ""));
 				if (!Replies.TryGetValue(path, out reply)) reply = "{\"err\":1,\"reason\":\"unknown-request\"}";
 			}
 			byte[] body = Encoding.UTF8.GetBytes(reply);

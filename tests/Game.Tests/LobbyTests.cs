@@ -1,0 +1,370 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LobbyTests
+{
+	static readonly string[] Chain = { "getmissionlist", "geteventreward", "getcharacterhistory", "getpickupfriendshippnt", "getshopevent" };
+	static List<string> asked;
+
+	[Fact]
+	public void LoginChainAsksInOrderPicksUpFriendshipAndShowsTheCurrencies()
+	{
+		MyData me = Fresh();
+		me.nick = "Kim";
+		me.cash = 12345;
+		me.coin = 1500;
+		me.friendship = 100;
+		me.friendship_recv_cnt = 3;
+		TestHost.WriteResource("text/data/characterList.txt", "[{\"id\":101,\"name\":\"c\",\"prefab\":\"m\",\"grade\":1}]");
+		using (TestGameServer server = Server())
+		{
+			server.Replies["getcharacterhistory"] = "{\"err\":0,\"char_list\":[{\"ctype\":101,\"max_lv_yn\":true}]}";
+			server.Replies["getpickupfriendshippnt"] = "{\"err\":0,\"friendship_pnt\":130}";
+			server.Replies["getshopevent"] = "{\"err\":0,\"buy_event_list\":[{\"item_id\":\"x\",\"max_recv_cnt\":2}]}";
+			LobbyMain main = Lobby(true);
+			Assert.Equal(new[] { "12,345", "1,500", "100/1000", "Kim" }, new[] { main.cashLabel.text, main.coinLabel.text, main.friendPointLabel.text, main.nickLabel.text });
+			Assert.True(TestHost.RunUntil(() => main.friendShipRewardPanel.activeSelf));
+			Assert.Equal(Chain.Take(3), Requests(server));
+			Assert.True(CharacterDataManager.IsHistoryOpened(101) && CharacterDataManager.IsHistoryMaxLv(101));
+
+			main.SendMessage("ClickPickupFriendshippnt");
+			Assert.True(TestHost.RunUntil(() => main.shopBuyEvent.gameObject.activeSelf));
+			Assert.Equal(Chain, Requests(server));
+			Assert.Equal("130/1000", main.friendPointLabel.text);
+			Assert.True(main.shopBuyEvent.shopBtn.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void AttendanceFromTheFriendListStampsTheDaysAndHoldsTheChainUntilClosed()
+	{
+		Fresh();
+		FriendManager.instance.FriendList("{\"err\":0,\"attendance_cnt\":3,\"attendance_new\":1,\"attendance_month\":5}");
+		using (TestGameServer server = Server())
+		{
+			Lobby(true);
+			Assert.True(TestHost.RunUntil(() => AttendancePopupUI.instance.gameObject.activeSelf));
+			TestHost.Run(0.1f);
+			AttendanceDailySlot[] days = AttendancePopupUI.instance.GetComponentsInChildren<AttendanceDailySlot>();
+			Assert.Equal(new[] { true, true, false }, days.Select(d => d.sprReceive.gameObject.activeSelf));
+			Assert.Equal(0, FriendManager.instance.myData.attendance_new);
+			Assert.Equal(Chain.Take(3), Requests(server));
+
+			AttendancePopupUI.instance.SendMessage("Hide");
+			Assert.True(TestHost.RunUntil(() => Requests(server).Length == 4));
+			Assert.Equal("getshopevent", Requests(server)[3]);
+		}
+	}
+
+	[Fact]
+	public void NextDayRewardOffersTheCharacterClaimsItAndClearsTheFlags()
+	{
+		MyData me = Fresh();
+		me.available_login_reward = me.available_nextday_login_reward = true;
+		TestHost.WriteResource("text/data/characterList.txt", "[{\"id\":5,\"name\":\"Bat\",\"prefab\":\"m\",\"grade\":2}]");
+		GameObject model = EngineHost.NewPrefab("ai/m", "m");
+		model.AddComponent<Animation>();
+		model.AddComponent<SkillManager>();
+		EngineHost.NewPrefab("ai/ai/m_AI", "m_AI").AddComponent<AI>().data = new AIData { height = 1f };
+		GameObject prefab = EngineHost.NewPrefab("ui/NextdayRewardPopupUI", "Nextday");
+		NextdayRewardPopupUI ui = prefab.AddComponent<NextdayRewardPopupUI>();
+		ui.rootCamera_ = Add<UICamera>(prefab);
+		ui.characterView = View(prefab, 1);
+		ui.gradeGauge = Gauge(prefab);
+		ui.nameLabel = Add<UILabel>(prefab);
+		ui.titleLabel = Add<UILabel>(prefab);
+		ui.rewardButton = Add<UIButton>(prefab);
+		ui.rewardButton.isEnabled = false;
+		ui.closeButton = Add<UIButton>(prefab);
+		using (TestGameServer server = Server())
+		{
+			server.Replies["getloginreward"] = "{\"err\":0}";
+			Lobby(false).SendMessage("ClickNextDayReward");
+			NextdayRewardPopupUI popup = (NextdayRewardPopupUI)UnityEngine.Object.FindObjectOfType(typeof(NextdayRewardPopupUI));
+			Assert.Equal("Bat", popup.nameLabel.text);
+			Assert.True(popup.rewardButton.isEnabled);
+
+			popup.SendMessage("OnClickReward");
+			Assert.True(TestHost.RunUntil(() => PopupUI.instance.msgLabel.text == "REWARDDESC10"));
+			Assert.Equal(new[] { "getloginreward" }, Requests(server));
+			Assert.False(me.available_login_reward || me.available_nextday_login_reward);
+			PopupUI.instance.SendMessage("onPressOk");
+			TestHost.Run(0.04f);
+			Assert.True(popup == null);
+		}
+	}
+
+	[Fact]
+	public void GameOptionsKeepTheirPrefsAndSendBlockingOnlyOnChange()
+	{
+		Fresh();
+		PlayerPrefs.SetInt("sfx", 1);
+		GameObject config = new GameObject("Setting");
+		config.AddComponent<ConfigUI>();
+		GameOptionPanel panel = Add<GameOptionPanel>(config);
+		panel.bgmBoxes = Boxes(panel);
+		panel.sfxBoxes = Boxes(panel);
+		panel.vibrationBoxes = Boxes(panel);
+		panel.autoScreenOffBoxes = Boxes(panel);
+		panel.autoCounterAttackBoxes = Boxes(panel);
+		SoundOptionPanel sound = Add<SoundOptionPanel>(config);
+		sound.bgmBoxes = Boxes(sound);
+		sound.sfxBoxes = Boxes(sound);
+		using (TestGameServer server = Server())
+		{
+			server.Replies["blockmessage"] = server.Replies["blockmyinfo"] = "{\"err\":0}";
+			TestHost.Run(0.02f);
+			Assert.Equal(new[] { false, true, true, true }, new[] { sound.sfxBoxes[0].isChecked, sound.sfxBoxes[1].isChecked, panel.sfxBoxes[1].isChecked, panel.vibrationBoxes[1].isChecked });
+			sound.SendMessage("OnSelectBGM", 2);
+			panel.SendMessage("OnSelectVibration", 1);
+			Assert.Equal(new[] { 1, 0 }, new[] { PlayerPrefs.GetInt("bgm"), PlayerPrefs.GetInt("vibration") });
+			Assert.Equal(0f, AudioManager.bgmVolume);
+
+			panel.SendMessage("OnSelectMessageBlock", 2);
+			Assert.False(FriendManager.instance.myData.message_blocked);
+			panel.SendMessage("OnSelectMessageBlock", 2);
+			Assert.True(TestHost.RunUntil(() => Requests(server).Length == 1));
+			panel.SendMessage("OnSelectShowPicture", 2);
+			Assert.True(TestHost.RunUntil(() => Requests(server).Length == 2));
+			panel.SendMessage("OnSelectShowPicture", 2);
+			panel.SendMessage("OnSelectMessageBlock", 1);
+			TestHost.Run(0.2f);
+			Assert.Equal(new[] { "blockmessage?block=1", "blockmyinfo?block=1" }, Requests(server));
+			Assert.Equal("ERROR28", PopupUI.instance.msgLabel.text);
+		}
+	}
+
+	[Fact]
+	public void LanguageChangeKeepsTheChoiceAndRestartsFromTheLogo()
+	{
+		Fresh();
+		GameObject button = new GameObject("French");
+		Add<UISprite>(button).name = "Background";
+		Add<UILabel>(button).name = "Label_connectState";
+		TestHost.Child(button, "Point");
+		button.AddComponent<UIButton>();
+		button.AddComponent<ClickToSwitchLanguage>().language = ClickToSwitchLanguage.eLang.French;
+		TestHost.Run(0.02f);
+		button.SendMessage("OnClick");
+		Assert.Equal(new[] { "logo" }, PressOk(1));
+		Assert.Equal("French", PlayerPrefs.GetString(LocalizationModule.LANGUAGE));
+		Assert.Equal("French", Localization.instance.currentLanguage);
+	}
+
+	[Fact]
+	public void LogoutForgetsTheLoginPlatformAndRestartsFromTheLogo()
+	{
+		Fresh();
+		PlayerPrefs.SetString("LOGIN_PLATFORM", "GUEST");
+		GameObject info = new GameObject("Info");
+		info.AddComponent<GameInfoPanel>().versionLabel = Add<UILabel>(info);
+		TestHost.Run(0.02f);
+		info.SendMessage("ClickLogout");
+		Assert.Equal(new[] { "logo" }, PressOk(2));
+		Assert.False(PlayerPrefs.HasKey("LOGIN_PLATFORM"));
+	}
+
+	[Fact]
+	public void ReviewPromptShowsOnceADayAndReviewOpensTheStoreForGood()
+	{
+		Fresh();
+		ServerInfo.review_url = "market://details?id=test";
+		GameObject prefab = EngineHost.NewPrefab("ui/ReviewPopupUI", "Review");
+		prefab.AddComponent<ReviewPopupUI>().rootCamera_ = Add<UICamera>(prefab);
+		Func<ReviewPopupUI> shown = () =>
+		{
+			ReviewPopupUI.Show();
+			TestHost.Run(0.02f);
+			return (ReviewPopupUI)UnityEngine.Object.FindObjectOfType(typeof(ReviewPopupUI));
+		};
+		shown().SendMessage("OnClickLater");
+		TestHost.Run(0.02f);
+		Assert.Null(shown());
+
+		PlayerPrefs.SetString("ReviewDate", DateTime.Today.AddDays(-1).Ticks.ToString());
+		shown().SendMessage("OnClickReview");
+		Assert.Contains("Application.OpenURL: market://details?id=test", TestHost.Log.ToString());
+		PlayerPrefs.SetString("ReviewDate", DateTime.Today.AddDays(-1).Ticks.ToString());
+		TestHost.Run(0.02f);
+		Assert.Null(shown());
+	}
+
+	[Fact]
+	public void PunishNoticeHoldsTheChainAndTheAlarmTellsTheBanLeft()
+	{
+		Fresh();
+		Punishing();
+		GameObject prefab = EngineHost.NewPrefab("ui/LobbyNoticePopupUI", "Notice");
+		LobbyNoticePopupUI ui = prefab.AddComponent<LobbyNoticePopupUI>();
+		ui.rootCamera_ = Add<UICamera>(prefab);
+		ui.texture = Add<UITexture>(prefab);
+		ui.titleLabel = Add<UILabel>(prefab);
+		ui.textLabel = Add<UILabel>(prefab);
+		using (TestGameServer server = Server())
+		{
+			LobbyMain main = Lobby(true);
+			Func<LobbyNoticePopupUI> notice = () => (LobbyNoticePopupUI)UnityEngine.Object.FindObjectOfType(typeof(LobbyNoticePopupUI));
+			TestHost.Run(0.2f);
+			Assert.Equal("Cheating found", notice().textLabel.text);
+			Assert.Empty(Requests(server));
+			Assert.True(main.punishAlarmButton.activeSelf);
+
+			notice().SendMessage("OnClose");
+			Assert.True(TestHost.RunUntil(() => Requests(server).Length > 0));
+			Assert.Equal("getmissionlist", Requests(server)[0]);
+			TestHost.Run(0.04f);
+			main.SendMessage("ClickPunishAlarm");
+			Assert.Equal("No rewards for 1시간", notice().textLabel.text);
+		}
+	}
+
+	[Fact]
+	public void PunishedAlarmLabelShowsTheBanLeftAndHidesAfterThreeSeconds()
+	{
+		Fresh();
+		Punishing();
+		GameObject go = new GameObject("Alarm");
+		PunishedAlarmLabel alarm = go.AddComponent<PunishedAlarmLabel>();
+		alarm.textLabel = Add<UILabel>(go);
+		alarm.punish = Punish.ZeroProfit;
+		go.SetActive(false);
+		alarm.Show();
+		Assert.Equal("No rewards for 1시간", alarm.textLabel.text);
+		TestHost.Run(2.9f);
+		Assert.True(go.activeSelf);
+		TestHost.Run(0.2f);
+		Assert.False(go.activeSelf);
+	}
+
+	// A zero-profit ban of an hour and a notice from the login reply, and the text the ban is told with.
+	static void Punishing()
+	{
+		TestHost.WriteResource("English.txt", "PUNISH1 = No rewards for {0}");
+		Localization.instance.currentLanguage = "English";
+		FriendManager.instance.Login("{\"now\":1000,\"block_income_dt\":4600,\"msg\":\"Cheating found\"}");
+		FriendManager.instance.myData.tutorial_step = -1;
+	}
+
+	// A fresh engine, the popups the lobby opens, a player past the tutorials on a story stage.
+	static MyData Fresh()
+	{
+		TestHost.Reset();
+		TestHost.UiPrefabs();
+		asked = new List<string>();
+		EngineHost.SceneBuilder = name => { asked.Add(name); return false; };
+		SharedData.isLoadTitleScene = true;
+		SharedData.stageIndex = 10101;
+		SharedData.lobbyEnterBehavior = LobbyEnterBehavior.None;
+		SharedData.unlockedStageTheme = StageTheme.None;
+		GameObject chat = EngineHost.NewPrefab("ui/ChatUI", "ChatUI");
+		ChatUI chatUI = chat.AddComponent<ChatUI>();
+		chatUI.rootCamera = Add<UICamera>(chat);
+		chatUI.chatPreview = Add<ChatPreview>(Add<UICamera>(chat).gameObject);
+		chatUI.chatPreview.gameObject.SetActive(false);
+		EngineHost.NewPrefab("ui/MaxLevelPopupUI", "MaxLevel").AddComponent<MaxLevelPopupUI>();
+		GameObject attendance = EngineHost.NewPrefab("ui/AttendancePopupUI", "Attendance");
+		attendance.AddComponent<AttendancePopupUI>().rootCamera = Add<UICamera>(attendance);
+		for (int day = 2; day <= 4; day++)
+		{
+			AttendanceDailySlot slot = Add<AttendanceDailySlot>(attendance);
+			slot.day = day;
+			slot.labelDay = Add<UILabel>(slot.gameObject);
+			slot.sprReceive = Add<UISprite>(slot.gameObject);
+		}
+		MyData me = FriendManager.instance.myData;
+		me.tutorial_step = -1;
+		return me;
+	}
+
+	static TestGameServer Server()
+	{
+		TestGameServer server = new TestGameServer();
+		foreach (string path in Chain)
+			server.Replies[path] = "{\"err\":0}";
+		return server;
+	}
+
+	// lobby_main as its scene holds it: the section base and the home section with its labels, party view and shop offer.
+	static LobbyMain Lobby(bool fromTitle)
+	{
+		SharedData.isEnteredFromTitle = fromTitle;
+		GameObject lobby = new GameObject("Lobby");
+		lobby.SetActive(false);
+		LobbySceneBase lb = lobby.AddComponent<LobbySceneBase>();
+		lb.bgDim = TestHost.Child(lobby, "Dim");
+		lb._cameraBgEffect = TestHost.Child(lobby, "BgFx");
+		GameObject m = lb.lobbyMain = TestHost.Child(lobby, "Main");
+		LobbyMain main = m.AddComponent<LobbyMain>();
+		main.cashLabel = Add<UILabel>(m);
+		main.coinLabel = Add<UILabel>(m);
+		main.friendPointLabel = Add<UILabel>(m);
+		main.nickLabel = Add<UILabel>(m);
+		main.friendShipRewardLabel = Add<UILabel>(m);
+		main.friendShipRewardPanel = TestHost.Child(m, "FriendshipReward");
+		main.friendShipRewardPanel.SetActive(false);
+		main.expBoost = TestHost.Child(m, "ExpBoost");
+		main.eventButton = TestHost.Child(m, "Event");
+		main.punishAlarmButton = TestHost.Child(m, "PunishAlarm");
+		main.gameModeButton = TestHost.Child(m, "GameMode");
+		TestHost.Child(main.gameModeButton, "Sprite (lock)");
+		main.profileTexture = Add<UITexture>(m);
+		main._eventPopupButton = Add<EventPopupButton>(m);
+		main.characterView = View(m, 3);
+		main.nameLabel = new[] { Add<UILabel>(m), Add<UILabel>(m), Add<UILabel>(m) };
+		main.gradeGauges = new[] { Gauge(m), Gauge(m), Gauge(m) };
+		ShopBuyEvent shop = main.shopBuyEvent = Add<ShopBuyEvent>(m);
+		shop.texture = Add<UITexture>(shop.gameObject);
+		shop.buyBtn = Add<UIButton>(shop.gameObject);
+		shop.shopBtn = Add<UIButton>(shop.gameObject);
+		shop.okBtn = Add<UIButton>(shop.gameObject);
+		shop.closeBtn = Add<UIButton>(shop.gameObject);
+		shop.gameObject.SetActive(false);
+		lobby.SetActive(true);
+		TestHost.Run(0.04f);
+		return main;
+	}
+
+	// The OK of each popup in turn, and the scenes asked for then.
+	static string[] PressOk(int popups)
+	{
+		for (int i = 0; i < popups; i++)
+			PopupUI.instance.SendMessage("onPressOk");
+		TestHost.Run(0.04f);
+		return asked.ToArray();
+	}
+
+	static string[] Requests(TestGameServer server)
+	{
+		lock (server.Requests) return server.Requests.ToArray();
+	}
+
+	static UICheckbox[] Boxes(Component panel)
+	{
+		UICheckbox[] boxes = { Add<UICheckbox>(panel.gameObject), Add<UICheckbox>(panel.gameObject) };
+		boxes[0].startsChecked = boxes[1].startsChecked = false;
+		return boxes;
+	}
+
+	static LobbyCharacterView View(GameObject parent, int slots)
+	{
+		LobbyCharacterView view = Add<LobbyCharacterView>(parent);
+		view.dataList = Enumerable.Range(0, slots).Select(i => new CharacterViewData()).ToArray();
+		return view;
+	}
+
+	static UIImageGauge Gauge(GameObject parent)
+	{
+		UIImageGauge gauge = Add<UIImageGauge>(parent);
+		for (int i = 0; i < 3; i++)
+			Add<UISprite>(gauge.gameObject).name = "s" + i;
+		return gauge;
+	}
+
+	static T Add<T>(GameObject parent) where T : Component
+	{
+		return TestHost.Child(parent, typeof(T).Name).AddComponent<T>();
+	}
+}

@@ -1,0 +1,369 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class StagePlayTests
+{
+	static List<string> asked;
+
+	[Theory]
+	[InlineData(false, true, true)]
+	[InlineData(true, true, false)]
+	[InlineData(false, false, false)]
+	public void FirstPlayOnAConnectedSessionGetsTheStageTutorialWithItsFixedParty(bool cleared, bool connected, bool tutorial)
+	{
+		MyData me = Begin(0);
+		me.tutorial_step = cleared ? (long)TUTORIAL_STEP.STAGE : 0L;
+		SharedData.isConnected = connected;
+
+		LevelManager manager = new GameObject("LevelBase").AddComponent<LevelBase>().GetComponent<LevelManager>();
+		Assert.Equal(tutorial, manager is LevelManager_Tutorial);
+		Assert.Equal(tutorial ? new[] { 2, 1 } : new[] { 10, 0 }, new[] { SharedData.myCsn, SharedData.slot[0].Get() });
+		Assert.Equal(tutorial ? "Monster" : null, FriendManager.instance.RandomFriendData?.nick);
+	}
+
+	[Fact]
+	public void StoryStageListShowsTheFetchedClearTimesAndLocksStagesNotReached()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			Begin(-1);
+			server.Replies["getmydungeoncleartime"] = "{\"err\":0,\"records\":[{\"dungeon_id\":10101,\"sec\":65}]}";
+			TestHost.WriteResource("text/data/mobList.txt", "[" + string.Join(",", Enumerable.Range(10101, 3).Select(s => "{\"stageIndex\":" + s + ",\"mobList\":[5]}")) + "]");
+			((IDictionary<int, List<int>>)typeof(StageDataManager).GetField("stageMobList_", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			UIAtlas atlas = new GameObject("Atlas").AddComponent<UIAtlas>();
+			atlas.spriteList.Add(new UIAtlas.Sprite { name = "5" });
+
+			GameObject list = new GameObject("Dungeon");
+			list.SetActive(false);
+			list.AddComponent<UIGrid>().inactiveInvisible = false;
+			DungeonSlotList slots = list.AddComponent<DungeonSlotList>();
+			GameObject tabGo = new GameObject("Tab");
+			UIDungeonTab tab = slots.uiDungeonTab = tabGo.AddComponent<UIDungeonTab>();
+			tab.eventListener = list;
+			tab.currentAreaInfo = tabGo;
+			tab.uiButtonPrevArea = Add<UIButton>(tabGo);
+			tab.uiButtonNextArea = Add<UIButton>(tabGo);
+			tab.uiLabelCurrentArea = Add<UILabel>(tabGo);
+			tab.uiLabelCurrentArea.font = Add<UIFont>(tabGo);
+			tab.uiSpriteCurrentAreaIcon = Sprite(tabGo, atlas);
+			tab.uiSpriteNextAreaIcon = Sprite(tabGo, atlas);
+			tab.uiSpritePrevAreaIcon = Sprite(tabGo, atlas);
+			DungeonSelectButton[] buttons = new DungeonSelectButton[3];
+			for (int i = 0; i < 3; i++)
+			{
+				DungeonSelectButton b = buttons[i] = TestHost.Child(list, "Stage" + i).AddComponent<DungeonSelectButton>();
+				b.themeSprite = Sprite(b.gameObject, atlas);
+				b.indexLabel = Add<UILabel>(b.gameObject);
+				b.timeLabel = Add<UILabel>(b.gameObject);
+				b.rankButton = Add<UIButton>(b.gameObject);
+				b.enterButton = Add<UIButton>(b.gameObject);
+				b.lockObject = TestHost.Child(b.gameObject, "Lock");
+				b.newSprite = Add<UISprite>(b.gameObject);
+				b.iconSprites = new[] { Sprite(b.gameObject, atlas), Sprite(b.gameObject, atlas) };
+			}
+			list.SetActive(true);
+
+			Assert.True(TestHost.RunUntil(() => buttons[2].indexLabel.text == "1-3"));
+			Assert.Equal(new[] { "getmydungeoncleartime" }, server.Requests);
+			Assert.Equal(new[] { "01:05", "-", "-" }, buttons.Select(b => b.timeLabel.text));
+			Assert.Equal(new[] { false, true, false }, buttons.Select(b => b.newSprite.gameObject.activeSelf));
+			Assert.Equal(new[] { false, false, true }, buttons.Select(b => b.lockObject.activeSelf));
+			Assert.Equal(new[] { true, true, false }, buttons.Select(b => b.enterButton.isEnabled));
+			Assert.Equal("5", buttons[0].iconSprites[0].spriteName);
+			Assert.False(buttons[0].iconSprites[1].gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void RandomHelperComesFromTheServerAndIsChosenForTheRun()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			Begin(10102);
+			server.Replies["randomfriendlist"] = "{\"err\":0,\"list\":[{\"openid\":\"u9\",\"nick\":\"Kim\",\"ctype\":101,\"lv\":12}]}";
+			GameObject panel = new GameObject("Friends");
+			panel.AddComponent<UIPanel>();
+			GameObject grid = TestHost.Child(panel, "Grid");
+			grid.AddComponent<UICustomGrid>();
+			FriendList friends = grid.AddComponent<FriendList>();
+			friends.prefab = EngineHost.NewPrefab("test/FriendSlot", "FriendSlot");
+			EngineHost.NewPrefab("ui/RandomFriendListSlot", "RandomFriendListSlot");
+			EngineHost.NewPrefab("ui/AddFriendListSlot", "AddFriendListSlot");
+			friends.nameLabel = Add<UILabel>(panel);
+			friends.arrowSprite = Add<UISprite>(panel);
+			TestHost.Run(0.04f);
+
+			grid.SendMessage("OnClickRandomFriend");
+			Assert.True(TestHost.RunUntil(() => SharedData.friendUserId != null));
+			Assert.Equal(new[] { "randomfriendlist" }, server.Requests);
+			Assert.Equal("u9", SharedData.friendUserId);
+			Assert.Equal("Kim", friends.nameLabel.text);
+			Assert.True(friends.arrowSprite.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void BoostItemsAreChosenOnlyWhenTheCoinsCoverThemAndARandomItemIsBought()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			MyData me = Begin(10102);
+			me.coin = 1000;
+			server.Replies["getrandomitem"] = "{\"err\":0,\"coin\":300,\"item_id\":3}";
+			GameObject root = new GameObject("Items");
+			root.SetActive(false);
+			MyItemPanel items = root.AddComponent<MyItemPanel>();
+			items.itemDesc = Add<OneShotItemDesc>(root);
+			items.itemDesc.descLabel = Add<UILabel>(root);
+			items.itemDesc.upperSprite = Add<UISprite>(root);
+			items.itemDesc.lowerSprite = Add<UISprite>(root);
+			items.randomItemTexture = Add<UITexture>(root);
+			items.randomItemPriceLabel = Add<UILabel>(root);
+			items.randomItemCheck = TestHost.Child(root, "Check");
+			items.randomItemEmpty = Add<UISprite>(root);
+			GameObject row = TestHost.Child(root, "Row");
+			OneShotItemSlot[] slots = new OneShotItemSlot[7];
+			for (int i = 0; i < 7; i++)
+			{
+				GameObject go = TestHost.Child(row, "Item" + (i + 1));
+				go.AddComponent<UICustomCheckbox>().startsChecked = false;
+				slots[i] = go.AddComponent<OneShotItemSlot>();
+				slots[i].itemType = (ONESHOT_ITEM_TYPE)(i + 1);
+				slots[i].priceLabel = Add<UILabel>(go);
+				Add<UITexture>(go);
+				EngineHost.RegisterResource("ui/oneshotitem/item_" + (i + 1), new Texture2D(64, 64));
+			}
+			items.checkBoxes = slots.Select(s => s.GetComponent<UICustomCheckbox>()).ToArray();
+			root.SetActive(true);
+			TestHost.Run(0.04f);
+
+			root.SendMessage("BuyRandomItem");
+			PopupUI.instance.SendMessage("onPressOk");
+			Assert.True(TestHost.RunUntil(() => me.randomitemid == 3));
+			Assert.Equal(new[] { "getrandomitem?sid=S&pvp=0&boss=0" }, server.Requests);
+			Assert.Equal(300, me.coin);
+			Assert.True(items.randomItemCheck.activeSelf);
+
+			slots[0].SendMessage("OnClick");
+			slots[6].SendMessage("OnClick");
+			Assert.Equal("SHOP1", PopupUI.instance.msgLabel.text);
+			Assert.Equal(new[] { "200", "500" }, new[] { slots[0], slots[6] }.Select(s => s.priceLabel.text));
+			Assert.True(SharedData.CheckItemInfo(ONESHOT_ITEM_TYPE.DEF_5));
+			Assert.False(SharedData.CheckItemInfo(ONESHOT_ITEM_TYPE.AUTOSKILL));
+			Assert.Equal(CommonData.oneshotItemCoin, SharedData.GetOneshotItemPrice());
+		}
+	}
+
+	[Fact]
+	public void StartSendsTheChoicesAppliesTheReplyAndLoadsTheBattleBehindTheLoadingScreen()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			MyData me = Begin(10102);
+			server.Replies["startgame"] = "{\"err\":0,\"gamekey\":\"K1\",\"life\":4,\"cash\":9,\"coin\":700,\"now\":1000,\"lifecharge\":1300,\"pickup_reset_dt\":1600}";
+			SharedData.friendUserId = "u9";
+			FriendManager.instance.RandomFriendData = new UserData { userid = "u9" };
+			SharedData.SetItemInfo(ONESHOT_ITEM_TYPE.ATK_5, true);
+			SharedData.SetItemInfo(ONESHOT_ITEM_TYPE.AUTOPLAY, true);
+			me.randomitemid = 3;
+
+			new GameObject("StartButton").AddComponent<ClickStartGame>().SendMessage("OnClick");
+			Assert.True(TestHost.RunUntil(() => asked.Count == 2));
+			Assert.Equal(new[] { "startgame?stage=10102&fopenid=u9&itemid=2&itemid=6&randomitemid=3" }, server.Requests);
+			Assert.Equal(new[] { "loading", "sceneBase" }, asked);
+			Assert.Equal("K1", SharedData.gameKey);
+			Assert.Equal(new[] { 4, 9, 1 }, new[] { me.life, me.cash, FriendManager.instance.stagePlayCount });
+			Assert.Equal(700 - 200 - 100, me.coin); // read net of the chosen items' prices
+			Assert.Equal(600f, FriendManager.instance.RandomFriendData.pickup_timer.remainTime);
+		}
+	}
+
+	[Fact]
+	public void StoryStartWithNoLifeOffersTheKeyShopAndSendsNothing()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			Begin(10102).life = 0;
+			new GameObject("StartButton").AddComponent<ClickStartGame>().SendMessage("OnClick");
+			TestHost.Run(1.5f);
+			Assert.Empty(server.Requests);
+			Assert.Equal("ERROR3", PopupUI.instance.msgLabel.text);
+		}
+	}
+
+	[Fact]
+	public void ClearedStageIsReportedWithTheBattleLogAndItsRewardIsApplied()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			MyData me = Begin(10102);
+			LevelUi();
+			server.Replies["gameover"] = "{\"err\":0,\"detail\":{\"life\":4,\"coin\":900,\"addcoin\":120,\"now\":1000,\"lifecharge\":1300,\"updatecharacter\":[{\"csn\":10,\"exp\":80}],\"dropitemlist\":[{\"type\":2,\"coin\":50}]}}";
+			LevelResultUIPanel panel = ResultPanel();
+			LevelScoreData.instance.isCleared = true;
+			panel.gameObject.SetActive(true);
+
+			Assert.True(TestHost.RunUntil(() => panel.stageRewardPanel.gameObject.activeSelf));
+			string request = Assert.Single(server.Requests);
+			Assert.StartsWith("gameover?gamekey=K1&chestopencnt=0&tagcnt=0&autoplay=0&p=", request);
+			Assert.StartsWith("E|T0,", BattleLogManager.LogString2());
+			Assert.Equal(CryptUtil.XOREncode(BattleLogManager.LogString2()), request.Substring(request.IndexOf("&p=") + 3));
+			Assert.Equal(new[] { 4, 900, 80, 10102, 120 }, new[] { me.life, me.coin, me.character_list[0].exp, me.stage, LevelScoreData.instance.coin });
+			Assert.Equal(LobbyEnterBehavior.Dungeon, SharedData.lobbyEnterBehavior);
+		}
+	}
+
+	[Fact]
+	public void CheatDetectedAtGameOverLeavesTheBattleWithoutAnErrorPopup()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			Begin(10102);
+			server.Replies["gameoverfailed"] = "{\"err\":1,\"reason\":\"gameover-cheat-detected\"}";
+			LevelUIManager ui = LevelUi();
+			LevelResultUIPanel panel = ResultPanel();
+			panel.gameObject.SetActive(true);
+
+			Assert.True(TestHost.RunUntil(() => LevelUIManager.IsFading()));
+			Assert.StartsWith("gameoverfailed?gamekey=K1&", Assert.Single(server.Requests));
+			Assert.False(panel.gameObject.activeSelf);
+			Assert.False(PopupUI.instance.rootCamera.gameObject.activeSelf);
+			Assert.False(ui.levelClear.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void PauseResumesOrExitsReportingTheFailedRunAndReturnsToTheDungeonLobby()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			MyData me = Begin(10102);
+			server.Replies["gameoverfailed"] = "{\"err\":0,\"life\":4,\"coin\":900,\"now\":1000,\"lifecharge\":1300}";
+			LevelUIManager ui = LevelUi();
+			new LevelScoreData();
+			GameObject resume = TestHost.Child(ui.pausePanel.gameObject, "Resume"), exit = TestHost.Child(ui.pausePanel.gameObject, "Exit");
+			resume.AddComponent<ClickPausePanelButton>().btnIndex = 1;
+			exit.AddComponent<ClickPausePanelButton>().btnIndex = 3;
+			ui.PauseGame(true);
+			Assert.Equal(0f, Time.timeScale);
+
+			resume.SendMessage("OnClick");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(ui.pausePanel.gameObject.activeSelf);
+
+			ui.PauseGame(true);
+			exit.SendMessage("OnClick");
+			PopupUI.instance.SendMessage("onPressOk");
+			Assert.True(TestHost.RunUntil(() => asked.Count == 2));
+			Assert.StartsWith("gameoverfailed?gamekey=K1&chestopencnt=0&tagcnt=0&autoplay=0&p=", Assert.Single(server.Requests));
+			Assert.Equal(new[] { "loading", "lobby_main" }, asked);
+			Assert.Equal(LobbyEnterBehavior.Dungeon, SharedData.lobbyEnterBehavior);
+			Assert.Equal(new[] { 4, 900 }, new[] { me.life, me.coin });
+		}
+	}
+
+	// A signed-in player past every tutorial, with one character (csn 10) and stage 1-1 cleared, on the
+	// given stage; scene loads are recorded, and the loading scene is built as its LoadingMain needs.
+	static MyData Begin(int stage)
+	{
+		TestHost.Reset();
+		TestHost.UiPrefabs();
+		TestHost.WriteResource("text/level/" + stage + ".txt", "[]");
+		SharedData.Reset();
+		BattleLogManager.LogClear();
+		SharedData.stageIndex = stage;
+		SharedData.isConnected = true;
+		SharedData.gameKey = "K1";
+		FriendManager fm = FriendManager.instance;
+		fm.SetTutorialPlay(TUTORIAL_STEP.NONE);
+		fm.RandomFriendList = null;
+		fm.RandomFriendData = null;
+		MyData me = fm.myData;
+		me.tutorial_step = -1L;
+		me.sid = "S";
+		me.stage = 10101;
+		me.life = 5;
+		me.csn = 10;
+		me.character_list.Add(new CharacterData { csn = 10, character = 101, exp = 5 });
+		asked = new List<string>();
+		EngineHost.SceneBuilder = name =>
+		{
+			asked.Add(name);
+			if (name != "loading") return false;
+			GameObject go = new GameObject("Loading");
+			go.AddComponent<LoadingMain>()._loadingPanels = new[] { Add<LoadingPanelBase>(go), Add<LoadingPanelBase>(go) };
+			foreach (LoadingPanelBase p in go.GetComponentsInChildren<LoadingPanelBase>(true))
+				p.dotsSprite = new UISprite[0];
+			return true;
+		};
+		return me;
+	}
+
+	// The battle scene's level with the player's unit (csn 10), both held inactive (their Start loads and
+	// spawns), and the HUD parts that pausing, fading and the result use.
+	static LevelUIManager LevelUi()
+	{
+		LevelManager level = new GameObject("Level").AddComponent<LevelManager>();
+		level.gameObject.SetActive(false);
+		GameObject player = new GameObject("Player");
+		player.tag = "Player";
+		player.SetActive(false);
+		AI ai = Add<AI>(player);
+		ai.csn = 10;
+		ai.status.setAI(ai);
+		level.SetMyPlayerAI(ai);
+		GameObject go = new GameObject("HUD");
+		go.SetActive(false);
+		LevelUIManager ui = go.AddComponent<LevelUIManager>();
+		ui.fade = Add<UITexture>(go);
+		ui.levelClear = Add<UICamera>(go);
+		ui.pausePanel = Add<UIPanel>(go);
+		ui.stageLabel = Add<UILabel>(TestHost.Child(go, "Stage"));
+		ui.scoreLabel = Add<UILabel>(TestHost.Child(go, "Score"));
+		ui.coinLabel = Add<UILabel>(TestHost.Child(go, "Coin"));
+		ui.themeSprite = Sprite(go, new GameObject("Atlas").AddComponent<UIAtlas>());
+		go.SetActive(true);
+		return ui;
+	}
+
+	// The result panel as the level-clear screen holds it, loaded (it hides itself on Awake) until the
+	// screen shows it; with the round's score data.
+	static LevelResultUIPanel ResultPanel()
+	{
+		new LevelScoreData();
+		GameObject go = new GameObject("Result");
+		go.SetActive(false);
+		LevelResultUIPanel panel = go.AddComponent<LevelResultUIPanel>();
+		panel.stageClearPanel = Add<UIPanel>(go);
+		panel.panelObject = Add<UIPanel>(go);
+		panel.bestTexture = Add<UISprite>(go);
+		panel.bossResultPanel = Add<BossLevelResultPanel>(go);
+		panel._HUDCamera = Add<UICamera>(go);
+		panel.clearedResult = Add<StageResult>(go);
+		panel.failedResult = Add<StageResult>(go);
+		panel.clearedResult.gameObject.SetActive(false);
+		panel.failedResult.gameObject.SetActive(false);
+		StageResultRewardMain reward = panel.stageRewardPanel = Add<StageResultRewardMain>(go);
+		reward.diceCamera = Add<Camera>(reward.gameObject);
+		reward.dice = TestHost.Child(reward.gameObject, "Dice");
+		reward.dice.AddComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "start");
+		reward.uiSpriteTitle = Add<UISprite>(reward.gameObject);
+		go.SetActive(true);
+		return panel;
+	}
+
+	static UISprite Sprite(GameObject parent, UIAtlas atlas)
+	{
+		UISprite sprite = Add<UISprite>(parent);
+		sprite.atlas = atlas;
+		return sprite;
+	}
+
+	static T Add<T>(GameObject parent) where T : Component
+	{
+		return TestHost.Child(parent, typeof(T).Name).AddComponent<T>();
+	}
+}
