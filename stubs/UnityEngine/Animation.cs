@@ -8,7 +8,6 @@ namespace UnityEngine
 	public sealed class AnimationClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
 	}
 
@@ -36,7 +35,6 @@ namespace UnityEngine
 	{
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 		public AnimationClip clip;
-		public bool playAutomatically = true, animatePhysics;
 		public WrapMode wrapMode;
 
 		AnimationState Find(string name) { return m_States.Find(s => s.name == name); }
@@ -90,7 +88,6 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
 	}
 
 	public struct Keyframe

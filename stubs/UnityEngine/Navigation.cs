@@ -52,7 +52,6 @@ namespace UnityEngine
 
 		public Vector3 nextPosition { get { return Position; } set { m_Position = value; m_Placed = true; } }
 		public Vector3 destination { get { return m_Destination; } set { SetDestination(value); } }
-		public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 		public bool hasPath { get { return m_HasPath; } }
 		public bool pathPending { get { return false; } }
 		public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }

@@ -11,7 +11,6 @@ namespace UnityEngine
 		sealed class Store
 		{
 			public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
 		}
 
@@ -50,19 +49,15 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(Prefs.Ints, key, value); }
-		public static void SetFloat(string key, float value) { Set(Prefs.Floats, key, value); }
 		public static void SetString(string key, string value) { Set(Prefs.Strings, key, value ?? ""); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { int v; return Prefs.Ints.TryGetValue(key, out v) ? v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { float v; return Prefs.Floats.TryGetValue(key, out v) ? v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { string v; return Prefs.Strings.TryGetValue(key, out v) ? v : defaultValue; }
-		public static bool HasKey(string key) { return Prefs.Ints.ContainsKey(key) || Prefs.Floats.ContainsKey(key) || Prefs.Strings.ContainsKey(key); }
+		public static bool HasKey(string key) { return Prefs.Ints.ContainsKey(key) || Prefs.Strings.ContainsKey(key); }
 
-		static bool Remove(string key) { return Prefs.Ints.Remove(key) | Prefs.Floats.Remove(key) | Prefs.Strings.Remove(key); }
+		static bool Remove(string key) { return Prefs.Ints.Remove(key) | Prefs.Strings.Remove(key); }
 		public static void DeleteKey(string key) { if (Remove(key)) Save(); }
 
-		public static void DeleteAll() { s_Store = new Store(); Save(); }
 	}
 }
