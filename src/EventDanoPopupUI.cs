@@ -94,6 +94,10 @@ public class EventDanoPopupUI : AbstractPopupUI_NonDestroy<EventDanoPopupUI>
 
 	void UpdateSlot()
 	{
+		for (int i = 0; i < slotList_.Count; i++)
+		{
+			slotList_[i].SetData(dataList_[i], FriendManager.instance.myData.GetDanoEmblem(dataList_[i].id));
+		}
 	}
 
 	void OnClickEnterStage()
@@ -115,6 +119,10 @@ public class EventDanoPopupUI : AbstractPopupUI_NonDestroy<EventDanoPopupUI>
 
 		while (reader.Read())
 		{
+			if (JsonUtil.IsPropertyName(reader, CommonUtil.IsDanoEmblemProprty))
+			{
+				FriendManager.instance.myData.SetDanoEmblem(JsonUtil.GetPropertyName(reader), JsonUtil.GetValueInt(reader));
+			}
 		}
 
 		AudioManager.PlaySFX("item_buy");

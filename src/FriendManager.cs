@@ -656,6 +656,10 @@ public class FriendManager
                 {
                     myData.first_buy_dt = JsonUtil.GetValueLong(reader);
                 }                
+                else if (JsonUtil.IsPropertyName(reader, CommonUtil.IsDanoEmblemProprty))
+                {
+                    myData.SetDanoEmblem(JsonUtil.GetPropertyName(reader), JsonUtil.GetValueInt(reader));
+                }
             }
         }
 
@@ -1582,20 +1586,24 @@ public class FriendManager
         var data = GetMyCharacterData(csn);
         if (data == null) return;
 
-        data.weapon_isn = weapon_isn;
-        data.armor_isn = armor_isn;
-        data.necklace_isn = necklace_isn;
-        data.ring_isn = ring_isn;
-
-        // Only sets equipped to true. Items that were equipped before and are now replaced are not
-        // marked unequipped.
+        // The new items are marked equipped and the ones they replace unequipped, so a replaced
+        // item is back in the equipment list.
         foreach (var inven in myData.inventory_list)
         {
             if ((inven.isn == weapon_isn) || (inven.isn == armor_isn) || (inven.isn == necklace_isn) || (inven.isn == ring_isn))
             {
                 inven.equipped = true;
             }
+            else if ((inven.isn == data.weapon_isn) || (inven.isn == data.armor_isn) || (inven.isn == data.necklace_isn) || (inven.isn == data.ring_isn))
+            {
+                inven.equipped = false;
+            }
         }
+
+        data.weapon_isn = weapon_isn;
+        data.armor_isn = armor_isn;
+        data.necklace_isn = necklace_isn;
+        data.ring_isn = ring_isn;
     }
 
     public int FindInventoryItemId(long isn)

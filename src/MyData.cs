@@ -489,6 +489,26 @@ public class MyData : CustomScoreData
 		}
 	}
 	/// <summary>
+	/// A reply's field embN (emb1, emb2...) holds the count of Dano emblem N, one digit; the
+	/// list is made on the first one after Clear, and an emblem never sent counts 0.
+	/// </summary>
+	public void SetDanoEmblem(string property, int count)
+	{
+		if (this.dano_emblem_list == null)
+		{
+			this.dano_emblem_list = new NMSGSV.CSecureVar<int>[10];
+		}
+		this.dano_emblem_list[int.Parse(property.Substring(3))] = new NMSGSV.CSecureVar<int>(count);
+	}
+	public int GetDanoEmblem(int id)
+	{
+		if (this.dano_emblem_list == null || this.dano_emblem_list[id] == null)
+		{
+			return 0;
+		}
+		return this.dano_emblem_list[id].Get();
+	}
+	/// <summary>
 	/// Coin is read with the one-shot item price already subtracted, so callers see what is left
 	/// after that purchase; the stored value keeps the full amount.
 	/// </summary>

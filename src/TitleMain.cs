@@ -1041,7 +1041,8 @@ public class TitleMain : MonoBehaviour
 
 	private void ShowNickName()
 	{
-		onSuccessNameTable(string.Empty);
+		// The table of random names lies on the patch server beside the server file.
+		WWWUtil.instance.Get2(PatchSystem.url + "nickname.txt", gameObject, "onSuccessNameTable", "onFailNameTable");
 	}
 
 	private void onSuccessNameTable(string text)

@@ -65,19 +65,18 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void StorePurchaseStartsBillingThenThePluginsFailureCancelsItWithoutCash()
+	public void StorePurchaseStartsBillingThenThePluginsUnpaidAnswerCancelsItWithoutCash()
 	{
 		using (TestGameServer server = new TestGameServer())
 		{
 			ShopItemList shop = Shop("[{\"tab\":5,\"list\":[{\"id\":1,\"name\":\"Gems\",\"desc\":\"d\",\"icon\":\"i\",\"price\":499,\"pricetype\":7,\"itemid\":\"gem_1\"}]}]");
+			// As the start (LogoMain) does: the plugins and the object they answer to.
+			PluginsCallback.instance.Install();
 			server.Replies["getshopevent"] = Ok;
 			server.Replies["billingstart"] = "{\"err\":0,\"tid\":\"T1\"}";
 			server.Replies["billingcancel"] = Ok;
 			Buy(shop, SHOP_TAB.CASH);
-			Assert.True(TestHost.RunUntil(() => TestHost.Log.ToString().Contains("Purchase(T1, gem_1)")));
-			PluginsCallback.instance.gameObject.SendMessage("OnPurchaseFailed", "{\"transactionId\":\"T1\",\"error\":1}");
-			Assert.True(TestHost.RunUntil(() => { lock (server.Requests) return server.Requests.Count == 3; }));
-			TestHost.Run(0.1f);
+			Assert.True(TestHost.RunUntil(() => { lock (server.Requests) return server.Requests.Count == 3 && !ProgressUI.IsVisible(); }));
 			Assert.Equal(new[] { "getshopevent", "billingstart?sid=S&itemid=gem_1&storetype=googleplay", "billingcancel?sid=S&tid=T1" }, server.Requests);
 			Assert.Equal(500, me.cash);
 		}

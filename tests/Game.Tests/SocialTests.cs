@@ -221,17 +221,25 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void DanoPopupMakesASlotPerRewardTierAndExchangesByEmblemId()
+	public void DanoPopupShowsTheLoginsEmblemCountsPerTierAndExchangesAnAffordableOne()
 	{
-		using (TestGameServer server = Server("exchangeemblem", "{\"err\":0}"))
+		using (TestGameServer server = Server("exchangeemblem", "{\"err\":0,\"emb1\":2}"))
 		{
 			TestHost.WriteResource("text/data/eventDano.txt", "[{\"id\":1,\"require\":10,\"reward_type\":1,\"reward_value\":500},{\"id\":2,\"require\":20,\"reward_type\":3,\"reward_value\":3}]");
+			TestHost.WriteResource("text/data/equipList.txt", "[{\"id\":901,\"icon\":\"e1\",\"dano_id\":1},{\"id\":902,\"icon\":\"e2\",\"dano_id\":2}]");
+			FriendManager.instance.Login("{\"now\":1000,\"emb1\":12,\"emb2\":5}");
 			GameObject slot = EngineHost.NewPrefab("ui/DanoSlot", "Slot");
-			Fill(slot.AddComponent<EventDanoEmblemSlot>(), slot);
+			EventDanoEmblemSlot prefab = slot.AddComponent<EventDanoEmblemSlot>();
+			Fill(prefab, slot);
+			prefab.rewardTypeSprite.atlas = new GameObject("Atlas").AddComponent<UIAtlas>();
 			EventDanoPopupUI popup = Scene<EventDanoPopupUI>("DanoPopup", p => p.prefab = slot);
-			Assert.Equal(new[] { 0f, -56f }, popup.slotPivot.GetComponentsInChildren<EventDanoEmblemSlot>().Select(s => s.transform.localPosition.y));
-			popup.SendMessage("OnClickReward", 2);
-			Assert.Equal("exchangeemblem?type=2", Await(server, 1));
+			EventDanoEmblemSlot[] slots = popup.slotPivot.GetComponentsInChildren<EventDanoEmblemSlot>();
+			Assert.Equal(new[] { 0f, -56f }, slots.Select(s => s.transform.localPosition.y));
+			Assert.Equal(new[] { "12", "5" }, slots.Select(s => s.emblemCountLabel.text));
+			Assert.Equal(new[] { true, false }, slots.Select(s => s.getRewardButton.isEnabled));
+			slots[0].SendMessage("OnClickReward");
+			Assert.Equal("exchangeemblem?type=1", Await(server, 1));
+			Assert.Equal(new[] { "2", "5" }, slots.Select(s => s.emblemCountLabel.text));
 		}
 	}
 

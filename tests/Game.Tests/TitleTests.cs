@@ -11,12 +11,14 @@ public class TitleTests : IDisposable
 	readonly List<string> scenes = new List<string>();
 	readonly string url;
 
-	// The title scene answers with an empty patch list and no notices; prelogin gives a guest session.
+	// The title scene answers with an empty patch list and no notices; prelogin gives a guest session; the
+	// patch server (here too) holds the random names.
 	public TitleTests()
 	{
 		TestHost.Reset();
 		server = new TestGameServer();
-		url = ServerInfo.url;
+		url = PatchSystem.base_url = ServerInfo.url;
+		server.Replies["Android/nickname.txt"] = "Ann,Bo\r\nCy";
 		TestHost.UiPrefabs();
 		// The tutorial in play outlives FriendManager.Clear; none is here.
 		FriendManager.instance.SetTutorialPlay(TUTORIAL_STEP.NONE);
@@ -158,7 +160,7 @@ public class TitleTests : IDisposable
 		TitleMain title = Title();
 		Assert.True(TestHost.RunUntil(() => Popup() == "TITLE7"));
 		PressOk();
-		Assert.True(title.nicknamePanel.activeInHierarchy);
+		Assert.True(TestHost.RunUntil(() => title.nicknamePanel.activeInHierarchy));
 		title.nicknameInput.text = "xBADx";
 		title.SendMessage("ClickCreate");
 		Assert.Equal("TITLE7", Popup());
@@ -169,7 +171,20 @@ public class TitleTests : IDisposable
 		server.Replies["login"] = welcome;
 		PressOk();
 		Assert.True(TestHost.RunUntil(() => scenes.Contains("lobby_main")));
-		Assert.Equal("login?userid=u1&nick=Ok2&ver=&platform=Android&cert=", Seen()[4]);
+		Assert.Equal("login?userid=u1&nick=Ok2&ver=&platform=Android&cert=", Seen()[5]);
+	}
+
+	[Fact]
+	public void TakenNicknameOpensThePanelWithTheNameTableFromThePatchServerForARandomName()
+	{
+		server.Replies["login"] = "{\"err\":1,\"reason\":\"login-already-exist-nick\"}";
+		TitleMain title = Title();
+		Assert.True(TestHost.RunUntil(() => Popup() == "TITLE6"));
+		PressOk();
+		Assert.True(TestHost.RunUntil(() => title.nicknamePanel.activeInHierarchy));
+		Assert.Equal("Android/nickname.txt", Seen().Last());
+		title.SendMessage("ClickRandomName");
+		Assert.Contains(title.nicknameInput.text, new[] { "Ann", "Bo", "Cy" });
 	}
 
 	[Fact]
