@@ -70,8 +70,16 @@ public class SkillManager : MonoBehaviour
 		return passive ? passiveCoolTimes_ : coolTimes_;
 	}
 
+	/// <summary>
+	/// A model with no AI (as in the lobby's character view) has nothing to count or cast.
+	/// </summary>
 	void Update()
 	{
+		if (null == Owner)
+		{
+			return;
+		}
+
 		if (ownCoolTimes_)
 		{
 			CountDown(coolTimes_);

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -99,14 +98,9 @@ namespace UnityEngine
 				return true;
 			}
 			if (!vt.IsDefined(typeof(SerializableAttribute), false) || (vt.Namespace ?? "").StartsWith("System")) return share;
-			object copy = RuntimeHelpers.GetUninitializedObject(vt);
-			for (Type t = vt; t != null && t != typeof(object); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(Flags))
-				{
-					object v;
-					if (!f.IsLiteral && Copy(f.GetValue(value), map, depth + 1, share, out v)) f.SetValue(copy, v);
-				}
-			result = copy;
+			// Made with its parameterless constructor, then given the serialized fields, as Unity does.
+			result = Activator.CreateInstance(vt, true);
+			CopyFields(value, result, map, depth + 1);
 			return true;
 		}
 	}

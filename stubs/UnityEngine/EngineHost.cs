@@ -75,6 +75,7 @@ namespace UnityEngine
 			EachRunning("FixedUpdate");
 			EachRunning("Update");
 			NavMeshAgent.StepAll(Time.deltaTime);
+			Physics.StepTriggers();
 			Invoker.RunPass();
 			Coroutine.RunPass(false);
 			EachRunning("LateUpdate");

@@ -57,7 +57,8 @@ namespace UnityEngine
 		public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
 		public float remainingDistance { get { return m_HasPath ? Vector3.Distance(Position, m_Destination) : 0f; } }
 
-		public bool SetDestination(Vector3 target) { m_Position = Position; m_Destination = target; m_HasPath = true; return true; }
+		// As Unity 4's agent, a new destination sets an agent stopped by Stop() going again.
+		public bool SetDestination(Vector3 target) { m_Position = Position; m_Destination = target; m_HasPath = true; m_Stopped = false; return true; }
 		public void ResetPath() { m_HasPath = false; m_Velocity = Vector3.zero; }
 		public void Stop() { m_Stopped = true; m_Velocity = Vector3.zero; }
 		public void Stop(bool stopUpdates) { Stop(); }

@@ -37,6 +37,7 @@ public class BattleTests
 		TestHost.WriteResource("text/level/10102.txt", "[{\"level\":\"L\",\"detail\":[{\"round\":[]}]}]");
 		new GameObject("Level").AddComponent<LevelManager>().enabled = false;
 		LevelRoundData.instance.CreateCache();
+		TestHost.UnitPrefabs("m", "_AI", "");
 		friend = Unit("Player", Vector3.zero, friendHp);
 		friend.partyIndex = (int)PartyIndex.SummonFriend;
 		mob = Unit("Monster", new Vector3(1.5f, 0f, 0f), 1000);
@@ -44,24 +45,13 @@ public class BattleTests
 		mob.GotoTargetedState(friend.GetRootGameObject());
 	}
 
-	// A character (model with clips and skills) with its AI under it, as the loader puts them together;
-	// the AI prefab's serialized arrays are empty, not null.
+	// A character made from its prefabs as the loader makes it, with a nav agent.
 	static AI Unit(string tag, Vector3 position, int hp)
 	{
-		GameObject root = new GameObject(tag);
-		root.tag = tag;
+		AI ai = TestHost.Unit("m", "_AI", tag);
+		GameObject root = ai.GetRootGameObject();
 		root.transform.position = position;
 		root.AddComponent<NavMeshAgent>();
-		GameObject model = TestHost.Child(root, "model");
-		Animation animation = model.AddComponent<Animation>();
-		foreach (string clip in new[] { "wait", "walk", "attack01", "hit", "die" })
-			animation.AddClip(new AnimationClip { length = 0.3f }, clip);
-		model.AddComponent<AnimationController>();
-		model.AddComponent<SkillManager>().skillList = new[] { new SkillData { aniName = "attack01", range = 2f, normalHit = new HitData { hitType = HitType.Weak } } };
-		AI ai = TestHost.Child(root, "AI").AddComponent<AI>();
-		ai.data = new AIData { idleScript = "", targetedScript = "ChaseAttack", skillUseRate = new int[0] };
-		ai.linkedObjects = new GameObject[0];
-		ai._immuneList = new BuffType[0];
 		ai.status.maxhp = ai.status.hp = hp;
 		ai.status.atk = 100;
 		ai.status.atk_delay = 1f;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -300,22 +299,20 @@ public class GameModeTests
 		hud.gameObject.SetActive(true);
 		T level = new GameObject("Level").AddComponent<T>();
 		LevelRoundData.instance.CreateCache();
+		TestHost.UnitPrefabs("m", "_AI", "");
 		level.SetMyPlayerAI(Unit("Player", 0));
 		level.SetUpdateEnabled(true);
 		return level;
 	}
 
-	// A character that is not running (no model or skills), alive.
+	// A character made from its prefabs as the loader makes it, held from running (no states); alive.
 	static AI Unit(string tag, int bossType)
 	{
-		GameObject root = new GameObject(tag);
-		root.tag = tag;
-		root.SetActive(false);
-		AI ai = TestHost.Child(root, "AI").AddComponent<AI>();
-		ai.data = new AIData { bossType = bossType };
+		AI ai = TestHost.Unit("m", "_AI", tag);
+		ai.AddComponents();
+		ai.GetRootGameObject().SetActive(false);
+		ai.data.bossType = bossType;
 		ai.status.hp = 100;
-		ai._aniCtrl = TestHost.Child(root, "model").AddComponent<AnimationController>();
-		ai._buffManager = ai.gameObject.AddComponent<BuffManager>();
 		return ai;
 	}
 
@@ -383,28 +380,8 @@ public class GameModeTests
 		return panel;
 	}
 
-	// A screen's component with its NGUI parts (each in a group of its own: screens hide a part's group)
-	// and plain objects; a root is left inactive for the caller to finish, a child is activated.
 	static T Build<T>(string name, GameObject parent = null) where T : Component
 	{
-		GameObject go = parent == null ? new GameObject(name) : TestHost.Child(parent, name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		UIFont font = TestHost.Child(go, "Font").AddComponent<UIFont>();
-		foreach (FieldInfo f in typeof(T).GetFields())
-			if (f.FieldType == typeof(GameObject))
-				f.SetValue(c, TestHost.Child(go, f.Name));
-			else if (f.FieldType.Assembly == typeof(UILabel).Assembly && typeof(Component).IsAssignableFrom(f.FieldType))
-			{
-				Component part = TestHost.Child(TestHost.Child(go, f.Name), f.Name).AddComponent(f.FieldType);
-				if (part is UILabel)
-					((UILabel)part).font = font;
-				if (part is UISprite)
-					((UISprite)part).atlas = atlas;
-				f.SetValue(c, part);
-			}
-		if (parent != null)
-			go.SetActive(true);
-		return c;
+		return TestHost.Build<T>(name, atlas, parent);
 	}
 }

@@ -243,7 +243,6 @@ public class StagePlayTests
 			MyData me = Begin(10102);
 			server.Replies["gameoverfailed"] = "{\"err\":0,\"life\":4,\"coin\":900,\"now\":1000,\"lifecharge\":1300}";
 			LevelUIManager ui = LevelUi();
-			new LevelScoreData();
 			GameObject resume = TestHost.Child(ui.pausePanel.gameObject, "Resume"), exit = TestHost.Child(ui.pausePanel.gameObject, "Exit");
 			resume.AddComponent<ClickPausePanelButton>().btnIndex = 1;
 			exit.AddComponent<ClickPausePanelButton>().btnIndex = 3;
@@ -263,6 +262,91 @@ public class StagePlayTests
 			Assert.Equal(LobbyEnterBehavior.Dungeon, SharedData.lobbyEnterBehavior);
 			Assert.Equal(new[] { 4, 900 }, new[] { me.life, me.coin });
 		}
+	}
+
+	[Fact]
+	public void StoryStageOnAutoPlayFightsThroughBothMapsAndReportsTheClearWithTheBattleLog()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			Begin(10102);
+			server.Replies["gameover"] = "{\"err\":0,\"detail\":{\"life\":4,\"coin\":900,\"addcoin\":120,\"now\":1000,\"lifecharge\":1300}}";
+			SharedData.SetItemInfo(ONESHOT_ITEM_TYPE.AUTOPLAY, true);
+			TestHost.WriteResource("text/data/characterList.txt", "[{\"id\":101,\"prefab\":\"hero\",\"grade\":1,\"attacktype\":1},{\"id\":501,\"prefab\":\"slime\",\"grade\":1,\"attacktype\":2}]");
+			TestHost.WriteResource("text/data/statusAttack.txt", "[{\"grade\":1,\"detail\":[{\"level\":1,\"atk\":100,\"def\":10,\"hp\":1000}]}]");
+			TestHost.WriteResource("text/data/statusDefense.txt", "[{\"grade\":1,\"detail\":[{\"level\":1,\"atk\":20,\"hp\":300}]}]");
+			TestHost.WriteResource("text/data/levelUpGoldList.txt", "[{\"level\":1,\"maxExp\":100,\"giveExp\":10}]");
+			string mob = "{\"mob\":\"501\",\"point\":\"1-2\",\"keymob\":true,\"firstattack\":true,\"sight\":8}";
+			TestHost.WriteResource("text/level/10102.txt", "[{\"level\":\"nature_1\",\"endpoint\":2,\"detail\":[{\"round\":[{\"mobs\":[" + mob + "," + mob +
+				"]}]}]},{\"level\":\"nature_2\",\"startpoint\":1,\"detail\":[{\"round\":[{\"mobs\":[" + mob + "]}]}]}]");
+			TestHost.UnitPrefabs("hero", "_AI", "FreeMove");
+			TestHost.UnitPrefabs("slime", "_MobAI", "Patrol");
+			EngineHost.NewPrefab("ai/common_passive", "Passive").AddComponent<CommonPassive>();
+			TestHost.Child(EngineHost.NewPrefab("ui/TextPivot", "TextPivot"), "Text").AddComponent<DamageText>();
+			EngineHost.NewPrefab("ui/buffIcon", "Icon").AddComponent<UISprite>();
+			PlayerTargetCamera camera = EngineHost.NewPrefab("etc/CameraZoom", "Camera").AddComponent<PlayerTargetCamera>();
+			camera._mainCamera = TestHost.Child(camera.gameObject, "Main");
+			camera._subCamera = TestHost.Child(camera.gameObject, "Sub");
+			UIAtlas atlas = new GameObject("Atlas").AddComponent<UIAtlas>();
+			LevelResultUIPanel result = null;
+			System.Func<string, bool> loading = EngineHost.SceneBuilder;
+			EngineHost.SceneBuilder = name => loading(name) || (name == "sceneBase" ? (result = SceneBase(atlas)) != null : Map(name));
+
+			LoadingMain.LoadLevel("sceneBase");
+			// The monsters go for the hero as he comes within their sight, before he strikes.
+			Assert.True(TestHost.RunUntil(() => System.Array.Exists(LevelManager.instance?.GetMonsterAIList() ?? new AI[0], m => m.IsTargetedState() && m.status.hp == m.status.maxhp)), TestHost.Log.ToString());
+			Assert.True(TestHost.RunUntil(() => LevelScoreData.instance.isCleared), TestHost.Log.ToString());
+			Assert.Equal(new[] { "loading", "sceneBase", "nature_1", "nature_2" }, asked);
+			AI hero = LevelManager.instance.GetMyPlayerAI();
+			Assert.InRange(hero.status.hp, 1, hero.status.maxhp - 1);
+			Assert.Equal(3, BattleLogManager.LogString2().Split("|K1F5,").Length - 1); // the three kills of monster 501
+
+			result.gameObject.SetActive(true);
+			Assert.True(TestHost.RunUntil(() => server.Requests.Count == 1), TestHost.Log.ToString());
+			Assert.StartsWith("gameover?gamekey=K1&", server.Requests[0]);
+			Assert.EndsWith("&p=" + CryptUtil.XOREncode(BattleLogManager.LogString2()), server.Requests[0]);
+		}
+	}
+
+	// sceneBase: the level base with its loader, the HUD (level UI, portrait, auto-play button) and the
+	// result screen, which hides itself until the clear shows it.
+	static LevelResultUIPanel SceneBase(UIAtlas atlas)
+	{
+		GameObject level = new GameObject("LevelBase");
+		level.AddComponent<LevelBase>();
+		level.AddComponent<LevelLoader>();
+		LevelUIManager ui = TestHost.Build<LevelUIManager>("HUD", atlas);
+		ui.startPanel = TestHost.Build<LevelStartUIPanel>("Start", atlas, ui.gameObject);
+		ui.gameObject.AddComponent<HUDManager>().player = TestHost.Build<PlayerImage>("Player", atlas, ui.gameObject);
+		TestHost.Build<ToggleAuto>("Auto", atlas, ui.gameObject);
+		ui.gameObject.SetActive(true);
+		return ResultPanel();
+	}
+
+	// A level scene: its start (StartPoint, or door 1 on the second map), monster regen points 1 and 2,
+	// and on the first map door 2 with its trigger, opened when the map is cleared.
+	static bool Map(string name)
+	{
+		bool first = name == "nature_1";
+		new GameObject(first ? "StartPoint" : "Door1");
+		for (int i = 1; i <= 2; i++)
+		{
+			GameObject point = new GameObject("Respawn" + i);
+			point.tag = "Respawn";
+			point.transform.position = new Vector3(3f * i - 3f, 0f, 6f);
+		}
+		if (first)
+		{
+			GameObject door = new GameObject("Door2");
+			door.AddComponent<LevelDoor>();
+			GameObject trigger = TestHost.Child(door, "Trigger");
+			trigger.AddComponent<BoxCollider>().isTrigger = true;
+			trigger.AddComponent<LevelDoorTrigger>();
+			TestHost.Child(door, "Effect").AddComponent<CustomEffectComponent>().prefab = EngineHost.NewPrefab("test/Glow", "Glow");
+			TestHost.Child(door, "Obstacle").AddComponent<NavMeshObstacle>();
+			door.transform.position = new Vector3(0f, 0f, 12f);
+		}
+		return true;
 	}
 
 	// A signed-in player past every tutorial, with one character (csn 10) and stage 1-1 cleared, on the
@@ -303,9 +387,10 @@ public class StagePlayTests
 	}
 
 	// The battle scene's level with the player's unit (csn 10), both held inactive (their Start loads and
-	// spawns), and the HUD parts that pausing, fading and the result use.
+	// spawns), the HUD parts that pausing, fading and the result use, and the round's score data.
 	static LevelUIManager LevelUi()
 	{
+		new LevelScoreData();
 		LevelManager level = new GameObject("Level").AddComponent<LevelManager>();
 		level.gameObject.SetActive(false);
 		GameObject player = new GameObject("Player");
@@ -330,10 +415,9 @@ public class StagePlayTests
 	}
 
 	// The result panel as the level-clear screen holds it, loaded (it hides itself on Awake) until the
-	// screen shows it; with the round's score data.
+	// screen shows it.
 	static LevelResultUIPanel ResultPanel()
 	{
-		new LevelScoreData();
 		GameObject go = new GameObject("Result");
 		go.SetActive(false);
 		LevelResultUIPanel panel = go.AddComponent<LevelResultUIPanel>();

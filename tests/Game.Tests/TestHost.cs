@@ -69,6 +69,60 @@ public static class TestHost
 		return go;
 	}
 
+	// A screen's component with its NGUI parts (each in a group of its own: screens hide a part's group)
+	// and plain objects; a root is left inactive for the caller to finish, a child is activated.
+	public static T Build<T>(string name, UIAtlas atlas, GameObject parent = null) where T : Component
+	{
+		GameObject go = parent == null ? new GameObject(name) : Child(parent, name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		UIFont font = Child(go, "Font").AddComponent<UIFont>();
+		foreach (FieldInfo f in typeof(T).GetFields())
+			if (f.FieldType == typeof(GameObject))
+				f.SetValue(c, Child(go, f.Name));
+			else if (f.FieldType.Assembly == typeof(UILabel).Assembly && typeof(Component).IsAssignableFrom(f.FieldType))
+			{
+				Component part = Child(Child(go, f.Name), f.Name).AddComponent(f.FieldType);
+				if (part is UILabel)
+					((UILabel)part).font = font;
+				if (part is UISprite)
+					((UISprite)part).atlas = atlas;
+				f.SetValue(c, part);
+			}
+		if (parent != null)
+			go.SetActive(true);
+		return c;
+	}
+
+	// A character's prefabs as the game loads them: its model "ai/<name>" (clips, a basic attack
+	// reaching 2) and its AI prefab "ai/ai/<name><kind>" ("_AI", "_PartyAI", "_MobAI") naming its
+	// states; the prefab's serialized arrays are empty, not null.
+	public static AI UnitPrefabs(string name, string kind, string idleScript)
+	{
+		GameObject model = Child(EngineHost.NewPrefab("ai/" + name, name), "model");
+		Animation animation = model.AddComponent<Animation>();
+		foreach (string clip in new[] { "wait", "walk", "attack01", "hit", "die" })
+			animation.AddClip(new AnimationClip { length = 0.3f }, clip);
+		model.AddComponent<AnimationController>();
+		model.AddComponent<SkillManager>().skillList = new[] { new SkillData { aniName = "attack01", range = 2f, normalHit = new HitData { hitType = HitType.Weak } } };
+		AI ai = EngineHost.NewPrefab("ai/ai/" + name + kind, name + kind).AddComponent<AI>();
+		ai.data = new AIData { idleScript = idleScript, targetedScript = "ChaseAttack", skillUseRate = new int[0], height = 2f };
+		ai.linkedObjects = new GameObject[0];
+		ai._immuneList = new BuffType[0];
+		return ai;
+	}
+
+	// A character put together from those prefabs as LevelLoader does: a copy of the model, tagged, with
+	// a copy of the AI prefab under it.
+	public static AI Unit(string name, string kind, string tag)
+	{
+		GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ai/" + name));
+		root.tag = tag;
+		GameObject ai = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ai/ai/" + name + kind));
+		ai.transform.parent = root.transform;
+		return ai.GetComponent<AI>();
+	}
+
 	// The progress overlay and the popup, as blank prefabs with the parts their classes use.
 	public static void UiPrefabs()
 	{
