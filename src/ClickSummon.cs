@@ -102,11 +102,12 @@ public class ClickSummon : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		// The random friend is cleared only if it was the one used here.
+		// The random friend, and the choice of it, are cleared only if it was the one used here.
 		if(null != FriendManager.instance.RandomFriendData
 		   && FriendManager.instance.RandomFriendData.userid == SharedData.friendUserId)
 		{
 			FriendManager.instance.RandomFriendData = null;
+			SharedData.friendUserId = null;
 		}
 	}
 

@@ -23,6 +23,28 @@ public class ManageCharacterList : MonoBehaviour
 		}
 	}
 	
+	private void Awake()
+	{
+		if (null != LobbySceneBase.instance)
+		{
+			LobbySceneBase.instance.manageMain = gameObject;
+		}
+	}
+
+	/// <summary>
+	/// Sent by EquipmentList.EquipFirst when the tutorial finds no item to equip: ends the item
+	/// tutorial as an equip does.
+	/// </summary>
+	private void TutorialEquipSuccess()
+	{
+		if (!FriendManager.instance.IsGenericTutorialCleared() && !FriendManager.instance.CheckTutorialCleared(TUTORIAL_STEP.ITEM))
+		{
+			TutorialUI.Show(509, gameObject);
+			FriendManager.instance.SendTutorialEnd(TUTORIAL_STEP.ITEM);
+			NMLog.TutorialFlow(NMLog.TUTORIAL_FLOW.ITEM_MANAGE);
+		}
+	}
+
 	private void Start()
 	{
 		SingletonMono<EventManager>.Instance.addEventListener(CustomEventObj.UI_CLICK_CHARACTER, gameObject, "ClickCharacter");

@@ -12,7 +12,7 @@ public class UserData : CustomScoreData
 	public int level;
 	public int character;
 	public int friendship;
-	public FriendData data;
+	public FriendData data = new FriendData();
 	public FRIEND_STATE buddystate;
 	public bool isNew;
 	public bool message_blocked;

@@ -272,12 +272,13 @@ namespace UnityEngine
 		}
 
 		// A single load destroys the root objects not kept by DontDestroyOnLoad; the host builds the scene, then its objects wake.
+		// Loads asked for while a scene wakes are built too, until none is left, so they are in place before the next Start.
 		static void RunLoads()
 		{
-			KeyValuePair<string, AsyncOperation>[] batch = s_Loads.ToArray();
-			s_Loads.Clear();
-			foreach (KeyValuePair<string, AsyncOperation> load in batch)
+			while (s_Loads.Count > 0)
 			{
+				KeyValuePair<string, AsyncOperation> load = s_Loads[0];
+				s_Loads.RemoveAt(0);
 				string name = load.Key.Substring(1);
 				if (load.Key[0] == '-')
 					foreach (GameObject go in SceneObjects())

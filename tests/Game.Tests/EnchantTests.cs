@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class EnchantTests
 {
@@ -59,10 +62,7 @@ public class EnchantTests
 		TestHost.WriteResource("text/data/characterList.txt", "[" + string.Join(",", new[] { 1, 2, 3, 3 }.Select((g, i) =>
 			"{\"id\":" + (101 + i) + ",\"name\":\"c" + i + "\",\"prefab\":\"m\",\"grade\":" + g + ",\"maxgrade\":" + g + "}")) + "]");
 		TestHost.WriteResource("text/data/levelUpGoldList.txt", "[" + string.Join(",", Enumerable.Range(1, 19).Select(l => "{\"level\":" + l + ",\"maxExp\":" + l * 100 + "}")) + "]");
-		GameObject model = EngineHost.NewPrefab("ai/m", "m");
-		model.AddComponent<Animation>();
-		model.AddComponent<SkillManager>();
-		EngineHost.NewPrefab("ai/ai/m_AI", "m_AI").AddComponent<AI>().data = new AIData { height = 1f };
+		Model();
 
 		MyData me = FriendManager.instance.myData = new MyData();
 		me.csn = 10;
@@ -73,23 +73,20 @@ public class EnchantTests
 			chars[i].enchant_lv = 5;
 		me.character_list.AddRange(chars);
 
-		SharedData.isLoadTitleScene = true;
-		GameObject lobby = new GameObject("Lobby");
-		lobby.SetActive(false);
-		LobbySceneBase lb = lobby.AddComponent<LobbySceneBase>();
-		lb.lobbyMain = TestHost.Child(lobby, "Main");
-		lb.bgDim = TestHost.Child(lobby, "Dim");
-		lb._cameraBgEffect = TestHost.Child(lobby, "BgFx");
-		lb.manageMain = manage = TestHost.Child(lobby, "Manage");
-		ManageCharacterList mcl = manage.AddComponent<ManageCharacterList>();
-		mcl.sortCheckBoxes = new UICustomCheckbox[0];
-		mcl.infoCamera = TestHost.Child(manage, "Info").AddComponent<UICamera>();
-		LobbyCharacterView infoView = mcl.infoCamera.gameObject.AddComponent<MyCharacterInfo>().characterView = Add<LobbyCharacterView>(manage);
-		infoView.dataList = new CharacterViewData[0];
-		mcl.infoCamera.gameObject.SetActive(false);
+		TestHost.Scenes(new Dictionary<string, Action<GameObject>> {
+			{ "lobby_main", root => TestHost.LobbyMain(root) },
+			{ "lobby_manage", root => manage = TestHost.Manage(root).gameObject },
+			{ "lobby_enchant", Enchant } });
+		TestHost.LoadLobby();
+		TestHost.Open(LobbyScene.Manage);
+		TestHost.ClickCharacter(chars[1]);
+	}
 
-		enchant = TestHost.Child(lobby, "Enchant");
-		UIFont font = TestHost.Child(lobby, "Font").AddComponent<UIFont>();
+	// lobby_enchant's root: the chosen material slot, the list of materials and the result panel.
+	static void Enchant(GameObject root)
+	{
+		enchant = root;
+		UIFont font = TestHost.Child(enchant, "Font").AddComponent<UIFont>();
 		EnchantMain main = enchant.AddComponent<EnchantMain>();
 		main.sourceCharacterSlots = Add<SourceCharacterSlotContainer>(enchant);
 		SourceCharacterSlot slot = Add<SourceCharacterSlot>(main.sourceCharacterSlots.gameObject);
@@ -153,26 +150,5 @@ public class EnchantTests
 		panel.uiLableEvolveLevel = Add<UILabel>(rp);
 		panel.uiLableEvolveName = Add<UILabel>(rp);
 		panel.skillIcons = Add<MyCharacterSkillIcons>(rp);
-
-		lobby.SetActive(true);
-		TestHost.Run(0.02f);
-		lb.SwitchScene(LobbyScene.Manage);
-		TestHost.Run(0.02f);
-		CustomEventObj click = new CustomEventObj(CustomEventObj.UI_CLICK_CHARACTER);
-		click.arguments.Add("data", chars[1]);
-		manage.SendMessage("ClickCharacter", click);
-	}
-
-	static T Add<T>(GameObject parent) where T : Component
-	{
-		return TestHost.Child(parent, typeof(T).Name).AddComponent<T>();
-	}
-
-	static UIImageGauge Gauge(GameObject parent, int stars)
-	{
-		UIImageGauge gauge = Add<UIImageGauge>(parent);
-		for (int i = 0; i < stars; i++)
-			Add<UISprite>(gauge.gameObject).name = "s" + i;
-		return gauge;
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class LobbyTests
 {
@@ -65,10 +66,7 @@ public class LobbyTests
 		MyData me = Fresh();
 		me.available_login_reward = me.available_nextday_login_reward = true;
 		TestHost.WriteResource("text/data/characterList.txt", "[{\"id\":5,\"name\":\"Bat\",\"prefab\":\"m\",\"grade\":2}]");
-		GameObject model = EngineHost.NewPrefab("ai/m", "m");
-		model.AddComponent<Animation>();
-		model.AddComponent<SkillManager>();
-		EngineHost.NewPrefab("ai/ai/m_AI", "m_AI").AddComponent<AI>().data = new AIData { height = 1f };
+		Model();
 		GameObject prefab = EngineHost.NewPrefab("ui/NextdayRewardPopupUI", "Nextday");
 		NextdayRewardPopupUI ui = prefab.AddComponent<NextdayRewardPopupUI>();
 		ui.rootCamera_ = Add<UICamera>(prefab);
@@ -248,32 +246,17 @@ public class LobbyTests
 		FriendManager.instance.myData.tutorial_step = -1;
 	}
 
-	// A fresh engine, the popups the lobby opens, a player past the tutorials on a story stage.
+	// A fresh engine, the popups the lobby opens, lobby_main as its scene holds it, a player past the
+	// tutorials on a story stage.
 	static MyData Fresh()
 	{
 		TestHost.Reset();
 		TestHost.UiPrefabs();
-		asked = new List<string>();
-		EngineHost.SceneBuilder = name => { asked.Add(name); return false; };
-		SharedData.isLoadTitleScene = true;
+		LobbyPrefabs();
+		asked = Scenes(new Dictionary<string, Action<GameObject>> { { "lobby_main", root => Home(LobbyMain(root)) } });
 		SharedData.stageIndex = 10101;
 		SharedData.lobbyEnterBehavior = LobbyEnterBehavior.None;
 		SharedData.unlockedStageTheme = StageTheme.None;
-		GameObject chat = EngineHost.NewPrefab("ui/ChatUI", "ChatUI");
-		ChatUI chatUI = chat.AddComponent<ChatUI>();
-		chatUI.rootCamera = Add<UICamera>(chat);
-		chatUI.chatPreview = Add<ChatPreview>(Add<UICamera>(chat).gameObject);
-		chatUI.chatPreview.gameObject.SetActive(false);
-		EngineHost.NewPrefab("ui/MaxLevelPopupUI", "MaxLevel").AddComponent<MaxLevelPopupUI>();
-		GameObject attendance = EngineHost.NewPrefab("ui/AttendancePopupUI", "Attendance");
-		attendance.AddComponent<AttendancePopupUI>().rootCamera = Add<UICamera>(attendance);
-		for (int day = 2; day <= 4; day++)
-		{
-			AttendanceDailySlot slot = Add<AttendanceDailySlot>(attendance);
-			slot.day = day;
-			slot.labelDay = Add<UILabel>(slot.gameObject);
-			slot.sprReceive = Add<UISprite>(slot.gameObject);
-		}
 		MyData me = FriendManager.instance.myData;
 		me.tutorial_step = -1;
 		return me;
@@ -287,44 +270,11 @@ public class LobbyTests
 		return server;
 	}
 
-	// lobby_main as its scene holds it: the section base and the home section with its labels, party view and shop offer.
 	static LobbyMain Lobby(bool fromTitle)
 	{
 		SharedData.isEnteredFromTitle = fromTitle;
-		GameObject lobby = new GameObject("Lobby");
-		lobby.SetActive(false);
-		LobbySceneBase lb = lobby.AddComponent<LobbySceneBase>();
-		lb.bgDim = TestHost.Child(lobby, "Dim");
-		lb._cameraBgEffect = TestHost.Child(lobby, "BgFx");
-		GameObject m = lb.lobbyMain = TestHost.Child(lobby, "Main");
-		LobbyMain main = m.AddComponent<LobbyMain>();
-		main.cashLabel = Add<UILabel>(m);
-		main.coinLabel = Add<UILabel>(m);
-		main.friendPointLabel = Add<UILabel>(m);
-		main.nickLabel = Add<UILabel>(m);
-		main.friendShipRewardLabel = Add<UILabel>(m);
-		main.friendShipRewardPanel = TestHost.Child(m, "FriendshipReward");
-		main.friendShipRewardPanel.SetActive(false);
-		main.expBoost = TestHost.Child(m, "ExpBoost");
-		main.eventButton = TestHost.Child(m, "Event");
-		main.punishAlarmButton = TestHost.Child(m, "PunishAlarm");
-		main.gameModeButton = TestHost.Child(m, "GameMode");
-		TestHost.Child(main.gameModeButton, "Sprite (lock)");
-		main.profileTexture = Add<UITexture>(m);
-		main._eventPopupButton = Add<EventPopupButton>(m);
-		main.characterView = View(m, 3);
-		main.nameLabel = new[] { Add<UILabel>(m), Add<UILabel>(m), Add<UILabel>(m) };
-		main.gradeGauges = new[] { Gauge(m), Gauge(m), Gauge(m) };
-		ShopBuyEvent shop = main.shopBuyEvent = Add<ShopBuyEvent>(m);
-		shop.texture = Add<UITexture>(shop.gameObject);
-		shop.buyBtn = Add<UIButton>(shop.gameObject);
-		shop.shopBtn = Add<UIButton>(shop.gameObject);
-		shop.okBtn = Add<UIButton>(shop.gameObject);
-		shop.closeBtn = Add<UIButton>(shop.gameObject);
-		shop.gameObject.SetActive(false);
-		lobby.SetActive(true);
-		TestHost.Run(0.04f);
-		return main;
+		LoadLobby();
+		return LobbyMain.instance;
 	}
 
 	// The OK of each popup in turn, and the scenes asked for then.
@@ -346,25 +296,5 @@ public class LobbyTests
 		UICheckbox[] boxes = { Add<UICheckbox>(panel.gameObject), Add<UICheckbox>(panel.gameObject) };
 		boxes[0].startsChecked = boxes[1].startsChecked = false;
 		return boxes;
-	}
-
-	static LobbyCharacterView View(GameObject parent, int slots)
-	{
-		LobbyCharacterView view = Add<LobbyCharacterView>(parent);
-		view.dataList = Enumerable.Range(0, slots).Select(i => new CharacterViewData()).ToArray();
-		return view;
-	}
-
-	static UIImageGauge Gauge(GameObject parent)
-	{
-		UIImageGauge gauge = Add<UIImageGauge>(parent);
-		for (int i = 0; i < 3; i++)
-			Add<UISprite>(gauge.gameObject).name = "s" + i;
-		return gauge;
-	}
-
-	static T Add<T>(GameObject parent) where T : Component
-	{
-		return TestHost.Child(parent, typeof(T).Name).AddComponent<T>();
 	}
 }

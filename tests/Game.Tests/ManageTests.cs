@@ -1,5 +1,5 @@
+using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -89,10 +89,7 @@ public class ManageTests
 			EquipmentList list = null;
 			GameObject manage = Lobby(LobbyScene.Manage, section =>
 			{
-				ManageCharacterList mcl = section.AddComponent<ManageCharacterList>();
-				mcl.sortCheckBoxes = new UICustomCheckbox[0];
-				mcl.equipCamera = Add<UICamera>(section);
-				mcl.equipCamera.gameObject.SetActive(false);
+				ManageCharacterList mcl = TestHost.Manage(section);
 				list = Grid(mcl.equipCamera.gameObject).gameObject.AddComponent<EquipmentList>();
 				list.characterList = mcl;
 				list.nameLabel = Add<UILabel>(section);
@@ -110,7 +107,7 @@ public class ManageTests
 				slot.equipButton = Add<UIButton>(list.prefab);
 				slot.sellButton = Add<UIButton>(list.prefab);
 			});
-			typeof(ManageCharacterList).GetField("data_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(list.characterList, me.character_list[0]);
+			TestHost.ClickCharacter(me.character_list[0]);
 			manage.SendMessage("RunEquip");
 			TestHost.Run(0.04f);
 			UICustomGrid grid = list.GetComponent<UICustomGrid>();
@@ -143,10 +140,7 @@ public class ManageTests
 			TestHost.WriteResource("text/data/HistoryList.txt", "[{\"tab\":0,\"detail\":[101,102,103]},{\"tab\":1,\"detail\":[1001]}]");
 			Texts("LOBBY11 = {0}/{1}\nPRIVETOR_COMMON_LEVEL = Lv");
 			HistoryMain.historyTabDataDic = null;
-			GameObject model = EngineHost.NewPrefab("ai/m", "m");
-			model.AddComponent<Animation>();
-			model.AddComponent<SkillManager>();
-			EngineHost.NewPrefab("ai/ai/m_AI", "m_AI").AddComponent<AI>().data = new AIData { height = 1f };
+			TestHost.Model();
 			CharacterDataManager.OpenHistory(101);
 			CharacterDataManager.SetHistoryMaxLv(101);
 			CharacterDataManager.OpenHistory(1001);
@@ -358,25 +352,17 @@ public class ManageTests
 		return new TestGameServer();
 	}
 
-	// The lobby scene with its main section and the given one, which build fills; shown.
+	// The lobby loaded with the given section's scene, whose root build fills, and the section, hidden
+	// until then, opened from its button on the home section.
 	static GameObject Lobby(LobbyScene scene, System.Action<GameObject> build)
 	{
-		SharedData.isLoadTitleScene = true;
-		GameObject root = new GameObject("Lobby");
-		root.SetActive(false);
-		LobbySceneBase lobby = root.AddComponent<LobbySceneBase>();
-		lobby.lobbyMain = TestHost.Child(root, "Main");
-		lobby.bgDim = TestHost.Child(root, "Dim");
-		lobby._cameraBgEffect = TestHost.Child(root, "BgFx");
-		string name = scene.ToString();
-		GameObject section = TestHost.Child(root, name);
-		section.SetActive(false);
-		typeof(LobbySceneBase).GetField(char.ToLower(name[0]) + name.Substring(1) + "Main").SetValue(lobby, section);
-		build(section);
-		root.SetActive(true);
-		TestHost.Run(0.02f);
-		lobby.SwitchScene(scene);
-		TestHost.Run(0.04f);
+		GameObject section = null;
+		TestHost.Scenes(new Dictionary<string, System.Action<GameObject>> {
+			{ "lobby_main", root => TestHost.LobbyMain(root) },
+			{ "lobby_" + scene.ToString().ToLower(), root => build(section = root) } });
+		TestHost.LoadLobby();
+		Assert.False(section.activeSelf);
+		TestHost.Open(scene);
 		return section;
 	}
 

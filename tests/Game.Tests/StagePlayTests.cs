@@ -7,6 +7,10 @@ using Xunit;
 public class StagePlayTests
 {
 	static List<string> asked;
+	static Dictionary<string, System.Action<GameObject>> scenes;
+	static FriendList friends;
+	static GameObject start;
+	static ClickSummon summon;
 
 	[Theory]
 	[InlineData(false, true, true)]
@@ -78,30 +82,41 @@ public class StagePlayTests
 	}
 
 	[Fact]
-	public void RandomHelperComesFromTheServerAndIsChosenForTheRun()
+	public void RandomHelperFromTheServerJoinsTheStageAndIsForgottenWhenItEnds()
 	{
 		using (TestGameServer server = new TestGameServer())
 		{
 			Begin(10102);
 			server.Replies["randomfriendlist"] = "{\"err\":0,\"list\":[{\"openid\":\"u9\",\"nick\":\"Kim\",\"ctype\":101,\"lv\":12}]}";
-			GameObject panel = new GameObject("Friends");
-			panel.AddComponent<UIPanel>();
-			GameObject grid = TestHost.Child(panel, "Grid");
-			grid.AddComponent<UICustomGrid>();
-			FriendList friends = grid.AddComponent<FriendList>();
-			friends.prefab = EngineHost.NewPrefab("test/FriendSlot", "FriendSlot");
-			EngineHost.NewPrefab("ui/RandomFriendListSlot", "RandomFriendListSlot");
-			EngineHost.NewPrefab("ui/AddFriendListSlot", "AddFriendListSlot");
-			friends.nameLabel = Add<UILabel>(panel);
-			friends.arrowSprite = Add<UISprite>(panel);
+			server.Replies["startgame"] = "{\"err\":0,\"gamekey\":\"K1\",\"life\":4,\"now\":1000,\"lifecharge\":1300,\"pickup_reset_dt\":1600}";
+			server.Replies["gameoverfailed"] = "{\"err\":0,\"life\":4}";
+			Lobby();
+			LobbySceneBase.instance.SwitchScene(LobbyScene.Ready); // a stage's Enter on the dungeon section
 			TestHost.Run(0.04f);
-
-			grid.SendMessage("OnClickRandomFriend");
+			friends.SendMessage("OnClickRandomFriend");
 			Assert.True(TestHost.RunUntil(() => SharedData.friendUserId != null));
-			Assert.Equal(new[] { "randomfriendlist" }, server.Requests);
-			Assert.Equal("u9", SharedData.friendUserId);
-			Assert.Equal("Kim", friends.nameLabel.text);
+			Assert.Equal(new[] { "u9", "Kim" }, new[] { SharedData.friendUserId, friends.nameLabel.text });
 			Assert.True(friends.arrowSprite.gameObject.activeSelf);
+
+			start.SendMessage("OnClick");
+			Assert.True(TestHost.RunUntil(() => summon != null && summon.iconSprite.spriteName == "101"));
+			Assert.Equal(new[] { "randomfriendlist", "startgame?stage=10102&fopenid=u9" }, server.Requests);
+			Assert.Equal(600f, FriendManager.instance.RandomFriendData.pickup_timer.remainTime);
+			GameObject exit = TestHost.Child(LevelUi().pausePanel.gameObject, "Exit");
+			exit.AddComponent<ClickPausePanelButton>().btnIndex = 3;
+			new LevelScoreData();
+			LevelUIManager.instance.PauseGame(true);
+			exit.SendMessage("OnClick");
+			PopupUI.instance.SendMessage("onPressOk");
+			Assert.True(TestHost.RunUntil(() => LobbySceneBase.IsCurrentScene(LobbyScene.Dungeon)));
+			Assert.Equal(new[] { true, false }, new[] { LobbySceneBase.instance.dungeonMain.activeSelf, LobbySceneBase.instance.readyMain.activeSelf });
+			LobbySceneBase.instance.SwitchScene(LobbyScene.Ready);
+			TestHost.Run(0.04f);
+			Assert.Null(SharedData.friendUserId);
+			Assert.False(friends.arrowSprite.gameObject.activeSelf);
+			start.SendMessage("OnClick");
+			Assert.True(TestHost.RunUntil(() => server.Requests.Count == 4));
+			Assert.Equal("startgame?stage=10102", server.Requests[3]);
 		}
 	}
 
@@ -164,20 +179,17 @@ public class StagePlayTests
 		{
 			MyData me = Begin(10102);
 			server.Replies["startgame"] = "{\"err\":0,\"gamekey\":\"K1\",\"life\":4,\"cash\":9,\"coin\":700,\"now\":1000,\"lifecharge\":1300,\"pickup_reset_dt\":1600}";
-			SharedData.friendUserId = "u9";
-			FriendManager.instance.RandomFriendData = new UserData { userid = "u9" };
 			SharedData.SetItemInfo(ONESHOT_ITEM_TYPE.ATK_5, true);
 			SharedData.SetItemInfo(ONESHOT_ITEM_TYPE.AUTOPLAY, true);
 			me.randomitemid = 3;
 
 			new GameObject("StartButton").AddComponent<ClickStartGame>().SendMessage("OnClick");
 			Assert.True(TestHost.RunUntil(() => asked.Count == 2));
-			Assert.Equal(new[] { "startgame?stage=10102&fopenid=u9&itemid=2&itemid=6&randomitemid=3" }, server.Requests);
+			Assert.Equal(new[] { "startgame?stage=10102&itemid=2&itemid=6&randomitemid=3" }, server.Requests);
 			Assert.Equal(new[] { "loading", "sceneBase" }, asked);
 			Assert.Equal("K1", SharedData.gameKey);
 			Assert.Equal(new[] { 4, 9, 1 }, new[] { me.life, me.cash, FriendManager.instance.stagePlayCount });
 			Assert.Equal(700 - 200 - 100, me.coin); // read net of the chosen items' prices
-			Assert.Equal(600f, FriendManager.instance.RandomFriendData.pickup_timer.remainTime);
 		}
 	}
 
@@ -288,18 +300,69 @@ public class StagePlayTests
 		me.life = 5;
 		me.csn = 10;
 		me.character_list.Add(new CharacterData { csn = 10, character = 101, exp = 5 });
-		asked = new List<string>();
-		EngineHost.SceneBuilder = name =>
+		scenes = new Dictionary<string, System.Action<GameObject>> { { "loading", go =>
 		{
-			asked.Add(name);
-			if (name != "loading") return false;
-			GameObject go = new GameObject("Loading");
 			go.AddComponent<LoadingMain>()._loadingPanels = new[] { Add<LoadingPanelBase>(go), Add<LoadingPanelBase>(go) };
 			foreach (LoadingPanelBase p in go.GetComponentsInChildren<LoadingPanelBase>(true))
 				p.dotsSprite = new UISprite[0];
-			return true;
-		};
+		} } };
+		asked = TestHost.Scenes(scenes);
 		return me;
+	}
+
+	// The lobby loaded with its dungeon and ready sections (the ready one with the helper list and the start
+	// button), and the battle scene with the helper's summon button (its level and HUD are made as it runs).
+	static void Lobby()
+	{
+		TestHost.LobbyPrefabs();
+		TestHost.Model();
+		TestHost.WriteResource("text/data/characterList.txt", "[{\"id\":101,\"name\":\"c\",\"prefab\":\"m\",\"grade\":1}]");
+		TestHost.WriteResource("text/data/levelUpGoldList.txt", "[{\"level\":1,\"maxExp\":100}]");
+		EngineHost.NewPrefab("ui/TutorialUI", "TutorialUI").AddComponent<TutorialUI>();
+		GameObject slot = EngineHost.NewPrefab("test/FriendSlot", "FriendSlot");
+		EngineHost.NewPrefab("ui/RandomFriendListSlot", "RandomFriendListSlot");
+		EngineHost.NewPrefab("ui/AddFriendListSlot", "AddFriendListSlot");
+		scenes["lobby_main"] = root => TestHost.Home(TestHost.LobbyMain(root));
+		scenes["lobby_dungeon"] = root =>
+		{
+			DungeonMain dungeon = root.AddComponent<DungeonMain>();
+			dungeon.coinLabel = Add<UILabel>(root);
+			dungeon.cashLabel = Add<UILabel>(root);
+		};
+		scenes["lobby_ready"] = root =>
+		{
+			ReadyMain ready = root.AddComponent<ReadyMain>();
+			ready.coinLabel = Add<UILabel>(root);
+			ready.cashLabel = Add<UILabel>(root);
+			ready.currentStage = TestHost.Child(root, "Stage");
+			ready.areaSprite = Sprite(root, Add<UIAtlas>(root));
+			ready.stageLabel = Add<UILabel>(root);
+			ready.stageLabel.font = Add<UIFont>(root);
+			ready.uiSpriteKey = Add<UISprite>(root);
+			ready.eventStartButton = TestHost.Child(root, "EventStart");
+			ready.startButton = TestHost.Child(root, "Start");
+			start = TestHost.Child(ready.startButton, "Button");
+			start.AddComponent<ClickStartGame>();
+			ready.partyPanel = Add<MyPartyPanel>(root);
+			ready.partyPanel.characterSlots = new TagCharacterSlot[0];
+			ready.partyPanel.isSelectable = false;
+			GameObject grid = TestHost.Child(Add<UIPanel>(root).gameObject, "Grid");
+			grid.AddComponent<UICustomGrid>();
+			friends = ready.friendList = grid.AddComponent<FriendList>();
+			friends.prefab = slot;
+			friends.nameLabel = Add<UILabel>(root);
+			friends.arrowSprite = Add<UISprite>(root);
+		};
+		scenes["sceneBase"] = root =>
+		{
+			summon = root.AddComponent<ClickSummon>();
+			summon.enabledObject = TestHost.Child(root, "Enabled");
+			summon.disabledObject = TestHost.Child(root, "Disabled");
+			summon.iconSprite = Add<UISprite>(root);
+			Add<UILabel>(root);
+			Add<UITexture>(root);
+		};
+		TestHost.LoadLobby();
 	}
 
 	// The battle scene's level with the player's unit (csn 10), both held inactive (their Start loads and

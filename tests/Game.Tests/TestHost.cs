@@ -87,6 +87,154 @@ public static class TestHost
 		ui.notSendButton = Child(popup, "NotSend");
 		ui.msgLabel = Child(popup, "Label").AddComponent<UILabel>();
 	}
+
+	// The character model "m" (ai/m, with its AI) that character views load.
+	public static void Model()
+	{
+		GameObject model = EngineHost.NewPrefab("ai/m", "m");
+		model.AddComponent<Animation>();
+		model.AddComponent<SkillManager>();
+		EngineHost.NewPrefab("ai/ai/m_AI", "m_AI").AddComponent<AI>().data = new AIData { height = 1f };
+	}
+
+	// The scenes the host builds when the code loads them: each given one is a root object, named as the
+	// scene, that its action fills. Returns the names asked for, as they come.
+	public static List<string> Scenes(Dictionary<string, Action<GameObject>> scenes)
+	{
+		List<string> asked = new List<string>();
+		EngineHost.SceneBuilder = name =>
+		{
+			asked.Add(name);
+			Action<GameObject> build;
+			if (!scenes.TryGetValue(name, out build))
+				return false;
+			build(new GameObject(name));
+			return true;
+		};
+		return asked;
+	}
+
+	// lobby_main as its scene holds it: the section base with its background parts and the home section
+	// (returned) with its buttons to the sections (Manage is My Team).
+	public static GameObject LobbyMain(GameObject root)
+	{
+		LobbySceneBase lobby = root.AddComponent<LobbySceneBase>();
+		lobby.bgDim = Child(root, "Dim");
+		lobby._cameraBgEffect = Child(root, "BgFx");
+		lobby.lobbyMain = Child(root, "Main");
+		foreach (LobbyScene scene in new[] { LobbyScene.Dungeon, LobbyScene.GameMode, LobbyScene.Manage, LobbyScene.Friend, LobbyScene.Shop, LobbyScene.History, LobbyScene.Mission, LobbyScene.Message })
+			Child(lobby.lobbyMain, scene.ToString()).AddComponent<ClickToSwitchScene>().scene = scene;
+		return lobby.lobbyMain;
+	}
+
+	// The lobby loaded as the title scene (which marks itself loaded) leaves for it, run to its first frames.
+	public static void LoadLobby()
+	{
+		SharedData.isLoadTitleScene = true;
+		Application.LoadLevel("lobby_main");
+		Run(0.04f);
+	}
+
+	// A tap on the home section's button to a section.
+	public static void Open(LobbyScene scene)
+	{
+		LobbySceneBase.instance.lobbyMain.transform.FindChild(scene.ToString()).SendMessage("OnClick");
+		Run(0.04f);
+	}
+
+	// The home section's LobbyMain with its labels, party view and shop offer.
+	public static LobbyMain Home(GameObject m)
+	{
+		LobbyMain main = m.AddComponent<LobbyMain>();
+		main.cashLabel = Add<UILabel>(m);
+		main.coinLabel = Add<UILabel>(m);
+		main.friendPointLabel = Add<UILabel>(m);
+		main.nickLabel = Add<UILabel>(m);
+		main.friendShipRewardLabel = Add<UILabel>(m);
+		main.friendShipRewardPanel = Child(m, "FriendshipReward");
+		main.friendShipRewardPanel.SetActive(false);
+		main.expBoost = Child(m, "ExpBoost");
+		main.eventButton = Child(m, "Event");
+		main.punishAlarmButton = Child(m, "PunishAlarm");
+		main.gameModeButton = Child(m, "GameMode");
+		Child(main.gameModeButton, "Sprite (lock)");
+		main.profileTexture = Add<UITexture>(m);
+		main._eventPopupButton = Add<EventPopupButton>(m);
+		main.characterView = View(m, 3);
+		main.nameLabel = new[] { Add<UILabel>(m), Add<UILabel>(m), Add<UILabel>(m) };
+		main.gradeGauges = new[] { Gauge(m), Gauge(m), Gauge(m) };
+		ShopBuyEvent shop = main.shopBuyEvent = Add<ShopBuyEvent>(m);
+		shop.texture = Add<UITexture>(shop.gameObject);
+		shop.buyBtn = Add<UIButton>(shop.gameObject);
+		shop.shopBtn = Add<UIButton>(shop.gameObject);
+		shop.okBtn = Add<UIButton>(shop.gameObject);
+		shop.closeBtn = Add<UIButton>(shop.gameObject);
+		shop.gameObject.SetActive(false);
+		return main;
+	}
+
+	// The chat window, the max-level popup and the attendance popup (days 2 to 4) that the lobby opens.
+	public static void LobbyPrefabs()
+	{
+		GameObject chat = EngineHost.NewPrefab("ui/ChatUI", "ChatUI");
+		ChatUI chatUI = chat.AddComponent<ChatUI>();
+		chatUI.rootCamera = Add<UICamera>(chat);
+		chatUI.chatPreview = Add<ChatPreview>(Add<UICamera>(chat).gameObject);
+		chatUI.chatPreview.gameObject.SetActive(false);
+		EngineHost.NewPrefab("ui/MaxLevelPopupUI", "MaxLevel").AddComponent<MaxLevelPopupUI>();
+		GameObject attendance = EngineHost.NewPrefab("ui/AttendancePopupUI", "Attendance");
+		attendance.AddComponent<AttendancePopupUI>().rootCamera = Add<UICamera>(attendance);
+		for (int day = 2; day <= 4; day++)
+		{
+			AttendanceDailySlot slot = Add<AttendanceDailySlot>(attendance);
+			slot.day = day;
+			slot.labelDay = Add<UILabel>(slot.gameObject);
+			slot.sprReceive = Add<UISprite>(slot.gameObject);
+		}
+	}
+
+	// The manage section's root as lobby_manage holds it, its character info and equipment cameras hidden.
+	public static ManageCharacterList Manage(GameObject root)
+	{
+		ManageCharacterList manage = root.AddComponent<ManageCharacterList>();
+		manage.sortCheckBoxes = new UICustomCheckbox[0];
+		manage.infoCamera = Add<UICamera>(root);
+		manage.infoCamera.gameObject.AddComponent<MyCharacterInfo>().characterView = View(root, 0);
+		manage.infoCamera.gameObject.SetActive(false);
+		manage.equipCamera = Add<UICamera>(root);
+		manage.equipCamera.gameObject.SetActive(false);
+		return manage;
+	}
+
+	// A tap on a character of a list: the event its slot raises.
+	public static void ClickCharacter(CharacterData data)
+	{
+		CustomEventObj click = new CustomEventObj(CustomEventObj.UI_CLICK_CHARACTER);
+		click.arguments.Add("data", data);
+		SingletonMono<EventManager>.Instance.dispatchEvent(click);
+	}
+
+	public static LobbyCharacterView View(GameObject parent, int slots)
+	{
+		LobbyCharacterView view = Add<LobbyCharacterView>(parent);
+		view.dataList = new CharacterViewData[slots];
+		for (int i = 0; i < slots; i++)
+			view.dataList[i] = new CharacterViewData();
+		return view;
+	}
+
+	public static UIImageGauge Gauge(GameObject parent, int stars = 3)
+	{
+		UIImageGauge gauge = Add<UIImageGauge>(parent);
+		for (int i = 0; i < stars; i++)
+			Add<UISprite>(gauge.gameObject).name = "s" + i;
+		return gauge;
+	}
+
+	public static T Add<T>(GameObject parent) where T : Component
+	{
+		return Child(parent, typeof(T).Name).AddComponent<T>();
+	}
 }
 
 // The game server is not here: this answers the game's HTTP requests on this machine from the replies a
