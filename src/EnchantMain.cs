@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Main of the lobby's enchant section: holds the mode and target chosen in ManageCharacterList and
-/// the chosen source slots, sends the request for the mode and hands the reply to the result panel.
+/// the chosen source slots, fills them from the taps on characters, sends the request for the mode
+/// and hands the reply to the result panel.
 /// </summary>
 public class EnchantMain : MonoBehaviour
 {
@@ -27,6 +28,8 @@ public class EnchantMain : MonoBehaviour
 
 	public SourceCharacterSlotContainer sourceCharacterSlots;
 	public EnchantResultPanel resultPanel;
+	public EnhanceInfo enhanceInfo;
+	public EvolveInfo evolveInfo;
 
 	public ENCHANT_MODE mode;
 	public CharacterData TargetCharacterData { get; set; }
@@ -41,6 +44,62 @@ public class EnchantMain : MonoBehaviour
 		}
 	}
 
+	private void Start()
+	{
+		SingletonMono<EventManager>.Instance.addEventListener(CustomEventObj.UI_CLICK_CHARACTER, gameObject, "ClickCharacter");
+	}
+
+	/// <summary>
+	/// The section opens on the target set by ManageCharacterList; the enhance and evolve panels show
+	/// it in their modes.
+	/// </summary>
+	private void OnEnable()
+	{
+		if (mode == ENCHANT_MODE.ENCHANT)
+		{
+			enhanceInfo.SetData(TargetCharacterData);
+		}
+		else if (mode == ENCHANT_MODE.EVOLVE)
+		{
+			evolveInfo.SetData(TargetCharacterData);
+		}
+	}
+
+	/// <summary>
+	/// Heard only while the section is shown: a tap on a chosen character takes it out of the source
+	/// slots, a tap on another one puts it in while a slot is free; the panel of the mode and the
+	/// list's marks follow.
+	/// </summary>
+	private void ClickCharacter(CustomEventObj evt)
+	{
+		CharacterData data = (CharacterData)evt.arguments["data"];
+		if (sourceCharacterSlots.IsSelectSlot(data))
+		{
+			sourceCharacterSlots.RemoveCharacterSlot(data);
+			if (mode == ENCHANT_MODE.ENCHANT)
+			{
+				enhanceInfo.RemoveEnhanceSourceData(data);
+			}
+			else if (mode == ENCHANT_MODE.EVOLVE)
+			{
+				evolveInfo.RemoveEvolveSourceData(data);
+			}
+		}
+		else if (!sourceCharacterSlots.isFullSlot())
+		{
+			sourceCharacterSlots.AddCharacterSlot(data);
+			if (mode == ENCHANT_MODE.ENCHANT)
+			{
+				enhanceInfo.AddEnhanceSourceData(data);
+			}
+			else if (mode == ENCHANT_MODE.EVOLVE)
+			{
+				evolveInfo.AddEvolveSourceData(data);
+			}
+		}
+		SingletonMono<EventManager>.Instance.dispatchEvent(new CustomEventObj(EnchantCharacterList.UPDATE_SELECT));
+	}
+
 	/// <summary>
 	/// Sends e.g. "evolve?csn=12&m_csn=34,56": the target and the chosen sources in slot order.
 	/// </summary>
@@ -53,6 +112,7 @@ public class EnchantMain : MonoBehaviour
 
 	private void onSuccessEnchant(string text)
 	{
+		FriendManager.instance.myData.coin = new EnhanceSeverData(new JSONObject(text)).coin;
 		resultPanel.SetData(text);
 		resultPanel.gameObject.SetActive(true);
 	}

@@ -148,7 +148,8 @@ public class EnchantResultPanel : MonoBehaviour
 	/// <summary>
 	/// Consumed characters are removed before the target is looked up, so the local roster matches
 	/// the server. The target's level and points are only stored here and are written to
-	/// mCharacterData in OnEnhanceComplte, after the bar has finished animating.
+	/// mCharacterData in OnEnhanceComplte, after the bar has finished animating. Each consumed
+	/// character is also sent to the material list (UI_ENCHANT_RESULT), which drops it.
 	/// </summary>
 	void UpdateEnhanceResult()
 	{
@@ -156,6 +157,9 @@ public class EnchantResultPanel : MonoBehaviour
 		for( int i = 0; i < enhanceSeverData.mcsn.Length; ++i )
 		{
 			FriendManager.instance.RemoveMyCharacter( System.Convert.ToInt32(enhanceSeverData.mcsn[i]) );
+			CustomEventObj customEventObj = new CustomEventObj( CustomEventObj.UI_ENCHANT_RESULT );
+			customEventObj.arguments.Add( "m_csn", System.Convert.ToInt32(enhanceSeverData.mcsn[i]) );
+			SingletonMono<EventManager>.Instance.dispatchEvent( customEventObj );
 		} 
 		EnhanceSeverCharacterData serverCharacterData = new EnhanceSeverCharacterData (enhanceSeverData.character);
 		
@@ -187,6 +191,7 @@ public class EnchantResultPanel : MonoBehaviour
 	
 	
 	/// <summary>
+	/// Consumed characters leave the roster and the material list as in the enhance path.
 	/// Unlike the enhance path, this copies the server fields straight onto the local character,
 	/// including the new character type and level.
 	/// </summary>
@@ -196,6 +201,9 @@ public class EnchantResultPanel : MonoBehaviour
 		for( int i = 0; i < enhanceSeverData.mcsn.Length; ++i )
 		{
 			FriendManager.instance.RemoveMyCharacter( System.Convert.ToInt32(enhanceSeverData.mcsn[i]) );
+			CustomEventObj customEventObj = new CustomEventObj( CustomEventObj.UI_ENCHANT_RESULT );
+			customEventObj.arguments.Add( "m_csn", System.Convert.ToInt32(enhanceSeverData.mcsn[i]) );
+			SingletonMono<EventManager>.Instance.dispatchEvent( customEventObj );
 		} 
 		EnhanceSeverCharacterData serverCharacterData = new EnhanceSeverCharacterData (enhanceSeverData.character);
 		

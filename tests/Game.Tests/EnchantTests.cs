@@ -7,17 +7,51 @@ using static TestHost;
 
 public class EnchantTests
 {
-	// csn: 10 in the party (grade 1), 11 the target (grade 2), 12 grade 1, 13 grade 3, 14-16 grade 2;
-	// all at max level but 15, at max enchant: 11, 13, 14, 15.
+	// csn: 10 in the party (grade 1), 11 grade 2, 12 grade 1, 13 grade 3, 14-16 grade 2; all at max level
+	// but 15, at max enchant: 11, 13, 14, 15.
 	static CharacterData[] chars;
 	static GameObject manage, enchant;
+
+	[Fact]
+	public void EnhanceWithTwoTappedMaterialsSendsThemAndAppliesTheReply()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			Build(6);
+			manage.SendMessage("RunEnchant");
+			Assert.Equal(new[] { 11, 12, 14, 15 }, Offered());
+			EnhanceInfo info = EnchantMain.instance.enhanceInfo;
+			Assert.Equal("c1", info.targetSlot.uiLabelName.text);
+			Assert.False(info.uiButtonEnhance.isEnabled);
+
+			Tap(12);
+			Tap(14);
+			Tap(15);
+			Assert.Equal(new[] { 12, 14 }, Chosen());
+			EnchantMain.instance.sourceCharacterSlots.sourceCharacterSlot[1].SendMessage("OnClick");
+			Tap(15);
+			Assert.Equal(new[] { 12, 15 }, Chosen());
+			Assert.Equal(new[] { 12, 15 }, Slots().Where(c => c.selectedObj.activeSelf).Select(c => c.Data.csn));
+			Assert.Equal("300", info.uiLabelEnhancePrice.text);
+			Assert.True(info.uiButtonEnhance.isEnabled);
+
+			server.Replies["enchant"] = "{\"err\":0,\"detail\":{\"csn\":16,\"m_csn\":[12,15],\"coin\":700,\"enhance_cnt\":1,\"character\":{\"csn\":16,\"enchant_lv\":1,\"enchant_pnt\":120}}}";
+			enchant.SendMessage("SendEnchant");
+			Assert.True(TestHost.RunUntil(() => FriendManager.instance.myData.coin == 700));
+			Assert.Equal(new[] { "enchant?csn=16&m_csn=12,15" }, server.Requests);
+			TestHost.Run(9f);
+			Assert.True(EnchantMain.instance.resultPanel.uiButtonConfirm.gameObject.activeSelf);
+			Assert.Equal(new[] { 1, 120 }, new[] { chars[6].enchant_lv, chars[6].enchant_pnt });
+			Assert.Equal(new[] { 11, 14 }, Offered());
+		}
+	}
 
 	[Fact]
 	public void EvolveOffersLowerGradesSendsTheChoiceAndAppliesTheReply()
 	{
 		using (TestGameServer server = new TestGameServer())
 		{
-			Build();
+			Build(1);
 			manage.SendMessage("RunEvolve");
 			Assert.Equal(EnchantMain.ENCHANT_MODE.EVOLVE, EnchantMain.instance.mode);
 			Assert.Same(chars[1], EnchantMain.instance.TargetCharacterData);
@@ -25,7 +59,9 @@ public class EnchantTests
 			Assert.Equal(new[] { 12, 14, 15, 16 }, Offered());
 
 			server.Replies["evolve"] = "{\"err\":0,\"detail\":{\"csn\":11,\"m_csn\":[12],\"evolve_cnt\":1,\"character\":{\"csn\":11,\"ctype\":104,\"lv\":1,\"exp\":0,\"enchant_lv\":0,\"enchant_pnt\":0}}}";
-			EnchantMain.instance.sourceCharacterSlots.AddCharacterSlot(chars[2]);
+			Tap(12);
+			TestHost.Run(1f);
+			Assert.Equal("1/2", EnchantMain.instance.evolveInfo.uiLabelCostCnt.text);
 			enchant.SendMessage("SendEnchant");
 			EnchantResultPanel panel = EnchantMain.instance.resultPanel;
 			Assert.True(TestHost.RunUntil(() => panel.gameObject.activeSelf));
@@ -40,27 +76,46 @@ public class EnchantTests
 	[Fact]
 	public void MixOffersOnlyEqualGradesAtMaxLevelAndEnchant()
 	{
-		Build();
+		Build(1);
 		UnlockManager.mob_grade_max = 6;
 		manage.SendMessage("RunMix");
 		Assert.Equal(EnchantMain.ENCHANT_MODE.MIX, EnchantMain.instance.mode);
 		Assert.Equal(new[] { 14 }, Offered());
 	}
 
+	// The materials' slots in the list, and a tap on one of them.
+	static CharacterListSlot[] Slots()
+	{
+		return enchant.GetComponentsInChildren<CharacterListSlot>();
+	}
+
+	static void Tap(int csn)
+	{
+		Slots().First(c => c.Data.csn == csn).SendMessage("OnClick");
+	}
+
+	static int[] Chosen()
+	{
+		return EnchantMain.instance.sourceCharacterSlots.SourceCharacterDataList.Select(c => c.csn).ToArray();
+	}
+
 	static int[] Offered()
 	{
 		TestHost.Run(0.04f);
-		return enchant.GetComponentsInChildren<CharacterListSlot>().Select(s => s.Data.csn).OrderBy(c => c).ToArray();
+		return Slots().Select(s => s.Data.csn).OrderBy(c => c).ToArray();
 	}
 
-	// The lobby with its manage and enchant sections as their scenes hold them; the player is on the
-	// manage section and has clicked the target.
-	static void Build()
+	// The lobby with its manage and enchant sections as their scenes hold them, and enhance and evolve
+	// costs by grade (2 grades to evolve, 100 points an enchant level, 100 coins a grade of material);
+	// the player is on the manage section, opened from My Team, and has clicked the target.
+	static void Build(int target)
 	{
 		TestHost.Reset();
 		TestHost.UiPrefabs();
 		TestHost.WriteResource("text/data/characterList.txt", "[" + string.Join(",", new[] { 1, 2, 3, 3 }.Select((g, i) =>
 			"{\"id\":" + (101 + i) + ",\"name\":\"c" + i + "\",\"prefab\":\"m\",\"grade\":" + g + ",\"maxgrade\":" + g + "}")) + "]");
+		TestHost.WriteResource("text/data/enhanceList.txt", "[" + string.Join(",", new[] { 1, 2, 3 }.Select(g =>
+			"{\"grade\":" + g + ",\"exp\":" + 10 * g + ",\"evolve_cost\":2,\"point\":[100,100,100,100,100],\"price\":[0,100,200,300]}")) + "]");
 		TestHost.WriteResource("text/data/levelUpGoldList.txt", "[" + string.Join(",", Enumerable.Range(1, 19).Select(l => "{\"level\":" + l + ",\"maxExp\":" + l * 100 + "}")) + "]");
 		Model();
 
@@ -79,7 +134,7 @@ public class EnchantTests
 			{ "lobby_enchant", Enchant } });
 		TestHost.LoadLobby();
 		TestHost.Open(LobbyScene.Manage);
-		TestHost.ClickCharacter(chars[1]);
+		TestHost.ClickCharacter(chars[target]);
 	}
 
 	// lobby_enchant's root: the chosen material slot, the list of materials and the result panel.
@@ -89,15 +144,33 @@ public class EnchantTests
 		UIFont font = TestHost.Child(enchant, "Font").AddComponent<UIFont>();
 		EnchantMain main = enchant.AddComponent<EnchantMain>();
 		main.sourceCharacterSlots = Add<SourceCharacterSlotContainer>(enchant);
-		SourceCharacterSlot slot = Add<SourceCharacterSlot>(main.sourceCharacterSlots.gameObject);
-		slot.uiLabelEnhance = Add<UILabel>(slot.gameObject);
-		slot.uiLabelLevel = Add<UILabel>(slot.gameObject);
-		slot.uiLabelLevel.font = font;
-		slot.uiGrade = Gauge(slot.gameObject, 1);
-		slot.baseSlot = TestHost.Child(slot.gameObject, "Base");
-		slot.uiSpriteEmpty = Add<UISprite>(slot.gameObject);
-		slot.uiSpriteCharacter = Add<UISprite>(slot.gameObject);
-		main.sourceCharacterSlots.sourceCharacterSlot = new[] { slot };
+		main.sourceCharacterSlots.sourceCharacterSlot = new[] { 0, 1 }.Select(i =>
+		{
+			SourceCharacterSlot slot = Add<SourceCharacterSlot>(main.sourceCharacterSlots.gameObject);
+			slot.uiLabelEnhance = Add<UILabel>(Add<UISprite>(slot.gameObject).gameObject);
+			slot.uiLabelLevel = Add<UILabel>(slot.gameObject);
+			slot.uiLabelLevel.font = font;
+			slot.uiGrade = Gauge(slot.gameObject, 1);
+			slot.baseSlot = TestHost.Child(slot.gameObject, "Base");
+			slot.uiSpriteEmpty = Add<UISprite>(slot.gameObject);
+			slot.uiSpriteCharacter = Add<UISprite>(slot.gameObject);
+			return slot;
+		}).ToArray();
+		EnhanceInfo enhance = main.enhanceInfo = Add<EnhanceInfo>(enchant);
+		enhance.uiLabelEnhancePrice = Add<UILabel>(enhance.gameObject);
+		enhance.uiButtonEnhance = Add<UIButton>(enhance.gameObject);
+		enhance.enhancePointProgress = Progress(enhance.gameObject);
+		enhance.targetSlot = Target(enhance.gameObject);
+		EvolveInfo evolve = main.evolveInfo = Add<EvolveInfo>(enchant);
+		evolve.uiSliderCost = Add<UISlider>(evolve.gameObject);
+		evolve.uiLabelCostCnt = Add<UILabel>(evolve.gameObject);
+		evolve.uiLabelEvolveDesc = Add<UILabel>(evolve.gameObject);
+		evolve.evolveDesc = TestHost.Child(evolve.gameObject, "Desc");
+		evolve.uiButtonEvolve = Add<UIButton>(evolve.gameObject);
+		evolve.targetSlotPrev = Target(evolve.gameObject);
+		evolve.targetSlotNext = Target(evolve.gameObject);
+		evolve.clickCharacterInfo = TestHost.Child(evolve.gameObject, "Click");
+		evolve.evolveCharacterInfo = TestHost.Child(evolve.gameObject, "Evolve");
 
 		GameObject listPanel = TestHost.Child(enchant, "List");
 		listPanel.AddComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 400f, 1000f);
@@ -111,7 +184,7 @@ public class EnchantTests
 		cls.uiAtkTypeIcons = Add<UIAtkTypeIcons>(item);
 		cls.uiAtkTypeIcons.icons = new UISprite[0];
 		cls.uiGrade = Gauge(item, 1);
-		cls.uiLabelEnhance = Add<UILabel>(item);
+		cls.uiLabelEnhance = Add<UILabel>(Add<UISprite>(item).gameObject);
 		cls.uiLabelLevel = Add<UILabel>(item);
 		cls.uiLabelLevel.font = font;
 		cls.uiLabelName = Add<UILabel>(item);
@@ -124,7 +197,15 @@ public class EnchantTests
 		rp.SetActive(false);
 		EnchantResultPanel panel = main.resultPanel = rp.AddComponent<EnchantResultPanel>();
 		panel.buildUpEndEvolve = Add<CustomEffectComponent>(rp);
-		panel.buildUpEndEvolve.prefab = EngineHost.NewPrefab("test/fx", "Fx");
+		panel.buildUpEndEnhance = Add<CustomEffectComponent>(rp);
+		panel.buildUpEndEvolve.prefab = panel.buildUpEndEnhance.prefab = EngineHost.NewPrefab("test/fx", "Fx");
+		panel.enhancePointProgress = Progress(rp);
+		panel.enhanceEffectBg = TestHost.Child(rp, "EnhanceBg");
+		panel.enhanceEffect = TestHost.Child(rp, "EnhanceFx");
+		panel.greateEnhanceEffect = TestHost.Child(rp, "GreatFx");
+		panel.enhanseInfo = TestHost.Child(rp, "EnhanceInfo");
+		panel.uiLabelName = Add<UILabel>(rp);
+		panel.uiLabelLevel = Add<UILabel>(rp);
 		panel.characterView = Add<LobbyCharacterView>(rp);
 		panel.characterView.dataList = new[] { new CharacterViewData() };
 		panel.characterView.mainCamera = Add<Camera>(rp);
@@ -141,6 +222,7 @@ public class EnchantTests
 		panel.evolveInfo = TestHost.Child(rp, "EvolveInfo");
 		panel.greateSuccess = TestHost.Child(rp, "Great");
 		panel.uiSpriteTitle = Add<UISprite>(rp);
+		panel.uiSpriteTitle.atlas = Add<UIAtlas>(rp);
 		panel.uiButtonConfirm = Add<UIButton>(rp);
 		panel.uiImageGuageStarGrade = Gauge(rp, 3);
 		panel.uiLableEvolveType = Add<UILabel>(rp);
@@ -150,5 +232,41 @@ public class EnchantTests
 		panel.uiLableEvolveLevel = Add<UILabel>(rp);
 		panel.uiLableEvolveName = Add<UILabel>(rp);
 		panel.skillIcons = Add<MyCharacterSkillIcons>(rp);
+	}
+
+	// An enhance point bar with its five rank icons and stat labels.
+	static EnhancePointProgress Progress(GameObject parent)
+	{
+		EnhancePointProgress bar = Add<EnhancePointProgress>(parent);
+		GameObject go = bar.gameObject;
+		bar.enhanceRankIconArr = Enumerable.Range(0, 5).Select(i =>
+		{
+			EnhanceRankIcon icon = Add<EnhanceRankIcon>(go);
+			icon.tweenApha = Add<TweenAlpha>(icon.gameObject);
+			icon.tweenScale = Add<TweenScale>(icon.gameObject);
+			icon.uiSprtieRank = Add<UISprite>(icon.gameObject);
+			icon.uiLabelRank = Add<UILabel>(icon.gameObject);
+			return icon;
+		}).ToArray();
+		bar.uiSliderProgress = Add<UISlider>(go);
+		UILabel[] labels = Enumerable.Range(0, 7).Select(i => Add<UILabel>(go)).ToArray();
+		bar.uiLabelHpValue = labels[0];
+		bar.uiLabelUHpUpValue = labels[1];
+		bar.uiLabelDefenceValue = labels[2];
+		bar.uiLabelDefenceUpValue = labels[3];
+		bar.uiLabelPowerValue = labels[4];
+		bar.uiLabelPowerUpValue = labels[5];
+		bar.uiLabelEnhancePercent = labels[6];
+		bar.nextLevelInfoContainer = TestHost.Child(go, "Next");
+		return bar;
+	}
+
+	static TargetCharacterSlot Target(GameObject parent)
+	{
+		TargetCharacterSlot slot = Add<TargetCharacterSlot>(parent);
+		slot.uiLabelName = Add<UILabel>(slot.gameObject);
+		slot.uiGrade = Gauge(slot.gameObject, 1);
+		slot.uiTextureCharacter = Add<UITexture>(slot.gameObject);
+		return slot;
 	}
 }
