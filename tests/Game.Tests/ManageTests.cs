@@ -87,26 +87,7 @@ public class ManageTests
 			FriendManager.instance.AddInventory(1001, 501);
 			FriendManager.instance.AddInventory(1002, 601);
 			EquipmentList list = null;
-			GameObject manage = Lobby(LobbyScene.Manage, section =>
-			{
-				ManageCharacterList mcl = TestHost.Manage(section);
-				list = Grid(mcl.equipCamera.gameObject).gameObject.AddComponent<EquipmentList>();
-				list.characterList = mcl;
-				list.nameLabel = Add<UILabel>(section);
-				list.countLabel = Add<UILabel>(section);
-				list.iconSprite = Sprite(section);
-				list.weaponSlot = Add<EquipmentSlot>(section);
-				list.weaponSlot.uiSpriteBG = Sprite(list.weaponSlot.gameObject);
-				list.weaponSlot.iconTexture = Add<UITexture>(list.weaponSlot.gameObject);
-				list.prefab = EngineHost.NewPrefab("test/equip", "Equip");
-				EquipmentListSlot slot = list.prefab.AddComponent<EquipmentListSlot>();
-				slot.iconTexture = Add<UITexture>(list.prefab);
-				slot.gradeLabel = Add<UILabel>(list.prefab);
-				slot.nameLabel = Add<UILabel>(list.prefab);
-				slot.descLabel = Add<UILabel>(list.prefab);
-				slot.equipButton = Add<UIButton>(list.prefab);
-				slot.sellButton = Add<UIButton>(list.prefab);
-			});
+			GameObject manage = Lobby(LobbyScene.Manage, section => list = Equipment(section));
 			TestHost.ClickCharacter(me.character_list[0]);
 			manage.SendMessage("RunEquip");
 			TestHost.Run(0.04f);
@@ -366,6 +347,29 @@ public class ManageTests
 		return section;
 	}
 
+	// The manage section's root with its equipment list, a weapon slot and the list's slot prefab.
+	static EquipmentList Equipment(GameObject section)
+	{
+		ManageCharacterList mcl = TestHost.Manage(section);
+		EquipmentList list = Grid(mcl.equipCamera.gameObject).gameObject.AddComponent<EquipmentList>();
+		list.characterList = mcl;
+		list.nameLabel = Add<UILabel>(section);
+		list.countLabel = Add<UILabel>(section);
+		list.iconSprite = Sprite(section);
+		list.weaponSlot = Add<EquipmentSlot>(section);
+		list.weaponSlot.uiSpriteBG = Sprite(list.weaponSlot.gameObject);
+		list.weaponSlot.iconTexture = Add<UITexture>(list.weaponSlot.gameObject);
+		list.prefab = EngineHost.NewPrefab("test/equip", "Equip");
+		EquipmentListSlot slot = list.prefab.AddComponent<EquipmentListSlot>();
+		slot.iconTexture = Add<UITexture>(list.prefab);
+		slot.gradeLabel = Add<UILabel>(list.prefab);
+		slot.nameLabel = Add<UILabel>(list.prefab);
+		slot.descLabel = Add<UILabel>(list.prefab);
+		slot.equipButton = Add<UIButton>(list.prefab);
+		slot.sellButton = Add<UIButton>(list.prefab);
+		return list;
+	}
+
 	static UICustomGrid Grid(GameObject parent)
 	{
 		GameObject panel = TestHost.Child(parent, "Panel");
@@ -437,38 +441,18 @@ public class ManageTests
 			TestHost.WriteResource("text/data/equipList.txt", "[{\"id\":501,\"grade\":3,\"cate1\":1,\"name\":\"sword\"},{\"id\":502,\"grade\":2,\"cate1\":1,\"name\":\"axe\"}]");
 			FriendManager.instance.Login("{\"tutorial_step\":-1,\"characters\":[{\"ctype\":101,\"csn\":11,\"weapon_isn\":1001}]," +
 				"\"inventory\":[{\"isn\":1001,\"item_id\":501,\"equip_yn\":1},{\"isn\":1002,\"item_id\":502,\"equip_yn\":0}]}");
-			ManageCharacterList characters = null;
-			GameObject manage = Lobby(LobbyScene.Manage, section =>
-			{
-				characters = section.AddComponent<ManageCharacterList>();
-				characters.sortCheckBoxes = new UICustomCheckbox[0];
-				characters.infoCamera = Add<UICamera>(section);
-				characters.infoCamera.gameObject.AddComponent<MyCharacterInfo>();
-				characters.equipCamera = Add<UICamera>(section);
-				characters.equipCamera.gameObject.SetActive(false);
-				EquipmentList list = Grid(characters.equipCamera.gameObject).gameObject.AddComponent<EquipmentList>();
-				list.characterList = characters;
-				list.nameLabel = list.countLabel = Add<UILabel>(section);
-				list.iconSprite = Sprite(section);
-				list.prefab = EngineHost.NewPrefab("test/equip", "Equip");
-				EquipmentListSlot slot = list.prefab.AddComponent<EquipmentListSlot>();
-				slot.iconTexture = Add<UITexture>(list.prefab);
-				slot.gradeLabel = slot.descLabel = Add<UILabel>(list.prefab);
-				slot.nameLabel = Add<UILabel>(list.prefab);
-				slot.equipButton = slot.sellButton = Add<UIButton>(list.prefab);
-			});
-			CustomEventObj click = new CustomEventObj(CustomEventObj.UI_CLICK_CHARACTER);
-			click.arguments.Add("data", FriendManager.instance.myData.character_list[0]);
-			manage.SendMessage("ClickCharacter", click);
+			EquipmentList list = null;
+			GameObject manage = Lobby(LobbyScene.Manage, section => list = Equipment(section));
+			TestHost.ClickCharacter(FriendManager.instance.myData.character_list[0]);
 			manage.SendMessage("RunEquip");
 			TestHost.Run(0.04f);
-			UICustomGrid grid = characters.equipCamera.GetComponentInChildren<UICustomGrid>();
+			UICustomGrid grid = list.GetComponent<UICustomGrid>();
 			server.Replies["equip"] = "{\"err\":0,\"weapon_isn\":1002}";
 			grid.GetItem(0).SendMessage("ClickEquip");
 			PopupUI.instance.SendMessage("onPressOk");
 			Assert.True(TestHost.RunUntil(() => FriendManager.instance.myData.character_list[0].weapon_isn == 1002));
-			characters.equipCamera.gameObject.SetActive(false);
-			characters.equipCamera.gameObject.SetActive(true);
+			list.characterList.equipCamera.gameObject.SetActive(false);
+			list.characterList.equipCamera.gameObject.SetActive(true);
 			TestHost.Run(0.04f);
 			Assert.Equal("sword", grid.GetItem(0).GetComponent<EquipmentListSlot>().nameLabel.text);
 		}
