@@ -282,6 +282,7 @@ public class StagePlayTests
 		using (TestGameServer server = new TestGameServer())
 		{
 			Begin(10102);
+			server.Replies["startgame"] = "{\"err\":0,\"gamekey\":\"K2\",\"life\":4,\"coin\":700,\"now\":1000,\"lifecharge\":1300}";
 			server.Replies["gameover"] = "{\"err\":0,\"detail\":{\"life\":4,\"coin\":900,\"addcoin\":120,\"now\":1000,\"lifecharge\":1300}}";
 			SharedData.SetItemInfo(ONESHOT_ITEM_TYPE.AUTOPLAY, true);
 			TestHost.WriteResource("text/data/characterList.txt", "[{\"id\":101,\"prefab\":\"hero\",\"grade\":1,\"attacktype\":1},{\"id\":501,\"prefab\":\"slime\",\"grade\":1,\"attacktype\":2}]");
@@ -304,7 +305,7 @@ public class StagePlayTests
 			System.Func<string, bool> loading = EngineHost.SceneBuilder;
 			EngineHost.SceneBuilder = name => loading(name) || (name == "sceneBase" ? (result = SceneBase(atlas)) != null : Map(name));
 
-			LoadingMain.LoadLevel("sceneBase");
+			new GameObject("StartButton").AddComponent<ClickStartGame>().SendMessage("OnClick");
 			// The monsters go for the hero as he comes within their sight, before he strikes.
 			Assert.True(TestHost.RunUntil(() => System.Array.Exists(LevelManager.instance?.GetMonsterAIList() ?? new AI[0], m => m.IsTargetedState() && m.status.hp == m.status.maxhp)), TestHost.Log.ToString());
 			Assert.True(TestHost.RunUntil(() => LevelScoreData.instance.isCleared), TestHost.Log.ToString());
@@ -314,9 +315,10 @@ public class StagePlayTests
 			Assert.Equal(3, BattleLogManager.LogString2().Split("|K1F5,").Length - 1); // the three kills of monster 501
 
 			result.gameObject.SetActive(true);
-			Assert.True(TestHost.RunUntil(() => server.Requests.Count == 1), TestHost.Log.ToString());
-			Assert.StartsWith("gameover?gamekey=K1&", server.Requests[0]);
-			Assert.EndsWith("&p=" + CryptUtil.XOREncode(BattleLogManager.LogString2()), server.Requests[0]);
+			Assert.True(TestHost.RunUntil(() => server.Requests.Count == 2), TestHost.Log.ToString());
+			Assert.Equal("startgame?stage=10102&itemid=6", server.Requests[0]);
+			Assert.StartsWith("gameover?gamekey=K2&", server.Requests[1]);
+			Assert.EndsWith("&p=" + CryptUtil.XOREncode(BattleLogManager.LogString2()), server.Requests[1]);
 		}
 	}
 
