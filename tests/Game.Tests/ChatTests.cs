@@ -1,8 +1,7 @@
-using System;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class ChatTests
 {
@@ -29,16 +28,6 @@ public class ChatTests
 			a.SendChat("hello there");
 			Assert.True(RunUntil(() => b.chatList.GetComponentsInChildren<UILabel>(true).Any(l => l.text == " hello there")));
 		}
-	}
-
-	static bool RunUntil(Func<bool> done)
-	{
-		for (int i = 0; i < 500 && !done(); i++)
-		{
-			EngineHost.Step(0.02f);
-			Thread.Sleep(10);
-		}
-		return done();
 	}
 
 	static void MakePrefabs()
@@ -87,12 +76,5 @@ public class ChatTests
 		client.chatPreview.chatListItems = new[] { NewItem(Child(hidden, "0")), NewItem(Child(hidden, "1")), NewItem(Child(hidden, "2")) };
 		root.SetActive(true);
 		return client;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 }

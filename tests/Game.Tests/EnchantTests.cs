@@ -181,8 +181,7 @@ public class EnchantTests
 		uiGrid.arrangement = UIGrid.Arrangement.Vertical;
 		GameObject item = EngineHost.NewPrefab("test/slot", "Slot");
 		CharacterListSlot cls = item.AddComponent<CharacterListSlot>();
-		cls.uiAtkTypeIcons = Add<UIAtkTypeIcons>(item);
-		cls.uiAtkTypeIcons.icons = new UISprite[0];
+		cls.uiAtkTypeIcons = Icons(item);
 		cls.uiGrade = Gauge(item, 1);
 		cls.uiLabelEnhance = Add<UILabel>(Add<UISprite>(item).gameObject);
 		cls.uiLabelLevel = Add<UILabel>(item);
@@ -206,8 +205,7 @@ public class EnchantTests
 		panel.enhanseInfo = TestHost.Child(rp, "EnhanceInfo");
 		panel.uiLabelName = Add<UILabel>(rp);
 		panel.uiLabelLevel = Add<UILabel>(rp);
-		panel.characterView = Add<LobbyCharacterView>(rp);
-		panel.characterView.dataList = new[] { new CharacterViewData() };
+		panel.characterView = View(rp, 1);
 		panel.characterView.mainCamera = Add<Camera>(rp);
 		panel.whitePanel = Add<EnchantWihte>(rp);
 		panel.whitePanel.gameObject.AddComponent<TweenAlpha>();
@@ -221,8 +219,7 @@ public class EnchantTests
 		panel.evolveEffect = TestHost.Child(rp, "EvolveFx");
 		panel.evolveInfo = TestHost.Child(rp, "EvolveInfo");
 		panel.greateSuccess = TestHost.Child(rp, "Great");
-		panel.uiSpriteTitle = Add<UISprite>(rp);
-		panel.uiSpriteTitle.atlas = Add<UIAtlas>(rp);
+		panel.uiSpriteTitle = Sprite(rp, Add<UIAtlas>(rp));
 		panel.uiButtonConfirm = Add<UIButton>(rp);
 		panel.uiImageGuageStarGrade = Gauge(rp, 3);
 		panel.uiLableEvolveType = Add<UILabel>(rp);

@@ -21,7 +21,7 @@ public class FriendTests
 			server.Replies["tutorialend"] = "{\"err\":0}";
 			fm.SetTutorialPlay(TUTORIAL_STEP.GATCHA);
 			fm.SendTutorialEnd(TUTORIAL_STEP.GATCHA);
-			Assert.True(TestHost.RunUntil(() => { lock (server.Requests) return server.Requests.Count > 0; }));
+			Assert.True(TestHost.RunUntil(() => server.Seen().Length > 0));
 			Assert.Equal("tutorialend?step=5", server.Requests[0]);
 		}
 		Assert.True(fm.CheckTutorialCleared(TUTORIAL_STEP.STAGE) && fm.CheckTutorialCleared(TUTORIAL_STEP.GATCHA));

@@ -332,8 +332,7 @@ public class GameModeTests
 			foreach (UISprite[] sprites in new[] { pvp.pvpFinishTextSprite = new UISprite[2], pvp.pvpFinishBGSprite = new UISprite[2] })
 				for (int i = 0; i < 2; i++)
 				{
-					sprites[i] = TestHost.Child(pvp.gameObject, "Finish").AddComponent<UISprite>();
-					sprites[i].atlas = atlas;
+					sprites[i] = TestHost.Sprite(pvp.gameObject, atlas);
 					sprites[i].gameObject.AddComponent<TweenPosition>();
 				}
 		result.gameObject.SetActive(true);
@@ -360,24 +359,8 @@ public class GameModeTests
 		TestHost.UiPrefabs();
 		SharedData.Reset();
 		SharedData.stageIndex = stage;
-		scenes = new List<string>();
 		atlas = new GameObject("Atlas").AddComponent<UIAtlas>();
-		EngineHost.SceneBuilder = name =>
-		{
-			scenes.Add(name);
-			if (name != "loading")
-				return false;
-			GameObject loading = new GameObject("Loading");
-			loading.AddComponent<LoadingMain>()._loadingPanels = new[] { Panel(loading), Panel(loading) };
-			return true;
-		};
-	}
-
-	static LoadingPanelBase Panel(GameObject loading)
-	{
-		LoadingPanelBase panel = TestHost.Child(loading, "Panel").AddComponent<LoadingPanelBase>();
-		panel.dotsSprite = new UISprite[0];
-		return panel;
+		scenes = TestHost.Scenes(new Dictionary<string, System.Action<GameObject>> { { "loading", TestHost.Loading } });
 	}
 
 	static T Build<T>(string name, GameObject parent = null) where T : Component

@@ -28,12 +28,12 @@ public class LobbyTests
 			LobbyMain main = Lobby(true);
 			Assert.Equal(new[] { "12,345", "1,500", "100/1000", "Kim" }, new[] { main.cashLabel.text, main.coinLabel.text, main.friendPointLabel.text, main.nickLabel.text });
 			Assert.True(TestHost.RunUntil(() => main.friendShipRewardPanel.activeSelf));
-			Assert.Equal(Chain.Take(3), Requests(server));
+			Assert.Equal(Chain.Take(3), server.Seen());
 			Assert.True(CharacterDataManager.IsHistoryOpened(101) && CharacterDataManager.IsHistoryMaxLv(101));
 
 			main.SendMessage("ClickPickupFriendshippnt");
 			Assert.True(TestHost.RunUntil(() => main.shopBuyEvent.gameObject.activeSelf));
-			Assert.Equal(Chain, Requests(server));
+			Assert.Equal(Chain, server.Seen());
 			Assert.Equal("130/1000", main.friendPointLabel.text);
 			Assert.True(main.shopBuyEvent.shopBtn.gameObject.activeSelf);
 		}
@@ -52,11 +52,11 @@ public class LobbyTests
 			AttendanceDailySlot[] days = AttendancePopupUI.instance.GetComponentsInChildren<AttendanceDailySlot>();
 			Assert.Equal(new[] { true, true, false }, days.Select(d => d.sprReceive.gameObject.activeSelf));
 			Assert.Equal(0, FriendManager.instance.myData.attendance_new);
-			Assert.Equal(Chain.Take(3), Requests(server));
+			Assert.Equal(Chain.Take(3), server.Seen());
 
 			AttendancePopupUI.instance.SendMessage("Hide");
-			Assert.True(TestHost.RunUntil(() => Requests(server).Length == 4));
-			Assert.Equal("getshopevent", Requests(server)[3]);
+			Assert.True(TestHost.RunUntil(() => server.Seen().Length == 4));
+			Assert.Equal("getshopevent", server.Seen()[3]);
 		}
 	}
 
@@ -87,7 +87,7 @@ public class LobbyTests
 
 			popup.SendMessage("OnClickReward");
 			Assert.True(TestHost.RunUntil(() => PopupUI.instance.msgLabel.text == "REWARDDESC10"));
-			Assert.Equal(new[] { "getloginreward" }, Requests(server));
+			Assert.Equal(new[] { "getloginreward" }, server.Seen());
 			Assert.False(me.available_login_reward || me.available_nextday_login_reward);
 			PopupUI.instance.SendMessage("onPressOk");
 			TestHost.Run(0.04f);
@@ -124,13 +124,13 @@ public class LobbyTests
 			panel.SendMessage("OnSelectMessageBlock", 2);
 			Assert.False(FriendManager.instance.myData.message_blocked);
 			panel.SendMessage("OnSelectMessageBlock", 2);
-			Assert.True(TestHost.RunUntil(() => Requests(server).Length == 1));
+			Assert.True(TestHost.RunUntil(() => server.Seen().Length == 1));
 			panel.SendMessage("OnSelectShowPicture", 2);
-			Assert.True(TestHost.RunUntil(() => Requests(server).Length == 2));
+			Assert.True(TestHost.RunUntil(() => server.Seen().Length == 2));
 			panel.SendMessage("OnSelectShowPicture", 2);
 			panel.SendMessage("OnSelectMessageBlock", 1);
 			TestHost.Run(0.2f);
-			Assert.Equal(new[] { "blockmessage?block=1", "blockmyinfo?block=1" }, Requests(server));
+			Assert.Equal(new[] { "blockmessage?block=1", "blockmyinfo?block=1" }, server.Seen());
 			Assert.Equal("ERROR28", PopupUI.instance.msgLabel.text);
 		}
 	}
@@ -207,12 +207,12 @@ public class LobbyTests
 			Func<LobbyNoticePopupUI> notice = () => (LobbyNoticePopupUI)UnityEngine.Object.FindObjectOfType(typeof(LobbyNoticePopupUI));
 			TestHost.Run(0.2f);
 			Assert.Equal("Cheating found", notice().textLabel.text);
-			Assert.Empty(Requests(server));
+			Assert.Empty(server.Seen());
 			Assert.True(main.punishAlarmButton.activeSelf);
 
 			notice().SendMessage("OnClose");
-			Assert.True(TestHost.RunUntil(() => Requests(server).Length > 0));
-			Assert.Equal("getmissionlist", Requests(server)[0]);
+			Assert.True(TestHost.RunUntil(() => server.Seen().Length > 0));
+			Assert.Equal("getmissionlist", server.Seen()[0]);
 			TestHost.Run(0.04f);
 			main.SendMessage("ClickPunishAlarm");
 			Assert.Equal("No rewards for 1시간", notice().textLabel.text);
@@ -284,11 +284,6 @@ public class LobbyTests
 			PopupUI.instance.SendMessage("onPressOk");
 		TestHost.Run(0.04f);
 		return asked.ToArray();
-	}
-
-	static string[] Requests(TestGameServer server)
-	{
-		lock (server.Requests) return server.Requests.ToArray();
 	}
 
 	static UICheckbox[] Boxes(Component panel)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class ManageTests
 {
@@ -133,8 +134,7 @@ public class ManageTests
 				main = section.AddComponent<HistoryMain>();
 				main.characterInfo = TestHost.Child(section, "Info");
 				main.characterInfo.SetActive(false);
-				main.characterView = Add<LobbyCharacterView>(section);
-				main.characterView.dataList = new[] { new CharacterViewData() };
+				main.characterView = View(section, 1);
 				main.skillIcons = Add<MyCharacterSkillIcons>(section);
 				main.nameLabel = Add<UILabel>(section);
 				main.levelLabel = Add<UILabel>(section);
@@ -230,15 +230,7 @@ public class ManageTests
 			Missions();
 			Texts("MISSION6 = {0}/{1}\nREWARD2 = {0} gold");
 			MyData me = Me();
-			GameObject popup = EngineHost.NewPrefab("ui/RewardItemUI", "RewardItemUI");
-			RewardItemUI reward = popup.AddComponent<RewardItemUI>();
-			reward.titleLabel = Add<UILabel>(popup);
-			reward.countLabel = Add<UILabel>(popup);
-			reward.descLabel = Add<UILabel>(popup);
-			reward.iconTexture = Add<UITexture>(popup);
-			reward.closeButton = Add<UIButton>(popup);
-			reward.shareObject = TestHost.Child(popup, "Share");
-			reward.grid = Add<UIGrid>(popup);
+			RewardPopup();
 			server.Replies["getmissionlist"] = "{\"err\":0,\"missionlist\":[{\"mission_id\":101,\"accomplish_yn\":true,\"reward_yn\":false,\"acc_cnt\":3}," +
 				"{\"mission_id\":102,\"accomplish_yn\":false,\"reward_yn\":false,\"acc_cnt\":4},{\"mission_id\":201,\"accomplish_yn\":true,\"reward_yn\":true}]}";
 			MissionList list = null;
@@ -401,36 +393,15 @@ public class ManageTests
 		return slot;
 	}
 
-	static UIAtkTypeIcons Icons(GameObject parent)
-	{
-		UIAtkTypeIcons icons = Add<UIAtkTypeIcons>(parent);
-		icons.icons = new UISprite[0];
-		return icons;
-	}
-
 	static void Texts(string lines)
 	{
 		Localization.instance.ChangeText("", lines);
 		Localization.Reload();
 	}
 
-	static UIImageGauge Gauge(GameObject parent)
-	{
-		UIImageGauge gauge = Add<UIImageGauge>(parent);
-		Add<UISprite>(gauge.gameObject);
-		return gauge;
-	}
-
 	static UISprite Sprite(GameObject parent)
 	{
-		UISprite sprite = Add<UISprite>(parent);
-		sprite.atlas = atlas;
-		return sprite;
-	}
-
-	static T Add<T>(GameObject parent) where T : Component
-	{
-		return TestHost.Child(parent, typeof(T).Name).AddComponent<T>();
+		return TestHost.Sprite(parent, atlas);
 	}
 
 	[Fact]

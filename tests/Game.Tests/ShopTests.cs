@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class ShopTests
 {
@@ -76,7 +77,7 @@ public class ShopTests
 			server.Replies["billingstart"] = "{\"err\":0,\"tid\":\"T1\"}";
 			server.Replies["billingcancel"] = Ok;
 			Buy(shop, SHOP_TAB.CASH);
-			Assert.True(TestHost.RunUntil(() => { lock (server.Requests) return server.Requests.Count == 3 && !ProgressUI.IsVisible(); }));
+			Assert.True(TestHost.RunUntil(() => server.Seen().Length == 3 && !ProgressUI.IsVisible()));
 			Assert.Equal(new[] { "getshopevent", "billingstart?sid=S&itemid=gem_1&storetype=googleplay", "billingcancel?sid=S&tid=T1" }, server.Requests);
 			Assert.Equal(500, me.cash);
 		}
@@ -106,15 +107,9 @@ public class ShopTests
 			Player();
 			me.inventory_list.Add(new InventoryData { isn = 7, item_id = 1 });
 			GameObject manage = new GameObject("Manage");
-			ManageCharacterList list = manage.AddComponent<ManageCharacterList>();
-			list.sortCheckBoxes = new UICustomCheckbox[0];
-			list.infoCamera = Add<UICamera>(manage);
-			LobbyCharacterView view = list.infoCamera.gameObject.AddComponent<MyCharacterInfo>().characterView = Add<LobbyCharacterView>(manage);
-			view.dataList = new CharacterViewData[0];
-			list.infoCamera.gameObject.SetActive(false);
-			CustomEventObj click = new CustomEventObj(CustomEventObj.UI_CLICK_CHARACTER);
-			click.arguments.Add("data", me.character_list[2]);
-			manage.SendMessage("ClickCharacter", click);
+			ManageCharacterList list = TestHost.Manage(manage);
+			TestHost.Run(0.02f);
+			TestHost.ClickCharacter(me.character_list[2]);
 			server.Replies["sellcharacter"] = "{\"err\":0,\"coin\":1300,\"csn\":12,\"del_weapon_isn\":7}";
 			manage.SendMessage("RunSell");
 			PopupUI.instance.SendMessage("onPressOk");
@@ -168,10 +163,7 @@ public class ShopTests
 			"{\"id\":" + (101 + i) + ",\"name\":\"c" + i + "\",\"prefab\":\"m\",\"grade\":1,\"maxgrade\":1}")) + "]");
 		TestHost.WriteResource("text/data/levelUpGoldList.txt", "[" + string.Join(",", Enumerable.Range(1, 9).Select(l => "{\"level\":" + l + ",\"maxExp\":" + l * 100 + "}")) + "]");
 		TestHost.WriteResource("text/data/TB_M_CHAR_SELL_PRICE.txt", "[{\"grade\":1,\"price\":300}]");
-		GameObject model = EngineHost.NewPrefab("ai/m", "m");
-		model.AddComponent<Animation>();
-		model.AddComponent<SkillManager>();
-		EngineHost.NewPrefab("ai/ai/m_AI", "m_AI").AddComponent<AI>().data = new AIData { height = 1f };
+		TestHost.Model();
 		me = FriendManager.instance.myData = new MyData();
 		me.sid = "S";
 		me.coin = 1000;
@@ -216,16 +208,7 @@ public class ShopTests
 		slot.giftSprite = Add<UISprite>(item);
 		slot.bonusLabel = Add<UILabel>(TestHost.Child(item, "Bonus"));
 
-		GameObject ri = EngineHost.NewPrefab("ui/RewardItemUI", "RewardItemUI");
-		RewardItemUI reward = ri.AddComponent<RewardItemUI>();
-		reward.rootCamera = Add<UICamera>(ri);
-		reward.titleLabel = Add<UILabel>(ri);
-		reward.countLabel = Add<UILabel>(ri);
-		reward.descLabel = Add<UILabel>(ri);
-		reward.iconTexture = Add<UITexture>(ri);
-		reward.closeButton = Add<UIButton>(ri);
-		reward.shareObject = TestHost.Child(ri, "Share");
-		reward.grid = Add<UIGrid>(ri);
+		TestHost.RewardPopup();
 
 		GameObject rc = EngineHost.NewPrefab("ui/RewardCharacterUI", "RewardCharacterUI");
 		RewardCharacterUI chars = rc.AddComponent<RewardCharacterUI>();
@@ -238,13 +221,11 @@ public class ShopTests
 		chars.whitePanel = TestHost.Child(rc, "White");
 		chars.characterBG = TestHost.Child(rc, "Bg");
 		chars.nonCharacterBG = TestHost.Child(rc, "NonBg");
-		chars.gachaCharacterView = Add<LobbyCharacterView>(rc);
-		chars.gachaCharacterView.dataList = new[] { new CharacterViewData() };
+		chars.gachaCharacterView = TestHost.View(rc, 1);
 		chars.gachaTitleLabel = Add<UILabel>(rc);
 		chars.gachaNameLabel = Add<UILabel>(rc);
 		chars.gachaDesc = Add<UILabel>(rc);
-		chars.gachaGradeGauge = Add<UIImageGauge>(rc);
-		Add<UISprite>(chars.gachaGradeGauge.gameObject);
+		chars.gachaGradeGauge = TestHost.Gauge(rc, 1);
 		chars.okButton = Add<UIButton>(rc);
 		chars.buyButton = Add<UIButton>(rc);
 		chars.closeButton = Add<UIButton>(rc);
@@ -293,10 +274,5 @@ public class ShopTests
 		select.arguments.Add("data", me.character_list[1]);
 		SingletonMono<EventManager>.Instance.dispatchEvent(select);
 		return info;
-	}
-
-	static T Add<T>(GameObject parent) where T : Component
-	{
-		return TestHost.Child(parent, typeof(T).Name).AddComponent<T>();
 	}
 }

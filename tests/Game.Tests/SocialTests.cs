@@ -81,17 +81,14 @@ public class SocialTests
 			"\"characters\":[{\"csn\":11,\"ctype\":3,\"exp\":250}]}}"))
 		{
 			Characters();
-			EngineHost.NewPrefab("ai/m", "m");
-			EngineHost.NewPrefab("ai/ai/m_AI", "m_AI").AddComponent<AI>().data = new AIData { height = 1f };
+			TestHost.Model();
 			Users(FRIEND_STATE.NOT);
 			UserData ann = FriendManager.instance.FindUserData("u3");
 			UserInfoMain info = Scene<UserInfoMain>("UserInfo", u =>
 			{
 				u.userData = ann;
-				u.characterView = TestHost.Child(u.gameObject, "View").AddComponent<LobbyCharacterView>();
-				u.characterView.dataList = new[] { new CharacterViewData(), new CharacterViewData(), new CharacterViewData() };
-				u.gradeGauges = Enumerable.Range(0, 3).Select(i => TestHost.Child(u.gameObject, "Grade" + i).AddComponent<UIImageGauge>()).ToArray();
-				foreach (UIImageGauge g in u.gradeGauges) TestHost.Child(g.gameObject, "Star").AddComponent<UISprite>();
+				u.characterView = TestHost.View(u.gameObject, 3);
+				u.gradeGauges = new[] { TestHost.Gauge(u.gameObject), TestHost.Gauge(u.gameObject), TestHost.Gauge(u.gameObject) };
 				u.addButton = TestHost.Child(u.gameObject, "Add").AddComponent<UIButton>();
 				TestHost.Child(u.addButton.gameObject, "Pulse").AddComponent<TweenScale>();
 			});
@@ -406,7 +403,7 @@ public class SocialTests
 	// Steps frames until the server has seen that many requests and the last reply is handled; gives that request.
 	static string Await(TestGameServer server, int count)
 	{
-		Assert.True(TestHost.RunUntil(() => { lock (server.Requests) return server.Requests.Count >= count && !ProgressUI.IsVisible(); }));
+		Assert.True(TestHost.RunUntil(() => server.Seen().Length >= count && !ProgressUI.IsVisible()));
 		return server.Requests[count - 1];
 	}
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class StagePlayTests
 {
@@ -386,12 +387,7 @@ public class StagePlayTests
 		me.life = 5;
 		me.csn = 10;
 		me.character_list.Add(new CharacterData { csn = 10, character = 101, exp = 5 });
-		scenes = new Dictionary<string, System.Action<GameObject>> { { "loading", go =>
-		{
-			go.AddComponent<LoadingMain>()._loadingPanels = new[] { Add<LoadingPanelBase>(go), Add<LoadingPanelBase>(go) };
-			foreach (LoadingPanelBase p in go.GetComponentsInChildren<LoadingPanelBase>(true))
-				p.dotsSprite = new UISprite[0];
-		} } };
+		scenes = new Dictionary<string, System.Action<GameObject>> { { "loading", TestHost.Loading } };
 		asked = TestHost.Scenes(scenes);
 		return me;
 	}
@@ -502,17 +498,5 @@ public class StagePlayTests
 		reward.uiSpriteTitle = Add<UISprite>(reward.gameObject);
 		go.SetActive(true);
 		return panel;
-	}
-
-	static UISprite Sprite(GameObject parent, UIAtlas atlas)
-	{
-		UISprite sprite = Add<UISprite>(parent);
-		sprite.atlas = atlas;
-		return sprite;
-	}
-
-	static T Add<T>(GameObject parent) where T : Component
-	{
-		return TestHost.Child(parent, typeof(T).Name).AddComponent<T>();
 	}
 }

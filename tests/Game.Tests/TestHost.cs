@@ -151,6 +151,30 @@ public static class TestHost
 		EngineHost.NewPrefab("ai/ai/m_AI", "m_AI").AddComponent<AI>().data = new AIData { height = 1f };
 	}
 
+	// The reward popup's prefab with the parts RewardItemUI shows.
+	public static void RewardPopup()
+	{
+		GameObject popup = EngineHost.NewPrefab("ui/RewardItemUI", "RewardItemUI");
+		RewardItemUI reward = popup.AddComponent<RewardItemUI>();
+		reward.rootCamera = Add<UICamera>(popup);
+		reward.titleLabel = Add<UILabel>(popup);
+		reward.countLabel = Add<UILabel>(popup);
+		reward.descLabel = Add<UILabel>(popup);
+		reward.iconTexture = Add<UITexture>(popup);
+		reward.closeButton = Add<UIButton>(popup);
+		reward.shareObject = Child(popup, "Share");
+		reward.grid = Add<UIGrid>(popup);
+	}
+
+	// The loading scene's root as its LoadingMain needs it: two panels without loading dots.
+	public static void Loading(GameObject root)
+	{
+		LoadingMain main = root.AddComponent<LoadingMain>();
+		main._loadingPanels = new[] { Add<LoadingPanelBase>(root), Add<LoadingPanelBase>(root) };
+		foreach (LoadingPanelBase panel in main._loadingPanels)
+			panel.dotsSprite = new UISprite[0];
+	}
+
 	// The scenes the host builds when the code loads them: each given one is a root object, named as the
 	// scene, that its action fills. Returns the names asked for, as they come.
 	public static List<string> Scenes(Dictionary<string, Action<GameObject>> scenes)
@@ -285,6 +309,20 @@ public static class TestHost
 		return gauge;
 	}
 
+	public static UIAtkTypeIcons Icons(GameObject parent)
+	{
+		UIAtkTypeIcons icons = Add<UIAtkTypeIcons>(parent);
+		icons.icons = new UISprite[0];
+		return icons;
+	}
+
+	public static UISprite Sprite(GameObject parent, UIAtlas atlas)
+	{
+		UISprite sprite = Add<UISprite>(parent);
+		sprite.atlas = atlas;
+		return sprite;
+	}
+
 	public static T Add<T>(GameObject parent) where T : Component
 	{
 		return Child(parent, typeof(T).Name).AddComponent<T>();
@@ -337,6 +375,12 @@ public sealed class TestGameServer : IDisposable
 			context.Response.OutputStream.Write(body, 0, body.Length);
 			context.Response.Close();
 		}
+	}
+
+	// The requests seen so far, taken while the serving thread may add to them.
+	public string[] Seen()
+	{
+		lock (Requests) return Requests.ToArray();
 	}
 
 	public void Dispose() { listener.Close(); }

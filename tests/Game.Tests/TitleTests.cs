@@ -79,14 +79,9 @@ public class TitleTests : IDisposable
 		return true;
 	}
 
-	string[] Seen()
-	{
-		lock (server.Requests) return server.Requests.ToArray();
-	}
-
 	bool Asked(string path)
 	{
-		return TestHost.RunUntil(() => Seen().Any(r => r.StartsWith(path)));
+		return TestHost.RunUntil(() => server.Seen().Any(r => r.StartsWith(path)));
 	}
 
 	static string Popup()
@@ -105,7 +100,7 @@ public class TitleTests : IDisposable
 	{
 		Title("\"min_ver\":\"0\",\"max_ver\":\"0\",\"chat_server\":[{\"server_ip\":\"127.0.0.1\",\"server_port\":7001,\"min_channel\":1,\"max_channel\":9}]");
 		Assert.True(Asked("notice"));
-		Assert.Equal(new[] { "getversion?platform=Android&ver=", "notice?locale=en" }, Seen().Take(2));
+		Assert.Equal(new[] { "getversion?platform=Android&ver=", "notice?locale=en" }, server.Seen().Take(2));
 		Assert.Equal(url, ServerInfo.ssl_url);
 		Assert.Equal(7001, ServerInfo.GetChatServerByChannel(5).server_port);
 	}
@@ -116,7 +111,7 @@ public class TitleTests : IDisposable
 		Title("\"min_ver\":\"1.0.2\",\"max_ver\":\"1.0.2\"");
 		TestHost.Run(1f);
 		Assert.Equal("PATCH11", Popup());
-		Assert.Empty(Seen());
+		Assert.Empty(server.Seen());
 		PressOk();
 		Assert.Contains("market://details?id=", TestHost.Log.ToString());
 		Assert.True(EngineHost.QuitRequested);
@@ -131,7 +126,7 @@ public class TitleTests : IDisposable
 		TestHost.Run(0.1f);
 		Assert.True(title.noticePanel.gameObject.activeSelf);
 		Assert.Equal("Maintenance at 3", title.noticePanel.noticeLabel.text);
-		Assert.DoesNotContain(Seen(), r => r.StartsWith("prelogin"));
+		Assert.DoesNotContain(server.Seen(), r => r.StartsWith("prelogin"));
 		title.noticePanel.SendMessage("OnClick");
 		Assert.Contains("Application.OpenURL: http://127.0.0.1/event", TestHost.Log.ToString());
 		title.noticePanel.SendMessage("OnCloseNotice");
@@ -145,7 +140,7 @@ public class TitleTests : IDisposable
 		Title();
 		Assert.True(TestHost.RunUntil(() => scenes.Contains("lobby_main")));
 		Assert.Equal(new[] { "prelogin usertoken=&client_ip=" + Plugins.common.ipAddress + "&platform=Android",
-			"login?userid=u1&ver=&platform=Android&cert=&nextkey=n1", "friendlist?locale=en&nextkey=n2" }, Seen().Skip(2));
+			"login?userid=u1&ver=&platform=Android&cert=&nextkey=n1", "friendlist?locale=en&nextkey=n2" }, server.Seen().Skip(2));
 		MyData me = FriendManager.instance.myData;
 		Assert.Equal(new object[] { "s1", "u1", "Kim", 300, 4 }, new object[] { me.sid, me.userid, me.nick, me.coin, me.attendance_cnt });
 		Assert.Equal("k", CryptUtil.packetKey);
@@ -171,7 +166,7 @@ public class TitleTests : IDisposable
 		server.Replies["login"] = welcome;
 		PressOk();
 		Assert.True(TestHost.RunUntil(() => scenes.Contains("lobby_main")));
-		Assert.Equal("login?userid=u1&nick=Ok2&ver=&platform=Android&cert=", Seen()[5]);
+		Assert.Equal("login?userid=u1&nick=Ok2&ver=&platform=Android&cert=", server.Seen()[5]);
 	}
 
 	[Fact]
@@ -182,7 +177,7 @@ public class TitleTests : IDisposable
 		Assert.True(TestHost.RunUntil(() => Popup() == "TITLE6"));
 		PressOk();
 		Assert.True(TestHost.RunUntil(() => title.nicknamePanel.activeInHierarchy));
-		Assert.Equal("Android/nickname.txt", Seen().Last());
+		Assert.Equal("Android/nickname.txt", server.Seen().Last());
 		title.SendMessage("ClickRandomName");
 		Assert.Contains(title.nicknameInput.text, new[] { "Ann", "Bo", "Cy" });
 	}
@@ -207,15 +202,15 @@ public class TitleTests : IDisposable
 		Title();
 		Assert.True(TestHost.RunUntil(() => Popup() == "ERROR53"));
 		Assert.Equal(300, PlayerPrefs.GetInt("LoginLimitThreshold"));
-		int sent = Seen().Length;
+		int sent = server.Seen().Length;
 		Title();
 		TestHost.Run(1f);
 		Assert.Equal("ERROR53", Popup());
-		Assert.Equal(sent, Seen().Length);
+		Assert.Equal(sent, server.Seen().Length);
 		PressOk();
 		Assert.False(PlayerPrefs.HasKey("LoginLimitWaitTime"));
-		Assert.True(TestHost.RunUntil(() => Seen().Length == 2 * sent));
-		Assert.Equal(Seen().Take(sent), Seen().Skip(sent));
+		Assert.True(TestHost.RunUntil(() => server.Seen().Length == 2 * sent));
+		Assert.Equal(server.Seen().Take(sent), server.Seen().Skip(sent));
 	}
 
 	[Fact]
@@ -228,8 +223,8 @@ public class TitleTests : IDisposable
 		PressOk();
 		Assert.True(TestHost.RunUntil(() => Popup() == "CONFIG10"));
 		PressOk();
-		Assert.True(Asked("prelogin") && TestHost.RunUntil(() => Seen().Length == 7));
-		Assert.Equal(new[] { "withdrawcancel?userid=u1", "prelogin" }, Seen().Skip(4).Take(2).Select(r => r.Split(' ')[0]));
+		Assert.True(Asked("prelogin") && TestHost.RunUntil(() => server.Seen().Length == 7));
+		Assert.Equal(new[] { "withdrawcancel?userid=u1", "prelogin" }, server.Seen().Skip(4).Take(2).Select(r => r.Split(' ')[0]));
 	}
 
 	[Fact]
@@ -254,6 +249,6 @@ public class TitleTests : IDisposable
 		TestHost.Run(3f, 0.5f);
 		Assert.True(ok.isEnabled);
 		PressOk();
-		Assert.True(TestHost.RunUntil(() => Seen().Count(r => r.StartsWith("login?")) == 2));
+		Assert.True(TestHost.RunUntil(() => server.Seen().Count(r => r.StartsWith("login?")) == 2));
 	}
 }
