@@ -156,8 +156,10 @@ public class GameModeTests
 	{
 		using (server = new TestGameServer())
 		{
-			Level<PvPLevel>(101);
-			LevelScoreData.instance.isCleared = true;
+			PvPLevel level = Level<PvPLevel>(101);
+			for (int i = 0; i < 3; i++)
+				level.AddEnemyDeadCount(); // the win
+			TestHost.Run(0.1f);
 			LevelResultUIPanel_pvp result = Result<LevelResultUIPanel_pvp>();
 			atlas.spriteList.Add(new UIAtlas.Sprite { name = "tit_win_l" });
 			server.Replies["pvpend"] = "{\"err\":0,\"prev_rating\":1200,\"add_rating\":25,\"curr_rating\":1225,\"win\":1,\"win_streak\":3}";

@@ -365,7 +365,11 @@ public class SocialTests
 		Fill(slot, prefab);
 		TestHost.Child(slot.timeObjectPoint, "Time").AddComponent<UILabel>();
 		MyFriendList list = FriendScreen(prefab);
-		MyFriendList.curTab = tab;
+		TestHost.Run(0.1f);
+		OpenFriendTab button = new GameObject("Tab").AddComponent<OpenFriendTab>();
+		button.friendTab = tab;
+		button.new_icon = TestHost.Child(button.gameObject, "New");
+		button.SendMessage("OnClick");
 		TestHost.Run(0.1f);
 		return list;
 	}

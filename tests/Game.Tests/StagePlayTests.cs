@@ -208,28 +208,6 @@ public class StagePlayTests
 	}
 
 	[Fact]
-	public void ClearedStageIsReportedWithTheBattleLogAndItsRewardIsApplied()
-	{
-		using (TestGameServer server = new TestGameServer())
-		{
-			MyData me = Begin(10102);
-			LevelUi();
-			server.Replies["gameover"] = "{\"err\":0,\"detail\":{\"life\":4,\"coin\":900,\"addcoin\":120,\"now\":1000,\"lifecharge\":1300,\"updatecharacter\":[{\"csn\":10,\"exp\":80}],\"dropitemlist\":[{\"type\":2,\"coin\":50}]}}";
-			LevelResultUIPanel panel = ResultPanel();
-			LevelScoreData.instance.isCleared = true;
-			panel.gameObject.SetActive(true);
-
-			Assert.True(TestHost.RunUntil(() => panel.stageRewardPanel.gameObject.activeSelf));
-			string request = Assert.Single(server.Requests);
-			Assert.StartsWith("gameover?gamekey=K1&chestopencnt=0&tagcnt=0&autoplay=0&p=", request);
-			Assert.StartsWith("E|T0,", BattleLogManager.LogString2());
-			Assert.Equal(CryptUtil.XOREncode(BattleLogManager.LogString2()), request.Substring(request.IndexOf("&p=") + 3));
-			Assert.Equal(new[] { 4, 900, 80, 10102, 120 }, new[] { me.life, me.coin, me.character_list[0].exp, me.stage, LevelScoreData.instance.coin });
-			Assert.Equal(LobbyEnterBehavior.Dungeon, SharedData.lobbyEnterBehavior);
-		}
-	}
-
-	[Fact]
 	public void CheatDetectedAtGameOverLeavesTheBattleWithoutAnErrorPopup()
 	{
 		using (TestGameServer server = new TestGameServer())
@@ -282,9 +260,9 @@ public class StagePlayTests
 	{
 		using (TestGameServer server = new TestGameServer())
 		{
-			Begin(10102);
+			MyData me = Begin(10102);
 			server.Replies["startgame"] = "{\"err\":0,\"gamekey\":\"K2\",\"life\":4,\"coin\":700,\"now\":1000,\"lifecharge\":1300}";
-			server.Replies["gameover"] = "{\"err\":0,\"detail\":{\"life\":4,\"coin\":900,\"addcoin\":120,\"now\":1000,\"lifecharge\":1300}}";
+			server.Replies["gameover"] = "{\"err\":0,\"detail\":{\"life\":4,\"coin\":900,\"addcoin\":120,\"now\":1000,\"lifecharge\":1300,\"updatecharacter\":[{\"csn\":10,\"exp\":80}],\"dropitemlist\":[{\"type\":2,\"coin\":50}]}}";
 			SharedData.SetItemInfo(ONESHOT_ITEM_TYPE.AUTOPLAY, true);
 			TestHost.WriteResource("text/data/characterList.txt", "[{\"id\":101,\"prefab\":\"hero\",\"grade\":1,\"attacktype\":1},{\"id\":501,\"prefab\":\"slime\",\"grade\":1,\"attacktype\":2}]");
 			TestHost.WriteResource("text/data/statusAttack.txt", "[{\"grade\":1,\"detail\":[{\"level\":1,\"atk\":100,\"def\":10,\"hp\":1000}]}]");
@@ -315,11 +293,13 @@ public class StagePlayTests
 			Assert.InRange(hero.status.hp, 1, hero.status.maxhp - 1);
 			Assert.Equal(3, BattleLogManager.LogString2().Split("|K1F5,").Length - 1); // the three kills of monster 501
 
+			// The clear screen shows the result, which reports the run and applies its reward.
 			result.gameObject.SetActive(true);
-			Assert.True(TestHost.RunUntil(() => server.Requests.Count == 2), TestHost.Log.ToString());
-			Assert.Equal("startgame?stage=10102&itemid=6", server.Requests[0]);
-			Assert.StartsWith("gameover?gamekey=K2&", server.Requests[1]);
-			Assert.EndsWith("&p=" + CryptUtil.XOREncode(BattleLogManager.LogString2()), server.Requests[1]);
+			Assert.True(TestHost.RunUntil(() => result.stageRewardPanel.gameObject.activeSelf), TestHost.Log.ToString());
+			Assert.Equal(new[] { "startgame?stage=10102&itemid=6", "gameover?gamekey=K2&chestopencnt=0&tagcnt=0&autoplay=0&p=" + CryptUtil.XOREncode(BattleLogManager.LogString2()) }, server.Requests);
+			Assert.Matches(@"^S10102,.*\|E[0-9.]+\|T0,", BattleLogManager.LogString2()); // started, then ended after the kills
+			Assert.Equal(new[] { 4, 900 - 100, 80, 10102, 120 }, new[] { me.life, me.coin, me.character_list[0].exp, me.stage, LevelScoreData.instance.coin }); // coin read net of the auto-play item
+			Assert.Equal(LobbyEnterBehavior.Dungeon, SharedData.lobbyEnterBehavior);
 		}
 	}
 
