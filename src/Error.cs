@@ -8,11 +8,6 @@ public static class Error
 {
 	public static int StringToCode(string error)
 	{
-		int hash = 0;
-		foreach (char c in error)
-		{
-			hash = unchecked(31 * hash + c);
-		}
-		return hash & int.MaxValue;
+		return Plugins.common.GenerateHash(error) & int.MaxValue;
 	}
 }

@@ -498,7 +498,7 @@ public class MyData : CustomScoreData
 		{
 			this.dano_emblem_list = new NMSGSV.CSecureVar<int>[10];
 		}
-		this.dano_emblem_list[int.Parse(property.Substring(3))] = new NMSGSV.CSecureVar<int>(count);
+		this.dano_emblem_list[CommonUtil.GetNumberFromString(property)] = new NMSGSV.CSecureVar<int>(count);
 	}
 	public int GetDanoEmblem(int id)
 	{

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Another user as the friend, ranking and helper lists know him. data is his social-network
-/// profile; the timers may be shared with other users parsed in the same call.
+/// profile.
 /// </summary>
 [System.Serializable]
 public class UserData : CustomScoreData
