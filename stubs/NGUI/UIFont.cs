@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UIFont : MonoBehaviour
 {
-	public enum SymbolStyle { None, Uncolored, Colored }
+	public enum SymbolStyle { Uncolored = 1 }
 
 	public UIFont replacement;
 	public Font dynamicFont;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public abstract class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { TopLeft = 0, Left = 3, Center = 4, BottomLeft = 6 }
 
 	public Color color = Color.white;
 	public Pivot pivot = Pivot.Center;

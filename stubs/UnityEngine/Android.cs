@@ -34,8 +34,6 @@ namespace UnityEngine
 
 		static T Empty<T>() { return typeof(T) == typeof(string) ? (T)(object)"" : default(T); }
 
-		public void Call(string methodName, params object[] args) { Logged(methodName, args); }
-		public T Call<T>(string methodName, params object[] args) { Logged(methodName, args); return Empty<T>(); }
 		public void CallStatic(string methodName, params object[] args)
 		{
 			Logged(methodName, args);
@@ -43,10 +41,6 @@ namespace UnityEngine
 				UnitySendMessage("OnPurchaseFailed", "{\"transactionId\":\"" + args[0] + "\",\"error\":1}");
 		}
 		public T CallStatic<T>(string methodName, params object[] args) { Logged(methodName, args); return methodName == "getCallbackName" ? (T)(object)CallbackName : Empty<T>(); }
-		public T Get<T>(string fieldName) { return Empty<T>(); }
-		public T GetStatic<T>(string fieldName) { return Empty<T>(); }
-		public void Set<T>(string fieldName, T val) { }
-		public void SetStatic<T>(string fieldName, T val) { }
 		public void Dispose() { }
 	}
 

@@ -20,9 +20,7 @@ namespace UnityEngine
 		public AnimationClip clip { get; internal set; }
 		public string name { get; internal set; }
 		public float speed { get; set; } = 1f;
-		public float weight { get; set; } = 1f;
 		public int layer { get; set; }
-		public bool enabled { get { return m_Playing; } set { if (value && !m_Playing) Start(time); else m_Playing = value; } }
 		public WrapMode wrapMode { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float time { get { return m_Playing ? m_TimeAtStart + (Time.time - m_Start) * speed : m_TimeAtStart; } set { m_TimeAtStart = value; m_Start = Time.time; } }
@@ -51,7 +49,6 @@ namespace UnityEngine
 		public void RemoveClip(string clipName) { m_States.RemoveAll(s => s.name == clipName); }
 
 		public bool Play() { return clip != null && Play(clip.name); }
-		public bool Play(PlayMode mode) { return Play(); }
 		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 
 		public bool Play(string animation, PlayMode mode)
@@ -64,22 +61,15 @@ namespace UnityEngine
 		}
 
 		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 		public void Stop() { foreach (AnimationState s in m_States) s.m_Playing = false; }
-		public void Stop(string name) { AnimationState s = Find(name); if (s != null) s.m_Playing = false; }
 		public void Rewind() { foreach (AnimationState s in m_States) s.time = 0f; }
-		public void Rewind(string name) { AnimationState s = Find(name); if (s != null) s.time = 0f; }
-		public void Sample() { }
-		public bool isPlaying { get { return m_States.Exists(s => s.IsPlaying); } }
 		public bool IsPlaying(string name) { AnimationState s = Find(name); return s != null && s.IsPlaying; }
 		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
 	}
 
 	public sealed class AnimationEvent
 	{
-		public string functionName = "", stringParameter = "";
-		public float floatParameter, time;
+		public string stringParameter = "";
 		public int intParameter;
 		public Object objectReferenceParameter;
 		public AnimationState animationState { get; internal set; }
@@ -87,14 +77,12 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		public float speed { get; set; } = 1f;
 	}
 
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
 		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
 	// Cubic Hermite between keys; AddKey gives smooth tangents (flat at the two ends). Outside the keys the curve is clamped.
@@ -102,9 +90,6 @@ namespace UnityEngine
 	{
 		readonly List<Keyframe> m_Keys = new List<Keyframe>();
 		public AnimationCurve(params Keyframe[] keys) { m_Keys.AddRange(keys); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
-		public Keyframe[] keys { get { return m_Keys.ToArray(); } set { m_Keys.Clear(); m_Keys.AddRange(value); } }
-		public int length { get { return m_Keys.Count; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
 
 		public int AddKey(float time, float value)
 		{
@@ -116,7 +101,6 @@ namespace UnityEngine
 			return i;
 		}
 
-		public int AddKey(Keyframe key) { int i = AddKey(key.time, key.value); if (i >= 0) m_Keys[i] = key; return i; }
 
 		void Smooth(int i)
 		{

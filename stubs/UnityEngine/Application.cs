@@ -36,7 +36,7 @@ namespace UnityEngine
 
 	public sealed class Screen
 	{
-		static Resolution s_Res = new Resolution { width = 1280, height = 720, refreshRate = 60 };
+		static Resolution s_Res = new Resolution { width = 1280, height = 720 };
 		public static int width { get { return s_Res.width; } }
 		public static int height { get { return s_Res.height; } }
 		public static Resolution currentResolution { get { return s_Res; } }
@@ -44,11 +44,6 @@ namespace UnityEngine
 		public static void SetResolution(int width, int height, bool fullscreen) { s_Res.width = width; s_Res.height = height; }
 	}
 
-	public sealed class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
-	}
 
 	public sealed class SystemInfo
 	{

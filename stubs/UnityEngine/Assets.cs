@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		byte[] m_Bytes;
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
-		public byte[] bytes { get { return m_Bytes; } }
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF'); } }
 		public override string ToString() { return text; }
 	}
@@ -25,7 +24,6 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
 	}
 
 	// Pixels set by the code are kept; an image loaded from bytes keeps its bytes and its size, not its pixels.
@@ -170,12 +168,9 @@ namespace UnityEngine
 
 	public sealed class AudioClip : Object
 	{
-		internal byte[] m_Bytes;
-		public float length { get; internal set; }
 	}
 
 	public class Font : Object
 	{
-		public Material material { get; set; }
 	}
 }

@@ -13,14 +13,7 @@ namespace UnityEngine
 		public static void LogError(object message) { EngineHost.Write(Format("Error", message, null)); }
 		public static void LogError(object message, Object context) { EngineHost.Write(Format("Error", message, context)); }
 		public static void LogException(Exception exception) { EngineHost.Write(Format("Exception", exception, null)); }
-		public static void LogException(Exception exception, Object context) { EngineHost.Write(Format("Exception", exception, context)); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 
 		static string Format(string kind, object message, Object context)

@@ -61,7 +61,6 @@ namespace UnityEngine
 		}
 
 		public static void ApplicationPause(bool paused) { SendToAll("OnApplicationPause", paused); }
-		public static void ApplicationFocus(bool focused) { SendToAll("OnApplicationFocus", focused); }
 
 		// One frame: WWW completions, Start, FixedUpdate, Update, Invokes, coroutines, LateUpdate, end-of-frame coroutines,
 		// destroys that are due, scene loads asked for.
@@ -136,8 +135,7 @@ namespace UnityEngine
 			}
 			if (messages)
 				foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-					foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-						if (t != null && go.GetComponent(t) == null) AddComponent(go, t, true);
+					if (rc.m_Type0 != null && go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0, true);
 			Component c;
 			try { c = (Component)Activator.CreateInstance(type, true); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }

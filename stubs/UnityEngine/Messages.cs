@@ -67,14 +67,13 @@ namespace UnityEngine
 			if (routine != null && m.ReturnType == typeof(IEnumerator)) Coroutine.Start(mb, routine, m.Name);
 		}
 
-		// Awake, Start, Update...: parameterless (OnApplicationPause/Focus take their bool); an IEnumerator Start runs as a coroutine.
+		// Awake, Start, Update...: parameterless (OnApplicationPause takes its bool); an IEnumerator Start runs as a coroutine.
 		internal static void Lifecycle(MonoBehaviour mb, string name, params object[] args)
 		{
 			foreach (MethodInfo m in Find(mb.GetType(), name))
 				if (m.GetParameters().Length == args.Length) { Deliver(mb, m, args); return; }
 		}
 
-		internal static bool Has(MonoBehaviour mb, string name) { return Find(mb.GetType(), name).Length > 0; }
 
 		static bool SendTo(GameObject go, string name, object value, bool hasValue)
 		{

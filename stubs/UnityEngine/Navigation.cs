@@ -5,10 +5,7 @@ namespace UnityEngine
 {
 	public struct NavMeshHit
 	{
-		public Vector3 position, normal;
-		public float distance;
-		public int mask;
-		public bool hit;
+		public Vector3 position;
 	}
 
 	public sealed class NavMesh
@@ -16,13 +13,13 @@ namespace UnityEngine
 		// Every point is on the mesh, and the mesh has no edge.
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int allowedMask)
 		{
-			hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, hit = true, mask = 1 };
+			hit = new NavMeshHit { position = sourcePosition };
 			return true;
 		}
 
 		public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int passableMask)
 		{
-			hit = new NavMeshHit { position = sourcePosition, distance = Mathf.Infinity };
+			hit = new NavMeshHit { position = sourcePosition };
 			return false;
 		}
 
@@ -31,7 +28,6 @@ namespace UnityEngine
 
 	public class NavMeshObstacle : Behaviour
 	{
-		public float height = 2f, radius = 0.5f;
 	}
 
 	// Moves its simulated position straight to the destination at its speed each frame (EngineHost.Step, after Update).

@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true, castShadows = true, receiveShadows = true;
 		public Material sharedMaterial;
-		public Material[] sharedMaterials = new Material[0];
 		[NonSerialized] bool m_OwnMaterial;
 		// The renderer's own copy of its material, made on first use, as Unity does.
 		public Material material
@@ -24,7 +23,6 @@ namespace UnityEngine
 			}
 			set { sharedMaterial = value; m_OwnMaterial = true; }
 		}
-		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
@@ -33,7 +31,7 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
+		public float fieldOfView = 60f, nearClipPlane = 0.3f, orthographicSize = 5f, depth;
 		public bool orthographic;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture;
@@ -82,12 +80,10 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public LightType type = LightType.Point;
-		public Color color = Color.white;
 	}
 
 	public sealed class LightmapData
 	{
-		public Texture2D lightmapFar, lightmapNear;
 	}
 
 	public sealed class LightmapSettings

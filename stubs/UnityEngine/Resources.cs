@@ -63,7 +63,7 @@ namespace UnityEngine
 					Texture2D t = new Texture2D(2, 2);
 					return t.LoadImage(bytes) ? t : null;
 				case ".ogg": case ".wav": case ".mp3": case ".aif":
-					return new AudioClip { m_Bytes = bytes };
+					return new AudioClip();
 				case ".txt": case ".bytes": case ".json": case ".xml": case ".csv": case ".html": case ".htm": case ".yaml":
 					return new TextAsset(bytes);
 			}

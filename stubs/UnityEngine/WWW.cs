@@ -18,25 +18,21 @@ namespace UnityEngine
 		static readonly HttpClient s_Client = new HttpClient();
 		static readonly List<WWW> s_Pending = new List<WWW>();
 		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
-		Task m_Task;
 		volatile bool m_Finished;
 		bool m_Done;
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
 		Texture2D m_Texture;
-		Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 
 		public string url { get; private set; }
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
 			this.url = url;
 			s_Pending.Add(this);
-			m_Task = Task.Run(() => Fetch(url, postData, headers));
+			Task.Run(() => Fetch(url, postData, headers));
 		}
 
 		async Task Fetch(string url, byte[] postData, Hashtable headers)
@@ -62,8 +58,6 @@ namespace UnityEngine
 				using (HttpResponseMessage res = await s_Client.SendAsync(req, m_Cancel.Token))
 				{
 					m_Bytes = await res.Content.ReadAsByteArrayAsync();
-					foreach (var h in res.Headers.Concat(res.Content.Headers)) m_Headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					m_Headers["STATUS"] = "HTTP/" + res.Version + " " + (int)res.StatusCode + " " + res.ReasonPhrase;
 					if (!res.IsSuccessStatusCode) m_Error = (int)res.StatusCode + " " + res.ReasonPhrase;
 				}
 			}
@@ -86,9 +80,6 @@ namespace UnityEngine
 		public float progress { get { return m_Done ? 1f : 0f; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
-		public int size { get { return bytes.Length; } }
-		public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
-		public Dictionary<string, string> responseHeaders { get { return m_Done ? m_Headers : new Dictionary<string, string>(); } }
 		public AssetBundle assetBundle { get { return AssetBundle.FromBytes(bytes); } }
 
 		// A texture of the image's size (an unreadable image gives Unity's 8x8 placeholder).
@@ -120,7 +111,6 @@ namespace UnityEngine
 		readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
 		public Hashtable headers { get { Hashtable h = new Hashtable(); h["Content-Type"] = "application/x-www-form-urlencoded"; return h; } }
 
