@@ -17,6 +17,17 @@ public static class TestHost
 	static readonly string[] Tables = { "characterList", "statusDefense", "statusAttack", "statusComplex", "statusSupport",
 		"levelUpGoldList", "TB_M_CHAR_SELL_PRICE", "partyBuffList", "levelBalance", "enhanceList", "equipList", "setItemList" };
 
+	static readonly Dictionary<FieldInfo, object> SharedDataStart = new Dictionary<FieldInfo, object>();
+
+	// Before any test runs, the values SharedData starts with.
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void KeepSharedDataStart()
+	{
+		foreach (FieldInfo field in typeof(SharedData).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+			if (!field.IsLiteral && (field.FieldType.IsValueType || field.FieldType == typeof(string)))
+				SharedDataStart[field] = field.GetValue(null);
+	}
+
 	public static void Reset()
 	{
 		EngineHost.Reset();
@@ -32,6 +43,10 @@ public static class TestHost
 			typeof(EquipDataManager).GetField(cache, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		((System.Collections.IDictionary)typeof(WWWUtil).GetField("cacheTable_", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		FriendManager.instance.Clear();
+		// SharedData's values start as in a new process (a title test leaves isEnteredFromTitle set), its lists empty.
+		foreach (KeyValuePair<FieldInfo, object> field in SharedDataStart)
+			field.Key.SetValue(null, field.Value);
+		SharedData.Reset();
 		// A round's score data left undisposed would, once finalized, clear the next test's instance.
 		if (LevelScoreData.instance != null)
 			LevelScoreData.instance.Dispose();
