@@ -181,12 +181,7 @@ public class EquipmentListSlot : MonoBehaviour
 
         // During the item tutorial, the first equip shows the next tutorial step and marks the
         // step done.
-        if (!FriendManager.instance.IsGenericTutorialCleared() && !FriendManager.instance.CheckTutorialCleared(TUTORIAL_STEP.ITEM))
-        {
-            TutorialUI.Show(509, LobbySceneBase.instance.manageMain);
-            FriendManager.instance.SendTutorialEnd(TUTORIAL_STEP.ITEM);
-            NMLog.TutorialFlow(NMLog.TUTORIAL_FLOW.ITEM_MANAGE);
-        }
+        LobbySceneBase.instance.manageMain.SendMessage("TutorialEquipSuccess");
     }
 
     private void onSuccessSell(string text)

@@ -32,8 +32,8 @@ public class ManageCharacterList : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sent by EquipmentList.EquipFirst when the tutorial finds no item to equip: ends the item
-	/// tutorial as an equip does.
+	/// Sent by an equip (EquipmentListSlot), or by EquipmentList.EquipFirst when the tutorial finds
+	/// no item to equip: during the item tutorial, shows its next step and ends it.
 	/// </summary>
 	private void TutorialEquipSuccess()
 	{
