@@ -7,7 +7,8 @@ using System.Collections.Generic;
 /// being cast. A cast plays the skill's clip, puts its self buffs on and sends maxHitCount hits at
 /// the target, the first at once and the next hitInterval apart (sped up by attack speed). It lasts
 /// until the hits are sent and the clip has ended; a clip stopped early by a hit reaction, a stun
-/// or death drops the hits still to come.
+/// or death drops the hits still to come. A boss's hits come from its BossAttackManager, on its
+/// clips' events, so none are sent from here for a character that has one.
 /// </summary>
 public class SkillManager : MonoBehaviour
 {
@@ -23,6 +24,7 @@ public class SkillManager : MonoBehaviour
 	private AI ai_;
 	private Animation animation_;
 	private ProjectileManager projectile_;
+	private BossAttackManager bossAttack_;
 	// Player characters keep their cool times in CooltimeManager under their csn, so the times run
 	// on while a character is tagged out; other characters count their own lists down.
 	private List<SkillTimeData> coolTimes_;
@@ -54,6 +56,7 @@ public class SkillManager : MonoBehaviour
 			{
 				ai_ = transform.parent.gameObject.GetComponentInChildren<AI>();
 				projectile_ = transform.parent.gameObject.GetComponentInChildren<ProjectileManager>();
+				bossAttack_ = transform.parent.gameObject.GetComponentInChildren<BossAttackManager>();
 			}
 			return ai_;
 		}
@@ -103,7 +106,10 @@ public class SkillManager : MonoBehaviour
 		usingTime_ += Time.deltaTime * Owner.status.atk_speed;
 		while (hitCount_ < hitCount && usingTime_ >= hitCount_ * skill.hitInterval / 1000f)
 		{
-			SendHit(usingIndex_, skill);
+			if (null == bossAttack_)
+			{
+				SendHit(usingIndex_, skill);
+			}
 			hitCount_++;
 		}
 
@@ -125,7 +131,7 @@ public class SkillManager : MonoBehaviour
 
 	/// <summary>
 	/// Shows the share of cool time left on the skill buttons (1 and up, as AI.ChangeSkillIcon
-	/// adds them) of the playing character, or on the PvP portraits.
+	/// adds them) of the character the level holds as its player, or on the PvP portraits.
 	/// </summary>
 	private void ShowCoolTimes()
 	{
@@ -143,7 +149,7 @@ public class SkillManager : MonoBehaviour
 					HUDManager.instance.UpdatePvPCooltime(Owner.partyIndex, i, delta);
 				}
 			}
-			else if (Owner.IsPlayingPlayer())
+			else if (Owner == LevelManager.instance.GetMyPlayerAI())
 			{
 				LevelUIManager.instance.UpdateSkillCooltime(i, delta);
 			}

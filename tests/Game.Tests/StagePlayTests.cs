@@ -12,6 +12,7 @@ public class StagePlayTests
 	static FriendList friends;
 	static GameObject start;
 	static ClickSummon summon;
+	static LevelResultUIPanel result;
 
 	[Theory]
 	[InlineData(false, true, true)]
@@ -105,7 +106,6 @@ public class StagePlayTests
 			Assert.Equal(600f, FriendManager.instance.RandomFriendData.pickup_timer.remainTime);
 			GameObject exit = TestHost.Child(LevelUi().pausePanel.gameObject, "Exit");
 			exit.AddComponent<ClickPausePanelButton>().btnIndex = 3;
-			new LevelScoreData();
 			LevelUIManager.instance.PauseGame(true);
 			exit.SendMessage("OnClick");
 			PopupUI.instance.SendMessage("onPressOk");
@@ -264,25 +264,11 @@ public class StagePlayTests
 			server.Replies["startgame"] = "{\"err\":0,\"gamekey\":\"K2\",\"life\":4,\"coin\":700,\"now\":1000,\"lifecharge\":1300}";
 			server.Replies["gameover"] = "{\"err\":0,\"detail\":{\"life\":4,\"coin\":900,\"addcoin\":120,\"now\":1000,\"lifecharge\":1300,\"updatecharacter\":[{\"csn\":10,\"exp\":80}],\"dropitemlist\":[{\"type\":2,\"coin\":50}]}}";
 			SharedData.SetItemInfo(ONESHOT_ITEM_TYPE.AUTOPLAY, true);
-			TestHost.WriteResource("text/data/characterList.txt", "[{\"id\":101,\"prefab\":\"hero\",\"grade\":1,\"attacktype\":1},{\"id\":501,\"prefab\":\"slime\",\"grade\":1,\"attacktype\":2}]");
-			TestHost.WriteResource("text/data/statusAttack.txt", "[{\"grade\":1,\"detail\":[{\"level\":1,\"atk\":100,\"def\":10,\"hp\":1000}]}]");
-			TestHost.WriteResource("text/data/statusDefense.txt", "[{\"grade\":1,\"detail\":[{\"level\":1,\"atk\":20,\"hp\":300}]}]");
-			TestHost.WriteResource("text/data/levelUpGoldList.txt", "[{\"level\":1,\"maxExp\":100,\"giveExp\":10}]");
+			Battle();
 			string mob = "{\"mob\":\"501\",\"point\":\"1-2\",\"keymob\":true,\"firstattack\":true,\"sight\":8}";
 			TestHost.WriteResource("text/level/10102.txt", "[{\"level\":\"nature_1\",\"endpoint\":2,\"detail\":[{\"round\":[{\"mobs\":[" + mob + "," + mob +
 				"]}]}]},{\"level\":\"nature_2\",\"startpoint\":1,\"detail\":[{\"round\":[{\"mobs\":[" + mob + "]}]}]}]");
-			TestHost.UnitPrefabs("hero", "_AI", "FreeMove");
 			TestHost.UnitPrefabs("slime", "_MobAI", "Patrol");
-			EngineHost.NewPrefab("ai/common_passive", "Passive").AddComponent<CommonPassive>();
-			TestHost.Child(EngineHost.NewPrefab("ui/TextPivot", "TextPivot"), "Text").AddComponent<DamageText>();
-			EngineHost.NewPrefab("ui/buffIcon", "Icon").AddComponent<UISprite>();
-			PlayerTargetCamera camera = EngineHost.NewPrefab("etc/CameraZoom", "Camera").AddComponent<PlayerTargetCamera>();
-			camera._mainCamera = TestHost.Child(camera.gameObject, "Main");
-			camera._subCamera = TestHost.Child(camera.gameObject, "Sub");
-			UIAtlas atlas = new GameObject("Atlas").AddComponent<UIAtlas>();
-			LevelResultUIPanel result = null;
-			System.Func<string, bool> loading = EngineHost.SceneBuilder;
-			EngineHost.SceneBuilder = name => loading(name) || (name == "sceneBase" ? (result = SceneBase(atlas)) != null : Map(name));
 
 			new GameObject("StartButton").AddComponent<ClickStartGame>().SendMessage("OnClick");
 			// The monsters go for the hero as he comes within their sight, before he strikes.
@@ -300,10 +286,69 @@ public class StagePlayTests
 			Assert.Matches(@"^S10102,.*\|E[0-9.]+\|T0,", BattleLogManager.LogString2()); // started, then ended after the kills
 			Assert.Equal(new[] { 4, 900 - 100, 80, 10102, 120 }, new[] { me.life, me.coin, me.character_list[0].exp, me.stage, LevelScoreData.instance.coin }); // coin read net of the auto-play item
 			Assert.Equal(LobbyEnterBehavior.Dungeon, SharedData.lobbyEnterBehavior);
+			Assert.DoesNotContain("[Exception]", TestHost.Log.ToString());
 		}
 	}
 
-	// sceneBase: the level base with its loader, the HUD (level UI, portrait, auto-play button) and the
+	[Fact]
+	public void BossRunCastsThePhasesSkillButOnlyItsClipsEventsStrike()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			MyData me = Begin(70101);
+			me.boss_life = 5;
+			server.Replies["bossstart"] = "{\"err\":0,\"gamekey\":\"K3\",\"boss_life\":4,\"boss_id\":8002}";
+			Battle();
+			TestHost.WriteResource("text/level/70101.txt", "[{\"level\":\"boss_1\",\"detail\":[{\"round\":[{\"mobs\":[{\"mob\":\"701\",\"point\":\"1-1\",\"boss\":1}]}]}]}]");
+			// The boss: one phase casting skill02, a summon that its attack manager makes on the clip's events.
+			AI_Boss prefab = (AI_Boss)TestHost.UnitPrefabs("boss", "_MobAI", "BossAttack", typeof(AI_Boss));
+			prefab._bossAttackPhases = new[] { new BossPhase { attackPatterns = new[] { new BossSkillPattern { useSkillRates = new[] { new BossUseSkillRate { skillName = "skill02", rate = 1 } } } } } };
+			GameObject boss = (GameObject)Resources.Load("ai/boss");
+			boss.AddComponent<CharacterController>();
+			SkillManager skills = boss.GetComponentInChildren<SkillManager>();
+			skills.skillList = new[] { skills.skillList[0], new SkillData { aniName = "skill02", coolTime = 10f, range = 20f } };
+			skills.GetComponent<Animation>().AddClip(new AnimationClip { length = 0.3f }, "skill02");
+			TestHost.Child(boss, "Attack").AddComponent<BossAttackManager>()._attackData = new[] { new BossAttackData { aniName = "skill02", attackType = BossAttackType.Recall } };
+
+			new GameObject("StartButton").AddComponent<ClickStartGame>().SendMessage("OnClick");
+			Assert.True(TestHost.RunUntil(() => LevelManager.instance?.GetMonsterAIList()?.Length > 0), TestHost.Log.ToString());
+			SkillManager cast = LevelManager.instance.GetMonsterAIList()[0].GetRootGameObject().GetComponentInChildren<SkillManager>();
+			Assert.True(TestHost.RunUntil(() => cast.GetUsingSkillIndex() == 1), TestHost.Log.ToString());
+			TestHost.Run(1f); // the cast is over, and no clip event fired
+			AI hero = LevelManager.instance.GetMyPlayerAI();
+			Assert.Equal(hero.status.maxhp, hero.status.hp);
+			Assert.DoesNotContain("[Exception]", TestHost.Log.ToString());
+		}
+	}
+
+	// A battle's data rows (the hero 101, the slime 501 and the boss 701, all at level 1), the hero's prefabs
+	// with his one active skill, which has a button on the HUD, the battle's other prefabs, and its scenes
+	// built as they are asked for: sceneBase (keeping its result screen) and the maps.
+	static void Battle()
+	{
+		TestHost.WriteResource("text/data/characterList.txt", "[{\"id\":101,\"prefab\":\"hero\",\"grade\":1,\"attacktype\":1},{\"id\":501,\"prefab\":\"slime\",\"grade\":1,\"attacktype\":2},{\"id\":701,\"prefab\":\"boss\",\"grade\":1,\"attacktype\":2}]");
+		TestHost.WriteResource("text/data/statusAttack.txt", "[{\"grade\":1,\"detail\":[{\"level\":1,\"atk\":100,\"def\":10,\"hp\":1000}]}]");
+		TestHost.WriteResource("text/data/statusDefense.txt", "[{\"grade\":1,\"detail\":[{\"level\":1,\"atk\":20,\"hp\":300}]}]");
+		TestHost.WriteResource("text/data/levelUpGoldList.txt", "[{\"level\":1,\"maxExp\":100,\"giveExp\":10}]");
+		TestHost.UnitPrefabs("hero", "_AI", "FreeMove");
+		SkillManager skills = ((GameObject)Resources.Load("ai/hero")).GetComponentInChildren<SkillManager>();
+		skills.skillList = new[] { skills.skillList[0], new SkillData { aniName = "skill01", coolTime = 5f, skillIcon = new Texture2D(2, 2) { name = "hero_on" } } };
+		EngineHost.RegisterResource("ui/skillIcons/hero_off", new Texture2D(2, 2));
+		GameObject button = TestHost.Build<ClickSkill>("SkillButton", null).gameObject;
+		button.SetActive(true);
+		EngineHost.RegisterResource("ui/SkillButton", button);
+		EngineHost.NewPrefab("ai/common_passive", "Passive").AddComponent<CommonPassive>();
+		TestHost.Child(EngineHost.NewPrefab("ui/TextPivot", "TextPivot"), "Text").AddComponent<DamageText>();
+		EngineHost.NewPrefab("ui/buffIcon", "Icon").AddComponent<UISprite>();
+		PlayerTargetCamera camera = EngineHost.NewPrefab("etc/CameraZoom", "Camera").AddComponent<PlayerTargetCamera>();
+		camera._mainCamera = TestHost.Child(camera.gameObject, "Main");
+		camera._subCamera = TestHost.Child(camera.gameObject, "Sub");
+		UIAtlas atlas = new GameObject("Atlas").AddComponent<UIAtlas>();
+		System.Func<string, bool> loading = EngineHost.SceneBuilder;
+		EngineHost.SceneBuilder = name => loading(name) || (name == "sceneBase" ? (result = SceneBase(atlas)) != null : Map(name));
+	}
+
+	// sceneBase: the level base with its loader, the HUD (level UI, boss bars, portrait, auto-play button) and the
 	// result screen, which hides itself until the clear shows it.
 	static LevelResultUIPanel SceneBase(UIAtlas atlas)
 	{
@@ -312,6 +357,8 @@ public class StagePlayTests
 		level.AddComponent<LevelLoader>();
 		LevelUIManager ui = TestHost.Build<LevelUIManager>("HUD", atlas);
 		ui.startPanel = TestHost.Build<LevelStartUIPanel>("Start", atlas, ui.gameObject);
+		ui.bossWeeklyTimeBar = TestHost.Build<BossWeeklyTimeBar>("Weekly", atlas, ui.gameObject);
+		ui.bossHPBar = TestHost.Build<BossHPBar>("BossHP", atlas, ui.gameObject);
 		ui.gameObject.AddComponent<HUDManager>().player = TestHost.Build<PlayerImage>("Player", atlas, ui.gameObject);
 		TestHost.Build<ToggleAuto>("Auto", atlas, ui.gameObject);
 		ui.gameObject.SetActive(true);
@@ -323,7 +370,7 @@ public class StagePlayTests
 	static bool Map(string name)
 	{
 		bool first = name == "nature_1";
-		new GameObject(first ? "StartPoint" : "Door1");
+		new GameObject(name == "nature_2" ? "Door1" : "StartPoint");
 		for (int i = 1; i <= 2; i++)
 		{
 			GameObject point = new GameObject("Respawn" + i);

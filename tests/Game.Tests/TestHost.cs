@@ -112,7 +112,7 @@ public static class TestHost
 	// A character's prefabs as the game loads them: its model "ai/<name>" (clips, a basic attack
 	// reaching 2) and its AI prefab "ai/ai/<name><kind>" ("_AI", "_PartyAI", "_MobAI") naming its
 	// states; the prefab's serialized arrays are empty, not null.
-	public static AI UnitPrefabs(string name, string kind, string idleScript)
+	public static AI UnitPrefabs(string name, string kind, string idleScript, Type aiType = null)
 	{
 		GameObject model = Child(EngineHost.NewPrefab("ai/" + name, name), "model");
 		Animation animation = model.AddComponent<Animation>();
@@ -120,7 +120,7 @@ public static class TestHost
 			animation.AddClip(new AnimationClip { length = 0.3f }, clip);
 		model.AddComponent<AnimationController>();
 		model.AddComponent<SkillManager>().skillList = new[] { new SkillData { aniName = "attack01", range = 2f, normalHit = new HitData { hitType = HitType.Weak } } };
-		AI ai = EngineHost.NewPrefab("ai/ai/" + name + kind, name + kind).AddComponent<AI>();
+		AI ai = (AI)EngineHost.NewPrefab("ai/ai/" + name + kind, name + kind).AddComponent(aiType ?? typeof(AI));
 		ai.data = new AIData { idleScript = idleScript, targetedScript = "ChaseAttack", skillUseRate = new int[0], height = 2f };
 		ai.linkedObjects = new GameObject[0];
 		ai._immuneList = new BuffType[0];
