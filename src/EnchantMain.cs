@@ -101,10 +101,23 @@ public class EnchantMain : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sends e.g. "evolve?csn=12&m_csn=34,56": the target and the chosen sources in slot order.
+	/// Sends e.g. "evolve?csn=12&m_csn=34,56": the target and the chosen sources in slot order. An
+	/// enhance costing more coin than the player has offers the coin shop instead (not in the enchant
+	/// tutorial, which shows the price as 0); an evolve is sent only when the target may evolve and
+	/// the sources cover its cost.
 	/// </summary>
 	private void SendEnchant()
 	{
+		if (mode == ENCHANT_MODE.ENCHANT && FriendManager.instance.myData.coin < enhanceInfo.EnhancePrice && !FriendManager.instance.IsTutorialPlaying(TUTORIAL_STEP.ENCHANT))
+		{
+			// 코인이 부족합니다! 충전하기
+			PopupUI.instance.ShowOkCancel(Localization.Localize("SHOP1"), gameObject, "MoveToCoinShop", string.Empty);
+			return;
+		}
+		if (mode == ENCHANT_MODE.EVOLVE && (!evolveInfo.EvolveAble || !evolveInfo.IsFullCost))
+		{
+			return;
+		}
 		List<string> sources = sourceCharacterSlots.SourceCharacterDataList.ConvertAll(data => data.csn.ToString());
 		string send = requestPaths[(int)mode] + "?csn=" + TargetCharacterData.csn + "&m_csn=" + string.Join(",", sources.ToArray());
 		WWWUtil.instance.Get(send, gameObject, "onSuccessEnchant", "LoadTitle", true, false);

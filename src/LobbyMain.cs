@@ -953,6 +953,13 @@ public class LobbyMain : MonoBehaviour
     }
 #endregion
 
+#region DANO_EVENT
+    void ClickDano()
+    {
+        EventDanoPopupUI.Show();
+    }
+#endregion
+
     public bool ProcessBackKey()
     {
         // The back key closes the friendship reward panel first and reports it handled; otherwise

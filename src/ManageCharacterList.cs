@@ -9,6 +9,7 @@ public class ManageCharacterList : MonoBehaviour
 {
 	public UICamera equipCamera;
 	public UICamera infoCamera;
+	public MyCharacterLevelUpPanel levelUpPanel;
 	
 	public UICustomCheckbox[] sortCheckBoxes;
 
@@ -180,6 +181,26 @@ public class ManageCharacterList : MonoBehaviour
 		}
 		
 		PopupUI.instance.ShowOkCancel( string.Format(Localization.Localize("LOBBY7"), CommonData.GetRandomLevelUpCash(data_.level) ), gameObject, "SendRandomLevelUp");
+	}
+
+	/// <summary>
+	/// The team screen's random level-up (TagCharacterInfo) for the character shown; a level-up
+	/// redraws the info panel with the new level.
+	/// </summary>
+	private void SendRandomLevelUp()
+	{
+		TagCharacterInfo.RequestRandomLevelUp(data_, gameObject);
+	}
+
+	private void onSuccessLevelUp(string text)
+	{
+		levelUpPanel.Show(data_, text);
+		infoCamera.GetComponentInChildren<MyCharacterInfo>().SendMessage("UpdateUI");
+	}
+
+	private void onFailLevelUp(string error)
+	{
+		TagCharacterInfo.ShowLevelUpError(error, gameObject);
 	}
 
 	private void RunSell()

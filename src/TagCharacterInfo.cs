@@ -110,16 +110,25 @@ public class TagCharacterInfo : MonoBehaviour
 	 */
 	private void SendRandomLevelUp()
 	{
+		RequestRandomLevelUp(data_, gameObject);
+	}
+
+	/// <summary>
+	/// The manage screen's too (ManageCharacterList): the reply goes to the receiver's
+	/// onSuccessLevelUp or onFailLevelUp, which hands an error to ShowLevelUpError.
+	/// </summary>
+	public static void RequestRandomLevelUp(CharacterData data, GameObject receiver)
+	{
 		// A negative cash value skips the local cash check, and the request is sent so the server
 		// decides.
-		if (0 <= FriendManager.instance.myData.cash && FriendManager.instance.myData.cash < CommonData.GetRandomLevelUpCash(data_.level))
+		if (0 <= FriendManager.instance.myData.cash && FriendManager.instance.myData.cash < CommonData.GetRandomLevelUpCash(data.level))
 		{
-			PopupUI.instance.ShowOkCancel(Localization.Localize("SHOP3"), gameObject, "MoveToCashShop", string.Empty);
+			PopupUI.instance.ShowOkCancel(Localization.Localize("SHOP3"), receiver, "MoveToCashShop", string.Empty);
 		}
 		else
 		{
-			string url = "levelupgacha?csn=" + data_.csn;
-			WWWUtil.instance.Get(url, gameObject, "onSuccessLevelUp", "onFailLevelUp", true, false);
+			string url = "levelupgacha?csn=" + data.csn;
+			WWWUtil.instance.Get(url, receiver, "onSuccessLevelUp", "onFailLevelUp", true, false);
 		}
 	}
 
@@ -137,15 +146,20 @@ public class TagCharacterInfo : MonoBehaviour
 	 */
 	private void onFailLevelUp(string error)
 	{
+		ShowLevelUpError(error, gameObject);
+	}
+
+	public static void ShowLevelUpError(string error, GameObject receiver)
+	{
 		// The server's "not-enough-cash" error leads to the cash shop prompt. Any other error
 		// shows its code and returns to the title screen.
 		if ("not-enough-cash" == error)
 		{
-			PopupUI.instance.ShowOkCancel(Localization.Localize("SHOP3"), gameObject, "MoveToCashShop", string.Empty);
+			PopupUI.instance.ShowOkCancel(Localization.Localize("SHOP3"), receiver, "MoveToCashShop", string.Empty);
 		}
 		else
 		{
-			PopupUI.instance.ShowOk(string.Format(Localization.Localize("ERROR4"), Error.StringToCode(error)), gameObject, "LoadTitle");
+			PopupUI.instance.ShowOk(string.Format(Localization.Localize("ERROR4"), Error.StringToCode(error)), receiver, "LoadTitle");
 		}
 	}
 

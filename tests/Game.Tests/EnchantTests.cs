@@ -11,6 +11,7 @@ public class EnchantTests
 	// but 15, at max enchant: 11, 13, 14, 15.
 	static CharacterData[] chars;
 	static GameObject manage, enchant;
+	static ClickToSwitchScene shopBack;
 
 	[Fact]
 	public void EnhanceWithTwoTappedMaterialsSendsThemAndAppliesTheReply()
@@ -47,6 +48,33 @@ public class EnchantTests
 	}
 
 	[Fact]
+	public void EnhanceShortOfCoinOffersTheCoinShopAndTheChosenSlotsAreThereOnComingBack()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			Build(6, 250);
+			manage.SendMessage("RunEnchant");
+			TestHost.Run(0.04f);
+			Tap(12);
+			Tap(15);
+			enchant.SendMessage("SendEnchant");
+			Assert.Equal("SHOP1", PopupUI.instance.msgLabel.text);
+			Assert.False(ProgressUI.IsVisible());
+			PopupUI.instance.SendMessage("onPressOk");
+			TestHost.Run(1f);
+			Assert.Equal(LobbyScene.Shop, LobbySceneBase.GetCurrentScene());
+
+			shopBack.SendMessage("OnClick");
+			TestHost.Run(0.04f);
+			Assert.Equal(LobbyScene.Enchant, LobbySceneBase.GetCurrentScene());
+			Assert.Equal(new[] { 12, 15 }, Chosen());
+			Assert.Equal(new[] { 12, 15 }, Slots().Where(c => c.selectedObj.activeSelf).Select(c => c.Data.csn));
+			Assert.Equal("300", EnchantMain.instance.enhanceInfo.uiLabelEnhancePrice.text);
+			Assert.Empty(server.Seen());
+		}
+	}
+
+	[Fact]
 	public void EvolveOffersLowerGradesSendsTheChoiceAndAppliesTheReply()
 	{
 		using (TestGameServer server = new TestGameServer())
@@ -58,17 +86,20 @@ public class EnchantTests
 			Assert.Equal(LobbyScene.Enchant, LobbySceneBase.GetCurrentScene());
 			Assert.Equal(new[] { 12, 14, 15, 16 }, Offered());
 
-			server.Replies["evolve"] = "{\"err\":0,\"detail\":{\"csn\":11,\"m_csn\":[12],\"evolve_cnt\":1,\"character\":{\"csn\":11,\"ctype\":104,\"lv\":1,\"exp\":0,\"enchant_lv\":0,\"enchant_pnt\":0}}}";
+			server.Replies["evolve"] = "{\"err\":0,\"detail\":{\"csn\":11,\"m_csn\":[12,16],\"evolve_cnt\":1,\"character\":{\"csn\":11,\"ctype\":104,\"lv\":1,\"exp\":0,\"enchant_lv\":0,\"enchant_pnt\":0}}}";
 			Tap(12);
 			TestHost.Run(1f);
 			Assert.Equal("1/2", EnchantMain.instance.evolveInfo.uiLabelCostCnt.text);
 			enchant.SendMessage("SendEnchant");
+			Assert.False(ProgressUI.IsVisible());
+			Tap(16);
+			enchant.SendMessage("SendEnchant");
 			EnchantResultPanel panel = EnchantMain.instance.resultPanel;
 			Assert.True(TestHost.RunUntil(() => panel.gameObject.activeSelf));
-			Assert.Equal(new[] { "evolve?csn=11&m_csn=12" }, server.Requests);
+			Assert.Equal(new[] { "evolve?csn=11&m_csn=12,16" }, server.Requests);
 			TestHost.Run(9f);
 			Assert.True(panel.uiButtonConfirm.gameObject.activeSelf);
-			Assert.Equal(new[] { 10, 11, 13, 14, 15, 16 }, FriendManager.instance.myData.character_list.Select(c => c.csn));
+			Assert.Equal(new[] { 10, 11, 13, 14, 15 }, FriendManager.instance.myData.character_list.Select(c => c.csn));
 			Assert.Equal(new[] { 104, 1, 0 }, new[] { chars[1].character, chars[1].level, chars[1].enchant_lv });
 		}
 	}
@@ -106,9 +137,10 @@ public class EnchantTests
 	}
 
 	// The lobby with its manage and enchant sections as their scenes hold them, and enhance and evolve
-	// costs by grade (2 grades to evolve, 100 points an enchant level, 100 coins a grade of material);
-	// the player is on the manage section, opened from My Team, and has clicked the target.
-	static void Build(int target)
+	// costs by grade (2 grades to evolve, 100 points an enchant level, 100 coins a grade of material),
+	// and the shop section with its back button; the player, with that many coins, is on the manage
+	// section, opened from My Team, and has clicked the target.
+	static void Build(int target, int coin = 1000)
 	{
 		TestHost.Reset();
 		TestHost.UiPrefabs();
@@ -121,6 +153,7 @@ public class EnchantTests
 
 		MyData me = FriendManager.instance.myData = new MyData();
 		me.csn = 10;
+		me.coin = coin;
 		chars = new[] { 101, 102, 101, 103, 102, 102, 102 }.Select((c, i) => new CharacterData { csn = 10 + i, character = c }).ToArray();
 		foreach (CharacterData c in chars)
 			c.level = c.csn == 15 ? 1 : CharacterDataManager.GetMaxLevel(c.character);
@@ -131,6 +164,7 @@ public class EnchantTests
 		TestHost.Scenes(new Dictionary<string, Action<GameObject>> {
 			{ "lobby_main", root => TestHost.LobbyMain(root) },
 			{ "lobby_manage", root => manage = TestHost.Manage(root).gameObject },
+			{ "lobby_shop", root => shopBack = Add<ClickToSwitchScene>(TestHost.Build<ShopMain>("Shop", null, root).gameObject) },
 			{ "lobby_enchant", Enchant } });
 		TestHost.LoadLobby();
 		TestHost.Open(LobbyScene.Manage);

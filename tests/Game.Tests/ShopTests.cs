@@ -139,6 +139,25 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void RandomLevelUpFromTheManageInfoPanelSendsTheCsnAndShowsTheNewLevelThere()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			Player();
+			ManageCharacterList manage = TestHost.Manage(new GameObject("Manage"));
+			TestHost.Run(0.02f);
+			TestHost.ClickCharacter(me.character_list[1]);
+			server.Replies["levelupgacha"] = "{\"err\":0,\"lv\":5,\"exp\":450,\"cash\":10}";
+			manage.SendMessage("RunLevelUp");
+			PopupUI.instance.SendMessage("onPressOk");
+			Assert.True(TestHost.RunUntil(() => me.cash == 10));
+			Assert.Equal(new[] { "levelupgacha?csn=11" }, server.Requests);
+			Assert.True(manage.levelUpPanel.gameObject.activeSelf);
+			Assert.Equal("[EEAC4D]PRIVETOR_COMMON_LEVEL5 [A4DF09](PRIVETOR_COMMON_EXP_MAX 10)", manage.infoCamera.GetComponent<MyCharacterInfo>().uiLabelLevel.text);
+		}
+	}
+
+	[Fact]
 	public void RandomLevelUpRefusedForCashOffersTheCashShop()
 	{
 		using (TestGameServer server = new TestGameServer())
@@ -265,10 +284,7 @@ public class ShopTests
 		info.expLabel = Add<UILabel>(go);
 		info.skillIcons = Add<MyCharacterSkillIcons>(go);
 		info.infoSlot = TestHost.Child(go, "Slot");
-		info.levelUpPanel = Add<MyCharacterLevelUpPanel>(go);
-		info.levelUpPanel.prevLevelLabel = Add<UILabel>(info.levelUpPanel.gameObject);
-		info.levelUpPanel.nextLevelLabel = Add<UILabel>(info.levelUpPanel.gameObject);
-		info.levelUpPanel.gameObject.SetActive(false);
+		info.levelUpPanel = TestHost.LevelUpPanel(go);
 		TestHost.Run(0.02f);
 		CustomEventObj select = new CustomEventObj(CustomEventObj.UI_SELECT_CHARACTER_SLOT);
 		select.arguments.Add("data", me.character_list[1]);

@@ -224,12 +224,20 @@ public class SocialTests
 		{
 			TestHost.WriteResource("text/data/eventDano.txt", "[{\"id\":1,\"require\":10,\"reward_type\":1,\"reward_value\":500},{\"id\":2,\"require\":20,\"reward_type\":3,\"reward_value\":3}]");
 			TestHost.WriteResource("text/data/equipList.txt", "[{\"id\":901,\"icon\":\"e1\",\"dano_id\":1},{\"id\":902,\"icon\":\"e2\",\"dano_id\":2}]");
-			FriendManager.instance.Login("{\"now\":1000,\"emb1\":12,\"emb2\":5}");
+			FriendManager.instance.Login("{\"now\":1000,\"tutorial_step\":-1,\"emb1\":12,\"emb2\":5}");
 			GameObject slot = EngineHost.NewPrefab("ui/DanoSlot", "Slot");
 			EventDanoEmblemSlot prefab = slot.AddComponent<EventDanoEmblemSlot>();
 			Fill(prefab, slot);
 			prefab.rewardTypeSprite.atlas = new GameObject("Atlas").AddComponent<UIAtlas>();
-			EventDanoPopupUI popup = Scene<EventDanoPopupUI>("DanoPopup", p => p.prefab = slot);
+			GameObject ui = EngineHost.NewPrefab("ui/EventDanoPopupUI", "DanoPopup");
+			EventDanoPopupUI popup = ui.AddComponent<EventDanoPopupUI>();
+			popup.prefab = slot;
+			Fill(popup, ui);
+			TestHost.LobbyPrefabs();
+			TestHost.Scenes(new Dictionary<string, Action<GameObject>> { { "lobby_main", root => TestHost.Home(TestHost.LobbyMain(root)) } });
+			TestHost.LoadLobby();
+			LobbyMain.instance.SendMessage("ClickDano");
+			popup = (EventDanoPopupUI)UnityEngine.Object.FindObjectOfType(typeof(EventDanoPopupUI));
 			EventDanoEmblemSlot[] slots = popup.slotPivot.GetComponentsInChildren<EventDanoEmblemSlot>();
 			Assert.Equal(new[] { 0f, -56f }, slots.Select(s => s.transform.localPosition.y));
 			Assert.Equal(new[] { "12", "5" }, slots.Select(s => s.emblemCountLabel.text));

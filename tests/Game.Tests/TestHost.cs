@@ -286,17 +286,38 @@ public static class TestHost
 		}
 	}
 
-	// The manage section's root as lobby_manage holds it, its character info and equipment cameras hidden.
+	// The manage section's root as lobby_manage holds it: the character info camera (with the parts the
+	// info shows a character with), the equipment camera and the level-up panel, all hidden.
 	public static ManageCharacterList Manage(GameObject root)
 	{
 		ManageCharacterList manage = root.AddComponent<ManageCharacterList>();
 		manage.sortCheckBoxes = new UICustomCheckbox[0];
 		manage.infoCamera = Add<UICamera>(root);
-		manage.infoCamera.gameObject.AddComponent<MyCharacterInfo>().characterView = View(root, 0);
+		MyCharacterInfo info = manage.infoCamera.gameObject.AddComponent<MyCharacterInfo>();
+		info.characterView = View(root, 1);
+		info.uiLabelLevel = Add<UILabel>(root);
+		info.uiLabelName = Add<UILabel>(root);
+		info.atkTypeLabel = Add<UILabel>(root);
+		info.hpLabel = Add<UILabel>(root);
+		info.atkLabel = Add<UILabel>(root);
+		info.defLabel = Add<UILabel>(root);
+		info.gradeGauge = Gauge(root);
+		info.skillIcons = Add<MyCharacterSkillIcons>(root);
 		manage.infoCamera.gameObject.SetActive(false);
+		manage.levelUpPanel = LevelUpPanel(root);
 		manage.equipCamera = Add<UICamera>(root);
 		manage.equipCamera.gameObject.SetActive(false);
 		return manage;
+	}
+
+	// The random level-up's popup, hidden, with the levels before and after.
+	public static MyCharacterLevelUpPanel LevelUpPanel(GameObject parent)
+	{
+		MyCharacterLevelUpPanel panel = Add<MyCharacterLevelUpPanel>(parent);
+		panel.prevLevelLabel = Add<UILabel>(panel.gameObject);
+		panel.nextLevelLabel = Add<UILabel>(panel.gameObject);
+		panel.gameObject.SetActive(false);
+		return panel;
 	}
 
 	// A tap on a character of a list: the event its slot raises.
