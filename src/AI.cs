@@ -2522,8 +2522,8 @@ public class AI : MonoBehaviour
     {
         if(_aniCtrl.IsPlaying("dash"))
         {
-            // The dash speed is computed from dashRange times move_speed.
-            _navAgent.speed = data.dashRange * status.move_speed;
+            // The dash speed is dashSpeed plus the accumulated addSpeed, times move_speed.
+            _navAgent.speed = (data.dashSpeed + data.addSpeed) * status.move_speed;
         }
         else if(_aniCtrl.IsPlaying("walk"))
         {
