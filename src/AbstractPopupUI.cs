@@ -55,7 +55,10 @@ public abstract class AbstractPopupUI<T> : MonoBehaviour where T:Component
     /// </summary>
     protected virtual void OnDestroy()
     {
-        instance_ = null;
+        if (instance_ == this)
+        {
+            instance_ = null;
+        }
     }
 
     /// <summary>
