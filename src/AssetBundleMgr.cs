@@ -178,7 +178,7 @@ public class AssetBundleMgr : SingletonMono<AssetBundleMgr>
                     break;
                 }
               }finally{
-                exception_count = 0; // 一回読み込んだらリセット
+                if( !delay ) exception_count = 0; // 一回読み込んだらリセット
               }
 
               if( !delay ) {
@@ -221,7 +221,7 @@ public class AssetBundleMgr : SingletonMono<AssetBundleMgr>
 		            break;
                 }
               }finally{
-                exception_count = 0; // 一回読み込んだらリセット
+                if( !delay ) exception_count = 0; // 一回読み込んだらリセット
               }
               if( delay ) {
                 yield return new WaitForSeconds(0.1f);
@@ -345,7 +345,7 @@ public class AssetBundleMgr : SingletonMono<AssetBundleMgr>
                   break;
                 }
               }finally{
-                exception_count = 0; // 一回読み込んだらリセット
+                if( !delay ) exception_count = 0; // 一回読み込んだらリセット
               }
 
 	          if( delay )	  {
