@@ -146,7 +146,7 @@ public class AudioManager : SingletonMono<AudioManager>
 		}
 		
 		// Asking for the current clip keeps it playing without restarting it.
-		if (comp.clip == audioClip)
+		if (comp.clip == audioClip && comp.isPlaying)
 		{
 			return;
 		}
