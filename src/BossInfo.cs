@@ -73,16 +73,16 @@ public class BossInfo : MonoBehaviour
 	public UILabel 	pointLabel;
 
 	/// <summary>
-	/// This field initializer runs when the component is created, so FriendManager must already
-	/// hold the player data by then.
+	/// Read from FriendManager each time the panel is enabled.
 	/// </summary>
-	BOSS_ID bossId = (BOSS_ID)FriendManager.instance.myData.boss_id;
+	BOSS_ID bossId;
 
 	/// <summary>
 	/// The panel is refilled from the table every time it is enabled.
 	/// </summary>
 	void OnEnable()
 	{
+		bossId = (BOSS_ID)FriendManager.instance.myData.boss_id;
 		UpdateUI ();
 	}
 
