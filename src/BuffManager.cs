@@ -187,11 +187,16 @@ public class BuffManager : MonoBehaviour
 		var clone = bufTable_.GetEnumerator();
 		while(clone.MoveNext())
 		{
-			// Stop signals go out while the table still holds every entry, so the shared-effect
-			// checks in OnRemoveBuff see the other buffs as present.
-			OnRemoveBuff(clone.Current.Value.type);
+			// Stop signals go out after the table is emptied, so the shared-effect
+			// checks in OnRemoveBuff see no other buff as present.
+			removeList_.Add(clone.Current.Value.type);
 		}
 		bufTable_.Clear();
+		for(int i=0; i<removeList_.Count; i++)
+		{
+			OnRemoveBuff(removeList_[i]);
+		}
+		removeList_.Clear();
 	}
 	
 	public bool IsExist(BuffType type)
