@@ -22,6 +22,7 @@ public class CharacterDataManager {
         public bool isMaxLv = false;
 
 		public bool isHidden = false;
+		public bool isDataHidden = false;
 		
 		public int	maxGrade = 0;  // 최대 진화 등급
 		public int	evolveID = 0;
@@ -209,7 +210,7 @@ public class CharacterDataManager {
                     info.defScale[(int)CharacterType.Monster] = JsonUtil.GetValueFloat(reader);
                 }
 				else if (JsonUtil.IsPropertyName(reader, "hidden")) {
-					info.isHidden = JsonUtil.GetValueBoolean(reader);
+					info.isHidden = info.isDataHidden = JsonUtil.GetValueBoolean(reader);
 				}
 				else if( JsonUtil.IsPropertyName( reader, "maxgrade" ) ) {
 					info.maxGrade = JsonUtil.GetValueInt(reader);
@@ -224,10 +225,9 @@ public class CharacterDataManager {
 	static public void UpdateLockedCharacter() {
 		foreach (string key in instance.characterTable_.Keys) {
 			sCharacterData data = instance.characterTable_[key];
-			// This only ever sets characters to hidden. Flags already set by data or an earlier
-			// call are never cleared, so a character that was locked stays hidden even after
-			// unlocking.
-			if (!data.isHidden) {
+			// Characters hidden by data stay hidden. Others are hidden only while locked, so a
+			// character that was locked shows again after unlocking.
+			if (!data.isDataHidden) {
 				data.isHidden = instance.IsLockedCharacter(int.Parse(key), data.grade);
 			}
 		}
@@ -1044,7 +1044,7 @@ public class CharacterDataManager {
             status.hp += v;
             break;
         case EquipAbilityType.CRI:
-            status.cri += v;
+            status.cri += (v * 0.01f);
             break;
         case EquipAbilityType.ATKSPEED:
             status.atk_speed += (v * 0.01f);

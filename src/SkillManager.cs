@@ -315,7 +315,7 @@ public class SkillManager : MonoBehaviour
 
 	/// <summary>
 	/// Builds the hit from the skill as BossAttackManager does, with a critical roll on the caster's
-	/// critical percent. Projectile hits fly first; without a target they are not shot.
+	/// critical rate (0.05 is 5%). Projectile hits fly first; without a target they are not shot.
 	/// </summary>
 	private void SendHit(int index, SkillData skill)
 	{
@@ -325,7 +325,7 @@ public class SkillManager : MonoBehaviour
 		hitData.projData = skill.normalHit.projData;
 		hitData.ai = Owner;
 		hitData.skillIndex = index;
-		hitData.isCritical = Random.Range(0f, 100f) < Owner.status.critical;
+		hitData.isCritical = Random.value < Owner.status.critical;
 		hitData.damageMul = skill.damageMul;
 		hitData.multiTargetType = skill.multiTargetType;
 		hitData.multiTargetRange = skill.multiTargetRange;
