@@ -83,6 +83,10 @@ public class CharacterSlotBase : MonoBehaviour
             {
                 enchantLabel.text = Localization.Localize("PRIVETOR_COMMON_ENCHANT_LEVEL") + data_.enchant_lv;
             }
+            else
+            {
+                enchantLabel.text = string.Empty;
+            }
         }
 
         CommonUtil.SetCharacterTexture(texture, data_.character);
