@@ -317,19 +317,20 @@ public class ChatClient : MonoBehaviour
         }
         else
         {
+            int pending_channel = try_channel_;
+            // Cleared after every login so a later reconnect goes back to a random server with the
+            // 10 second delay.
+            try_channel_ = -1;
+            m_state = State.TryJoinChannel;
             // Check for try channel to join
-            if (try_channel_ != -1 && try_channel_ >= min_ch && try_channel_ <= max_ch)
+            if (pending_channel != -1 && pending_channel >= min_ch && pending_channel <= max_ch)
             {
-                SendJoinChannel(try_channel_, false);
+                SendJoinChannel(pending_channel, false);
             }
             else
             {
                 SendJoinChannel(recommand_channel_idx, true);
             }
-            // Cleared after every login so a later reconnect goes back to a random server with the
-            // 10 second delay.
-            try_channel_ = -1;
-            m_state = State.TryJoinChannel;
         }
         return true;
     }
