@@ -91,12 +91,15 @@ public class ChatListItem : MonoBehaviour
 		if (items.Length != 2)
 			return false;
 
-		// Any two-part tag whose key is not "id" is treated as a hero id, and int.Parse throws if
-		// that value is not numeric.
+		// Any two-part tag whose key is not "id" is treated as a hero id, and the tag does not
+		// parse if that value is not numeric.
+		int heroId;
 		if (items [0] == "id")
 			AddId (openid, items [1]);
-		else
+		else if (int.TryParse (items [1], out heroId))
 			AddCharacter (items [1]);
+		else
+			return false;
 		return true;
 	}
 
