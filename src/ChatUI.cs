@@ -11,6 +11,7 @@ public class ChatUI : MonoBehaviour
 	public UIPanel listPanel;
 	public ChatPreview chatPreview;
 	private List<UICamera> cameraList_ = new List<UICamera>();
+	private Dictionary<UICamera, List<UICamera>> disabledCameras_ = new Dictionary<UICamera, List<UICamera>>();
 	private List<string> banWordList_ = new List<string>();
 
 	void Awake()
@@ -123,7 +124,7 @@ public class ChatUI : MonoBehaviour
 
 	/// <summary>
 	/// Disabling records only the cameras it actually switched off, so enabling restores those and
-	/// leaves the rest alone. A second disable before an enable overwrites the record.
+	/// leaves the rest alone. Each target camera keeps its own record.
 	/// </summary>
 	private void EnableCollision(bool enable, UICamera targetCamera)
 	{
@@ -140,9 +141,18 @@ public class ChatUI : MonoBehaviour
 					cameraList_.Add(cam);
 				}
 			}
+			List<UICamera> recorded;
+			if (disabledCameras_.TryGetValue(targetCamera, out recorded))
+				recorded.AddRange(cameraList_);
+			else
+				disabledCameras_[targetCamera] = new List<UICamera>(cameraList_);
 		}
 		else {
-			foreach (UICamera cam in cameraList_) {
+			List<UICamera> recorded;
+			if (!disabledCameras_.TryGetValue(targetCamera, out recorded))
+				return;
+			disabledCameras_.Remove(targetCamera);
+			foreach (UICamera cam in recorded) {
 				if (null != cam)
 					cam.EnableCollision( true);
 			}
@@ -185,13 +195,15 @@ public class ChatUI : MonoBehaviour
 	private string Filter(string msg)
 	{
 		foreach (string banWord in banWordList_) {
+			int _start = 0;
 			while (true) {
-				int _index = msg.IndexOf( banWord, StringComparison.OrdinalIgnoreCase);
+				int _index = msg.IndexOf( banWord, _start, StringComparison.OrdinalIgnoreCase);
 				if (_index >= 0) {
 					string _word = msg.Substring( _index, banWord.Length);
 					msg = msg.Remove( _index, banWord.Length);
 					
 					msg = msg.Insert( _index, GetReplaceWord( _word));
+					_start = _index + banWord.Length;
 				}
 				else {
 					break;
