@@ -144,8 +144,8 @@ public class ChristmasPopupUI : MonoBehaviour
             }
             else if (JsonUtil.IsPropertyName(reader, "enabled"))
             {
-                // If "enabled" comes after the count fields, SetState overrides the lock texts
-                // just set, showing all of them when enabled.
+                // If "enabled" comes after the count fields, SetState shows the lock texts from
+                // the counts already read when enabled.
                 pEnabled = JsonUtil.GetValueBoolean(reader);
                 
                 SetState(pEnabled);
@@ -198,7 +198,8 @@ public class ChristmasPopupUI : MonoBehaviour
         m3_cntText.gameObject.SetActive( enabled );
         for (int i = 0; i < uiLabelLockTextArr.Length; i++)
         {
-            uiLabelLockTextArr[i].gameObject.SetActive(enabled);
+            int cnt = i == 0 ? easy_cnt : i == 1 ? normal_cnt : i == 2 ? hard_cnt : 0;
+            uiLabelLockTextArr[i].gameObject.SetActive(enabled && cnt <= 0);
         }
     }
 
