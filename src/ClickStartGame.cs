@@ -165,9 +165,9 @@ public class ClickStartGame : MonoBehaviour
         {
             if (FriendManager.instance.b_newbiePvp == false)
             {
-                // Normal PvP is checked against newbiepvpStartCrystal and newbie PvP against
-                // pvpStartCrystal. Swapping either constant changes which cost gates which queue.
-                if (FriendManager.instance.myData.pvp_life == 0 && FriendManager.instance.myData.cash < CommonData.newbiepvpStartCrystal)
+                // Normal PvP is checked against pvpStartCrystal and newbie PvP against
+                // newbiepvpStartCrystal. Swapping either constant changes which cost gates which queue.
+                if (FriendManager.instance.myData.pvp_life == 0 && FriendManager.instance.myData.cash < CommonData.pvpStartCrystal)
                     PopupUI.instance.ShowOkCancel(Localization.Localize("SHOP3"), gameObject, "MoveToCashShop");
                 else
                     SendStartGame();
@@ -182,7 +182,7 @@ public class ClickStartGame : MonoBehaviour
                 }
                 else
                 {
-                    if (FriendManager.instance.myData.newbiepvp_life == 0 && FriendManager.instance.myData.cash < CommonData.pvpStartCrystal)
+                    if (FriendManager.instance.myData.newbiepvp_life == 0 && FriendManager.instance.myData.cash < CommonData.newbiepvpStartCrystal)
                         PopupUI.instance.ShowOkCancel(Localization.Localize("SHOP3"), gameObject, "MoveToCashShop");
                     else
                         SendStartGame();
