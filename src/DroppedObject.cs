@@ -91,9 +91,11 @@ public class DroppedObject : MonoBehaviour
 		t_ += Time.deltaTime;
 		// Height follows v0*t - g*t²/2. On each landing the launch speed drops to 70% and the hop
 		// restarts, giving smaller bounces.
+		float baseY = state_ == STATE.NONE_EATABLE ? startPosition_.y : destPosition_.y;
 		float y = v0_ * t_ - 0.5f * g_ * t_ * t_;
-		if (y < 0f) {
+		if (y + baseY < destPosition_.y) {
 			v0_ *= 0.7f;
+			baseY = destPosition_.y;
 			y = 0f;
 			t_ = 0f;
 
@@ -103,7 +105,7 @@ public class DroppedObject : MonoBehaviour
             StartCoroutine("BlinkRoutine");
 		}
 		
-		return y + startPosition_.y;
+		return y + baseY;
 	}
 	
 	void SetStartPosition(Vector3 startPosition)
