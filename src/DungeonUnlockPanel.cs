@@ -35,8 +35,8 @@ public class DungeonUnlockPanel : MonoBehaviour
 
     void tween(GameObject gameObj, int x = 1600, int y = 0)
     { 
-        _banner.transform.localPosition = new Vector3(1600, x,y); 
-        TweenPosition pos = _banner.GetComponent<TweenPosition>();
+        gameObj.transform.localPosition = new Vector3(x, y, 0); 
+        TweenPosition pos = gameObj.GetComponent<TweenPosition>();
         pos.enabled = true;
         pos.Reset();
     }
