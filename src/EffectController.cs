@@ -154,11 +154,8 @@ public class EffectController : MonoBehaviour
 	/// </summary>
 	private void InitTable(string id)
 	{
-		if (null == commonEffect_)
+		if (null != commonEffect_)
 		{
-			return;
-		}
-
 		// common_effect
 		foreach (EffectData effect in commonEffect_.effectList)
 		{
@@ -184,6 +181,7 @@ public class EffectController : MonoBehaviour
 					}				
 				}
 			}
+		}
 		}
 
 		// 개별 이펙트
