@@ -202,7 +202,7 @@ public class EnhancePointProgress : MonoBehaviour
 			// 레벨 변경 - 올림
 			else if (mProgressPoint >= mMaxPoint)
 			{
-				if (mChangeLevel <= CharacterDataManager.MAX_ENCHANT_LEVEL)
+				if (mChangeLevel < CharacterDataManager.MAX_ENCHANT_LEVEL)
 				{
 					enhanceRankIconArr[mChangeLevel].On();		
 					mChangeLevel++;
