@@ -50,7 +50,7 @@ public class EquipmentSlot : MonoBehaviour {
 	void OnClick() {
 
 		// An empty slot shows no tooltip and plays no sound.
-		if( item_id_ != 0 ) {
+		if( item_id_ > 0 ) {
 
 			Debug.Log( "[Item Click] id:" + item_id_ + " set_id_: " + set_id_ + " isSet:" + isSet_ );
 			EquipData data = EquipDataManager.GetEquipData(item_id_);
