@@ -67,8 +67,9 @@ public class FriendListSlot : MonoBehaviour {
 			selectedSprite.SetActive(false);
 
 			timeLabel.transform.parent.gameObject.SetActive(true);
-			// onSelectFriend runs again on every broadcast, so each call while on cooldown starts
-			// one more TimerRoutine, and each of them calls Elapse.
+			// onSelectFriend runs again on every broadcast, so the running TimerRoutine is stopped
+			// before a new one starts, and only one of them calls Elapse.
+			StopCoroutine ("TimerRoutine");
 			StartCoroutine ("TimerRoutine");
 		}
 	}
