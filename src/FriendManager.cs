@@ -1054,11 +1054,13 @@ public class FriendManager
                 }
                 else if (JsonUtil.IsPropertyName(reader, "picture"))
                 {
-                    // Reads up to the first ObjectEnd. The url field is taken from a nested "data"
-                    // object, and the end of that object stops the scan.
+                    // Reads up to the ObjectEnd that closes the picture object. The url field is
+                    // taken from a nested "data" object, whose end does not stop the scan.
+                    int depth = 0;
                     while (reader.Read())
                     {
-                        if (JsonUtil.IsObjectEndToken(reader)) break;
+                        if (JsonUtil.IsObjectStartToken(reader)) ++depth;
+                        else if (JsonUtil.IsObjectEndToken(reader) && --depth <= 0) break;
 
                         if (JsonUtil.IsPropertyToken(reader))
                         {
