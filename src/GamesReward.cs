@@ -79,6 +79,8 @@ public class GamesReward : MonoBehaviour
 					data.type = CommonUtil.ParseStrToIntArray(",", JsonUtil.GetValue(jsonReader));
 				} else if (JsonUtil.IsPropertyName(jsonReader, "qty")) {
 					data.qty = CommonUtil.ParseStrToIntArray(",", JsonUtil.GetValue(jsonReader));
+				} else if (JsonUtil.IsPropertyName(jsonReader, "extra")) {
+					data.extra = strDic.Get(JsonUtil.GetValue(jsonReader));
 				}
 			}
 		}
