@@ -427,6 +427,23 @@ public class GifDecoder
         }
     }
 
+    // Maps the n-th stored row of an interlaced image to its row in the final image.
+    static int InterlacedRow(int row, int height)
+    {
+        int[] starts = { 0, 4, 2, 1 };
+        int[] steps = { 8, 8, 4, 2 };
+        for (int p = 0; p < 4; p++)
+        {
+            int count = (height - starts[p] + steps[p] - 1) / steps[p];
+            if (row < count)
+            {
+                return starts[p] + row * steps[p];
+            }
+            row -= count;
+        }
+        return row;
+    }
+
     // make Texture
     static Texture2D GetTexture(byte[] pixel, Color32[] pallet, bool interlace_flag, int width, int height)
     {
@@ -435,7 +452,12 @@ public class GifDecoder
         {
             // GIF rows run top-down and texture rows run bottom-up, so the row is flipped. With
             // width 10 and height 4, i = 23 lands at x 3, y 1.
-            result.SetPixel(i % width, height - i / width - 1, pallet[pixel[i]]);
+            int row = i / width;
+            if (interlace_flag)
+            {
+                row = InterlacedRow(row, height);
+            }
+            result.SetPixel(i % width, height - row - 1, pallet[pixel[i]]);
         }
         // The SetPixel writes only take effect on the GPU copy after Apply.
         result.Apply();
