@@ -31,7 +31,7 @@ public class HonorChanging : MonoBehaviour
 		if (sendId == 0)
 			return;
 
-		// The popup text is refreshed once per choice; OnEnable sets the flag again.
+		// The popup text is refreshed once per choice; CheckData sets the flag again.
 		if (!popup_update_)
 			return;
 
@@ -78,6 +78,7 @@ public class HonorChanging : MonoBehaviour
 		if (honorNum [id - 1] <= FriendManager.instance.myData.honor) {
 			popupPanel.gameObject.SetActive(true);
 			sendId = id;
+			popup_update_ = true;
 		}
 		else {
 			this.gameObject.SetActive (false);
