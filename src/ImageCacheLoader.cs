@@ -28,7 +28,7 @@ public class ImageCacheLoader : SingletonMono<ImageCacheLoader>
 
     /// <summary>
     /// Only one receiver is kept. A later LoadImage call replaces it, and the first load to finish
-    /// sends the message and clears it.
+    /// that was not cancelled sends the message and clears it.
     /// </summary>
     private GameObject eventReceiver_ = null;
     private List<ImageDownloadData> loadingList_ = new List<ImageDownloadData>();
@@ -146,6 +146,11 @@ public class ImageCacheLoader : SingletonMono<ImageCacheLoader>
             // The entry is removed before any result check, so a later request for the same
             // texture and URL starts a new load.
             RemoveFromList(data);
+
+            if (data.isCanceled)
+            {
+                yield break;
+            }
             
             if (string.IsNullOrEmpty(www.error) && www.isDone && !data.isCanceled && null != data.texture)
             {
@@ -182,7 +187,7 @@ public class ImageCacheLoader : SingletonMono<ImageCacheLoader>
             }
             else
             {
-                // A failed, cancelled or texture-less load ends here.
+                // A failed or texture-less load ends here.
                 if (null != data.texture)
                 {
                     if (data.character > 0)
@@ -205,9 +210,9 @@ public class ImageCacheLoader : SingletonMono<ImageCacheLoader>
     {
         foreach (ImageDownloadData item in loadingList_)
         {
-            // Only the first entry for this texture is cancelled, because the loop breaks after
+            // Only the first live entry for this texture is cancelled, because the loop breaks after
             // it.
-            if (item.texture == data.texture)
+            if (!item.isCanceled && item.texture == data.texture)
             {
                 if (item.url == data.url)
                 {
