@@ -3,6 +3,7 @@ using System.Collections;
 using LitJson;
 using System.Text;
 using System.Reflection;
+using System.Globalization;
 
 public class JsonUtil {
     /// <summary>
@@ -153,6 +154,22 @@ public class JsonUtil {
 
     #region Object Serialize
 
+    private static string EscapeString(string val) {
+        StringBuilder escaped = new StringBuilder(val.Length);
+        foreach (char c in val) {
+            if ('"' == c || '\\' == c) {
+                escaped.Append('\\').Append(c);
+            }
+            else if (c < ' ') {
+                escaped.AppendFormat(CultureInfo.InvariantCulture, "\\u{0:x4}", (int)c);
+            }
+            else {
+                escaped.Append(c);
+            }
+        }
+        return escaped.ToString();
+    }
+
     private static FieldInfo FindField(FieldInfo[] fieldGroup, string fieldName) {
         for (int k = 0; k < fieldGroup.Length; ++k) {
             // The JSON name must match the field name exactly, case included.
@@ -207,7 +224,11 @@ public class JsonUtil {
                     }
                     else {
                         if (null != curField) {
-                            curField.SetValue(obj, reader.Value);
+                            object value = reader.Value;
+                            if (curField.FieldType.IsPrimitive && value is System.IConvertible) {
+                                value = System.Convert.ChangeType(value, curField.FieldType, CultureInfo.InvariantCulture);
+                            }
+                            curField.SetValue(obj, value);
                             curField = null;
                         }
 
@@ -296,8 +317,9 @@ public class JsonUtil {
     }
 
     /// <summary>
-    /// Writes one field as "name":value. Strings are written between quotes as they are. A failure
-    /// is logged along with the text built so far, and the rest of the object is still written.
+    /// Writes one field as "name":value. Strings are written between quotes, with quotes, backslashes
+    /// and control characters escaped. A failure is logged along with the text built so far, and the
+    /// rest of the object is still written.
     /// </summary>
     private static void MakeString(FieldInfo field, object obj, StringBuilder sb) {
         if (null == field) {
@@ -306,7 +328,7 @@ public class JsonUtil {
 
         try {
             if (typeof(int) == field.FieldType || typeof(long) == field.FieldType || typeof(float) == field.FieldType || typeof(double) == field.FieldType) {
-                sb.AppendFormat("\"{0}\":{1}", field.Name, field.GetValue(obj));
+                sb.AppendFormat(CultureInfo.InvariantCulture, "\"{0}\":{1}", field.Name, field.GetValue(obj));
             }
             else if (typeof(string) == field.FieldType) {
                 string val = field.GetValue(obj) as string;
@@ -314,7 +336,7 @@ public class JsonUtil {
                     // A null string is written as "".
                     val = string.Empty;
                 }
-                sb.AppendFormat("\"{0}\":\"{1}\"", field.Name, val);
+                sb.AppendFormat("\"{0}\":\"{1}\"", field.Name, EscapeString(val));
             }
             else if (typeof(bool) == field.FieldType) {
                 sb.AppendFormat("\"{0}\":{1}", field.Name, (bool)field.GetValue(obj) ? "true" : "false");
