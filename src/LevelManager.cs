@@ -340,14 +340,18 @@ public class LevelManager : MonoBehaviour {
                 }
                 else
                 {
-                    // While time is paused the clear is skipped and retried next frame, but
-                    // isOpenDoor is already set, so the early return above stops that retry.
+                    // While time is paused the clear is skipped and retried next frame, so the
+                    // flags set above are put back first.
                     if(Time.timeScale <= 0f)
                     {
+                        isOpenDoor = false;
+                        updateEnabled_ = true;
                         return;
                     }
                     if(null == PlayerTargetCamera.instance)
                     {
+                        isOpenDoor = false;
+                        updateEnabled_ = true;
                         return;
                     }
                     updateEnabled_ = false;
