@@ -10,6 +10,8 @@ public class LevelManager_Boss : LevelManager {
 
 	private CSecureVar<float> _elpasedPlayTime = new CSecureVar<float>(0);
 
+	private bool _allMonsterDeadRoutineStarted = false;
+
 	public LevelManager_Boss () {}
 
 	public float ElapsedPlayTime { get { return _elpasedPlayTime.Get(); } }
@@ -42,7 +44,8 @@ public class LevelManager_Boss : LevelManager {
 				LevelRoundData.instance.StartMobRegen();
 				GimmickManager.instance.DestroyAllGimmick();
 			}
-			else {
+			else if (_allMonsterDeadRoutineStarted == false) {
+				_allMonsterDeadRoutineStarted = true;
 				StartCoroutine("AllMonsterDeadRoutine");
 			}
 		}
