@@ -49,6 +49,7 @@ public class LevelManager_PvP : LevelManager {
 		// Three knockouts on either side or an expired clock ends the match; it returns early
 		// every frame after that.
 		if ((pvpDeadCount >= 3) || (enemyDeadCount >= 3) || (endTimer <= 0)) {
+			if (isGameOver_) return;
 			isGameOver_ = true;
 			// An expired clock is a draw even when the knockout difference is nonzero.
 			if ((endTimer <= 0) || (GetResult () == 0))
