@@ -652,11 +652,12 @@ public class LevelResultUIPanel : MonoBehaviour
 	void ExitGame()
 	{
         // During these tutorials the behaviour is reset to None and the friend list is requested,
-        // and then the checks below still run, so the flow can start twice.
+        // and the checks below are skipped.
         if (FriendManager.instance.IsTutorialPlaying(TUTORIAL_STEP.PVP_INFO)
             || FriendManager.instance.IsTutorialPlaying(TUTORIAL_STEP.STAGE_1_1))
         {
             MoveToLobby();
+            return;
         }
 
 		// The stage tutorial returns to the title scene instead of the lobby.
