@@ -332,11 +332,12 @@ public class LevelRoundData : MonoBehaviour
             trigStateTable_.ContainsKey(mobregenData.trigger) &&
             trigStateTable_[mobregenData.trigger] != 0)
         {
+            ReleaseWaitCounts(regenData);
             yield break;
         }
 
-        // Spawns are dropped while updates are disabled. In that case the wait counters below are
-        // not decremented either.
+        // Spawns are dropped while updates are disabled. In that case the wait counters are still
+        // decremented.
         if (LevelManager.instance.IsUpdateEnabled())
         {
             int[] patrolPoints = GetPatrolPoints(regenData.regenPoint);
@@ -407,6 +408,30 @@ public class LevelRoundData : MonoBehaviour
             {
                 effect.Play();
             }
+        }
+        else
+        {
+            ReleaseWaitCounts(regenData);
+        }
+    }
+
+    private void ReleaseWaitCounts(MobRegenData regenData)
+    {
+        if (regenData.trigMaster != -1)
+        {
+            waitTrigMasterCount_[regenData.trigMaster]--;
+        }
+        if (regenData.isKeyMob)
+        {
+            waitKeyMonsterCount_--;
+        }
+        if (regenData.gateNo != -1)
+        {
+            waitGateKeeperCount_[regenData.gateNo]--;
+        }
+        if (regenData.switchNo != -1)
+        {
+            waitSwitchKeeperCount_[regenData.switchNo]--;
         }
     }
 
