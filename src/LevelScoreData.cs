@@ -85,8 +85,8 @@ public class LevelScoreData : System.IDisposable
 	}
 
 	/// <summary>
-	/// The finalizer also clears the static instance, but while instance refers to this object it
-	/// stays reachable, so this only runs after something else has replaced or cleared instance.
+	/// The finalizer only clears the static instance if it refers to this object, but while it does
+	/// this object stays reachable, so this only runs after something else has replaced or cleared instance.
 	/// </summary>
 	~LevelScoreData()
 	{
@@ -95,7 +95,10 @@ public class LevelScoreData : System.IDisposable
 
 	public void Dispose()
 	{
-		instance = null;
+		if (instance == this)
+		{
+			instance = null;
+		}
 		System.GC.SuppressFinalize(this);
 	}
 
