@@ -614,7 +614,7 @@ public class LevelUIManager : MonoBehaviour
 	public void ShowChangeBossPhase(string messageID)
 	{
 		NGUITools.SetActive(changeBossPhasePanel.gameObject, true);
-		changeBossPhasePanel.Show(Localization.Localize("CHAT12"));
+		changeBossPhasePanel.Show(Localization.Localize(messageID));
 	}
 
 	public void ShowPVPRoundPanel()
