@@ -161,8 +161,8 @@ public class LinkDevicePopup : MonoBehaviour {
 		sendStep2.SetActive(true);
 
 		// mStartCountTime is nonzero only after leaving the key step via Prev or Cancel; zero
-		// means no key is pending.
-		if (mStartCountTime > 0.0f)
+		// or an empty mTempKey means no key is pending.
+		if (mStartCountTime > 0.0f && mTempKey != string.Empty)
 		{
 			limitTimeSecond -= (int)(Time.time - mStartCountTime);
 			if (limitTimeSecond > 0)
@@ -175,12 +175,14 @@ public class LinkDevicePopup : MonoBehaviour {
 			{
 				// Expired key: restore the full two minutes before requesting a replacement.
 				limitTimeSecond = 120;
+				mTempKey = string.Empty;
 				LinkDeviceByTempKeyChange();
 				uiLabelTempKeyLimitTime.text = TimerManager.GetTimeString(limitTimeSecond);
 			}
 		}
 		else
 		{
+			mTempKey = string.Empty;
 			LinkDeviceByTempKeyChange();
 			uiLabelTempKeyLimitTime.text = TimerManager.GetTimeString(limitTimeSecond);			
 		}
@@ -368,14 +370,14 @@ public class LinkDevicePopup : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Back key acts as Prev while there is a step to return to, and closes the popup
-		// otherwise.
+		// otherwise while Close is enabled.
 		if (CommonUtil.IsBackKeyPressed(gameObject))
 		{
 			if (uiButtonPrev.isEnabled)
 			{
 				OnClickPrev();
 			}
-			else
+			else if (uiButtonClose.isEnabled)
 			{	
 				OnClickCancel();
 			}
