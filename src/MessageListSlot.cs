@@ -61,7 +61,7 @@ public class MessageListSlot : MonoBehaviour
 			}
 			break;
 		case (int)SEND_TYPE.FRIEND:
-			msgText = string.Format(msgText, GetName(), Localization.Localize("MESSAGE" + data.msg_type));	
+			msgText = string.Format(msgText, GetName().Replace("{", "{{").Replace("}", "}}"), Localization.Localize("MESSAGE" + data.msg_type));	
 			iconSprite.gameObject.SetActive(true);
 			iconSprite.spriteName = data.send_ctype.ToString();
 			break;
@@ -101,6 +101,10 @@ public class MessageListSlot : MonoBehaviour
 			else if(data.msg_type == (int)REWARD_TYPE.EQUIPMENT)
 			{
 				msgText = string.Format(msgText, EquipDataManager.GetEquipName(data.msg_value));
+			}
+			else
+			{
+				msgText = string.Format(msgText, Localization.Localize("MESSAGE" + data.msg_type));
 			}
 			iconSprite.gameObject.SetActive(false);
 			// Passes the reward type with value 0 and gives msg_value as a separate argument,
