@@ -66,6 +66,8 @@ public class MissionListSlot : MonoBehaviour
 		
 		if (!data.is_buy_accumulate_event)
 		{
+			rewardCommon.SetActive(true);
+			rewardBuyEvent.SetActive(false);
 			UpdateRewardUI();
 		}
 		else
@@ -226,6 +228,11 @@ public class MissionListSlot : MonoBehaviour
 			rewardCharacterSprite.gameObject.SetActive(true);
 			sprite = rewardCharacterSprite;
 		}
+		else
+		{
+			rewardSprite.gameObject.SetActive(true);
+			rewardCharacterSprite.gameObject.SetActive(false);
+		}
 		
 		CommonUtil.SetSprite(sprite, spriteName, scale );
 	}
@@ -254,6 +261,8 @@ public class MissionListSlot : MonoBehaviour
 		}
 		else
 		{
+			eventGoldAmountLabel.gameObject.SetActive(true);
+			eventGoldSprite.gameObject.SetActive(true);
 			eventGoldAmountLabel.text = CommonUtil.GetNumFromLanguage(data.reward_qty_2);
 		}
 

@@ -257,6 +257,8 @@ public class ManageTests
 				slot.accomplishLabel = Add<UILabel>(list.prefab);
 				slot.accomplishObject = TestHost.Child(list.prefab, "Accomplished");
 				slot.rewardYObject = TestHost.Child(list.prefab, "Rewarded");
+				slot.rewardCommon = TestHost.Child(list.prefab, "RewardCommon");
+				slot.rewardBuyEvent = TestHost.Child(list.prefab, "RewardBuyEvent");
 				slot.rewardObject = Enumerable.Range(0, 5).Select(i => Add<UILabel>(list.prefab).gameObject).ToArray();
 				slot.rewardSprite = Sprite(list.prefab);
 				slot.rewardCharacterSprite = Sprite(list.prefab);
