@@ -132,7 +132,10 @@ public class NoticePanel : MonoBehaviour
 
                 // Keeps the image's aspect ratio at a width of 1520; e.g. an 800x400 image gets a
                 // Y scale of 760.
-                CommonUtil.SetLocalScaleY(t.gameObject, 1520 * www.texture.height / www.texture.width);
+                if (tex != null)
+                {
+                    CommonUtil.SetLocalScaleY(t.gameObject, 1520 * tex.height / tex.width);
+                }
             }
         }
         www.Dispose();
