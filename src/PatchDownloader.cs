@@ -198,6 +198,7 @@ public class PatchDownloader : IDisposable
 				{
 					readCount++;
 					ch = reader.ReadChar();
+					retry = 0;
 				}
 				catch (Exception e)
 				{
@@ -208,10 +209,7 @@ public class PatchDownloader : IDisposable
 						break;
 					}
 					Thread.Sleep(100);
-				}
-				finally
-				{
-					retry = 0;
+					continue;
 				}
 
 				if (ch == '\r')
@@ -249,10 +247,6 @@ public class PatchDownloader : IDisposable
 						break;
 					}
 					Thread.Sleep(100);
-				}
-				finally
-				{
-					retry = 0;
 				}
 			}
 
@@ -354,6 +348,7 @@ public class PatchDownloader : IDisposable
 							break;
 						}
 					}
+					retry = 0;
 				}
 				catch (Exception e)
 				{
@@ -371,10 +366,6 @@ public class PatchDownloader : IDisposable
 						break;
 					}
 					Thread.Sleep(100);
-				}
-				finally
-				{
-					retry = 0;
 				}
 			}
 
