@@ -245,6 +245,7 @@ public class PatchSystem : SingletonMono_DestoryType<PatchSystem>
 	private IEnumerator WaitPatchProcess()
 	{
 		downloader = new PatchDownloader(AssetBundleMgr.GetBundleLocalPath(), GetBundlePath());
+		PatchDownloader current = downloader;
 		patchThread = new System.Threading.Thread(downloader.Do);
 		downloader.SetFileList(fileList_);
 		ProgressUI.instance.Show();
@@ -313,8 +314,11 @@ public class PatchSystem : SingletonMono_DestoryType<PatchSystem>
 				Load();
 			}
 		}
-		downloader.Dispose();
-		downloader = null;
+		current.Dispose();
+		if (downloader == current)
+		{
+			downloader = null;
+		}
 	}
 
 	void OnRetry()
