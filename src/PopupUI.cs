@@ -171,6 +171,10 @@ public class PopupUI : MonoBehaviour
 	/// </summary>
 	public void ShowTimer(string format, int remainTime, GameObject eventReceiver = null, string methodName = "")
 	{
+		if (rootCamera.gameObject.activeSelf)
+		{
+			return;
+		}
 		ShowPopup(string.Empty, 0f, false, eventReceiver, methodName);
 		formatText_ = format;
 		UIButton component = okButton.GetComponent<UIButton>();
@@ -205,6 +209,12 @@ public class PopupUI : MonoBehaviour
 		{
 			EnableCollision(true);
 			rootCamera.gameObject.SetActive(false);
+			StopAllCoroutines();
+			UIButton button = okButton.GetComponent<UIButton>();
+			if (null != button)
+			{
+				button.isEnabled = true;
+			}
 		}
 	}
 

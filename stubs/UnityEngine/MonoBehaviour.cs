@@ -14,6 +14,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName) { return Messages.StartCoroutine(this, methodName, null, false); }
 		public Coroutine StartCoroutine(string methodName, object value) { return Messages.StartCoroutine(this, methodName, value, true); }
 		public void StopCoroutine(string methodName) { Coroutine.Stop(this, c => c.m_Method == methodName); }
+		public void StopAllCoroutines() { Coroutine.Stop(this, c => true); }
 
 		// Invoke runs on scaled time, from the frame after the call on.
 		public void Invoke(string methodName, float time) { Invoker.Add(this, methodName, time); }
