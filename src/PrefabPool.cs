@@ -42,7 +42,8 @@ public class PrefabPool : SingletonMono_DestoryType<PrefabPool>
 		
 		public void Collect(GameObject obj)
 		{
-			// Collecting the same object twice adds it to the idle list twice.
+			// An object that is already idle is not added to the idle list again.
+			if(deactivatedPool_.Contains(obj)) return;
 			activatedPool_.Remove(obj);
 			ResetObject(obj);
 		}
