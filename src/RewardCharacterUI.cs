@@ -121,6 +121,7 @@ public class RewardCharacterUI : MonoBehaviour
     /// instance keeps the previous draw's type.
     /// </summary>
     public static void ShowCharacterBuy(int[] character_list, string title, string desc) {
+        instance.isGacha_ = true;
         instance.rebuy_ = false;
         instance.characterList_.Clear();
         instance.characterList_.AddRange(character_list);
