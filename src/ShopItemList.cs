@@ -573,7 +573,8 @@ public class ShopItemList : MonoBehaviour {
 	}
 
 	void OnBuyKey() {
-		OpenTab(4);
+		this.tabIdx_ = -1;
+		ClickTab((SHOP_TAB)4);
 	}
 
 	/// <summary>
