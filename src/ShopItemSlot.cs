@@ -147,7 +147,10 @@ public class ShopItemSlot : MonoBehaviour
         iconTexture.mainTexture = tex;
         iconTexture.alphaTexture = (AssetBundleLoader.Load("ui/shopItem/" + data_.icon + "_alpha.png", typeof(Texture)) as Texture);
         // The icon is scaled to the texture's pixel size; a missing texture leaves tex null here.
-        iconTexture.transform.localScale = new Vector3(tex.width, tex.height, 1);
+        if (tex != null)
+        {
+            iconTexture.transform.localScale = new Vector3(tex.width, tex.height, 1);
+        }
     }
 
     /// <summary>
