@@ -187,13 +187,14 @@ public class StageResultRewardMain : MonoBehaviour {
 		// The ending clip is picked by reward count, for example three rewards play "end03"; a
 		// count with no matching clip has no ending to play.
 		AnimationClip endClip = dice.animation.GetClip("end0" + mDataList.Count);
-		dice.animation.Play(endClip.name);
+		if (endClip != null)
+			dice.animation.Play(endClip.name);
 
 		AudioManager.PlaySFX("dice_01");
 
 		// Continues 0.3 s before the clip ends so the burst effect overlaps the last frames of the
 		// roll.
-		yield return new WaitForSeconds(endClip.length - 0.3f);
+		yield return new WaitForSeconds(endClip != null ? endClip.length - 0.3f : 0f);
 		
 		RenderSettings.ambientLight = mAmbientLight;
 		diceCamera.camera.depth = 2f;
