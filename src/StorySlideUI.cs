@@ -109,6 +109,7 @@ public class StorySlideUI : MonoBehaviour
 	*/
 	private void LoadPatchStoryData()
 	{ 
+		storyData.Clear();
 		int id = 0;
 		string story = string.Empty;
 		JsonReader reader = new JsonReader(storyText.text);
@@ -132,6 +133,7 @@ public class StorySlideUI : MonoBehaviour
 			else if(JsonUtil.IsObjectEndToken(reader) && !string.IsNullOrEmpty(story))
 			{
 				storyData.Add(id, story);
+				story = string.Empty;
 			}
 		}
 	}
