@@ -40,17 +40,17 @@ public class BuffData : BuffData2
 
 	public BuffData() {}
 	/// <summary>
-	/// Copies from the base class fields of the source, so passing a BuffData reads its hidden base
-	/// values, not the protected ones.
+	/// Copies from the source; when the source is a BuffData, its protected values are read.
 	/// </summary>
 	public BuffData( BuffData2 buffdata )
 	{
-		type = buffdata.type;
-		time = buffdata.time;
-		tick = buffdata.tick;
-		param1 = buffdata.param1;
-		param2 = buffdata.param2;
-		maintainTag = buffdata.maintainTag;
+		BuffData src = buffdata as BuffData;
+		type = src != null ? src.type : buffdata.type;
+		time = src != null ? src.time : buffdata.time;
+		tick = src != null ? src.tick : buffdata.tick;
+		param1 = src != null ? src.param1 : buffdata.param1;
+		param2 = src != null ? src.param2 : buffdata.param2;
+		maintainTag = src != null ? src.maintainTag : buffdata.maintainTag;
 	}
 
 	public new BuffType type
