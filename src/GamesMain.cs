@@ -467,6 +467,10 @@ public class GamesMain : MonoBehaviour
 		// rows in rank order.
 		rankList.Sort(SortFunctionByRank);
 		
+		if( requestState_ == 2 && rankList.Count == 0 && cur_page_ > 1 ) {
+			cur_page_--;
+		}
+		
 		this.rankList.SendMessage("UpdateList", rankList);
 		
 		// ranking

@@ -231,6 +231,10 @@ public class SurvivorMain : MonoBehaviour {
 			}
 		}
 		
+		if (2 == requestState_ && 0 == rankListData.Count && cur_page_ > 1) {
+			cur_page_--;
+		}
+		
 		survivorRankList.SendMessage("UpdateList", rankListData);
 		
 		if (1 == requestState_) { // first page
