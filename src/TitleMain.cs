@@ -1130,6 +1130,11 @@ public class TitleMain : MonoBehaviour
 
 	private void ClickRandomName()
 	{
+		if (randomNicknames == null || randomNicknames.Length == 0)
+		{
+			return;
+		}
+
 		while (true)
 		{
 			// Adding selectedRandomNickname+1 before the modulo shifts the pick away from the last
