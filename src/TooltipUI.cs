@@ -73,6 +73,7 @@ public class TooltipUI : MonoBehaviour {
 		instance.setTitleLabel.text = string.Empty;
 		instance.setDescLabel.text = string.Empty;
 		instance.timeout_ = timeout;
+		instance.StopCoroutine("TimeoutRoutine");
 		instance.x_ = x;
 		instance.y_ = y;
 		instance.iconSize_ = iconSize;
@@ -91,6 +92,7 @@ public class TooltipUI : MonoBehaviour {
 		instance.setTitleLabel.text = setTitle;
 		instance.setDescLabel.text = setDesc;
 		instance.timeout_ = timeout;
+		instance.StopCoroutine("TimeoutRoutine");
 		instance.x_ = x;
 		instance.y_ = y;
 		instance.iconSize_ = iconSize;
@@ -129,6 +131,7 @@ public class TooltipUI : MonoBehaviour {
 	/// </summary>
 	public static void ShowBubble(string desc, float x, float y) {
 		instance.gameObject.SetActive(true);
+		instance.StopCoroutine("TimeoutRoutine");
 		instance.darkObj.SetActive(false);
 		instance.lightObj.SetActive(true);
 		
@@ -179,7 +182,7 @@ public class TooltipUI : MonoBehaviour {
 		// The set labels are stacked under the description with 20-unit gaps. An empty label
 		// measures zero, so it only adds the gap.
 		setTitleLabel.transform.localPosition = new Vector3(descLabel.transform.localPosition.x, descLabel.transform.localPosition.y - texts[0].y - 20f, 0f);
-		setDescLabel.transform.localPosition = new Vector3(setTitleLabel.transform.localPosition.x, setTitleLabel.transform.localPosition.y - texts[2].y - 20f, 0f);
+		setDescLabel.transform.localPosition = new Vector3(setTitleLabel.transform.localPosition.x, setTitleLabel.transform.localPosition.y - texts[3].y - 20f, 0f);
 		//backSprite 세팅
 		float longestTextX = texts[0].x;
 		float longestTextYGap = 0f;
