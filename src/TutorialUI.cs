@@ -714,8 +714,6 @@ public class TutorialUI : MonoBehaviour
     // ver 11 - create character tutorial. 실전 게임 모드로 들어가는 동작을 코드로 대신 실행해준다.
     private void MoveToGameMode()
     {
-        Next();
-        
         MoveToLobby();
 
         LobbySceneBase.instance.SwitchScene(LobbyScene.GameMode);
