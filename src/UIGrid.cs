@@ -194,7 +194,7 @@ public class UIGrid : MonoBehaviour
 				{
 					depth = child.localPosition.z;
 					child.localPosition = (arrangement == Arrangement.Horizontal) ?
-						new Vector3(prev, -cellHeight * y, depth) :
+						new Vector3(prev, -cellHeight * x, depth) :
 						new Vector3(cellWidth * x, prev, depth);
 
 					// With maxPerLine 0 each item moves one cell along a single line; cellWidth
@@ -226,7 +226,11 @@ public class UIGrid : MonoBehaviour
 					}
 					else if (++x >= maxPerLine && maxPerLine > 0)
 					{
-						if (!reverseY)
+						if (arrangement == Arrangement.Horizontal)
+						{
+							prev += reverseY ? -cellWidth : cellWidth;
+						}
+						else if (!reverseY)
 						{
 							prev -= cellHeight;
 						}
@@ -520,7 +524,7 @@ public class UIGrid : MonoBehaviour
 			diff -= clip.z;
 			if (diff > 0f)
 			{
-				return panelInitialPos_.x / -diff;
+				return clip.x / -diff;
 			}
 			else return 0f;
 		}
