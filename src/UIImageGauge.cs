@@ -50,7 +50,7 @@ public class UIImageGauge : MonoBehaviour {
 			x = 0;
 		}
 
-		// Background copies from a previous call are destroyed but not removed from the list
+		// Background copies from a previous call are destroyed and removed from the list
 		// before new ones are added.
 		if (copyBgRender) {
 			if (null == disabledList_) {
@@ -60,6 +60,7 @@ public class UIImageGauge : MonoBehaviour {
 				for (int i = 0; i < disabledList_.Count; i++) {
 					NGUITools.Destroy(disabledList_[i].gameObject);
 				}
+				disabledList_.Clear();
 			}
 		}
 
