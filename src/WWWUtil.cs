@@ -308,17 +308,21 @@ public class WWWUtil : MonoBehaviour
     /// <param name="text">Text.</param>
     private void onSuccessCache(string text)
     {
-        if (!cacheTable_.ContainsKey(cachePacketData_.url))
-        {
-            cacheTable_.Add(cachePacketData_.url, new CacheData());
-        }
-
         Debug.Log(text);
 
-        CacheData cachedData = cacheTable_[cachePacketData_.url];
-        cachedData.text = text;
-        cachedData.timeStamp = Time.realtimeSinceStartup;
-        cachedData.timeOut = cacheTimeout_;
+        // An empty reply (invalid-key) is passed on but not stored, so the next read asks the server again.
+        if (!string.IsNullOrEmpty(text))
+        {
+            if (!cacheTable_.ContainsKey(cachePacketData_.url))
+            {
+                cacheTable_.Add(cachePacketData_.url, new CacheData());
+            }
+
+            CacheData cachedData = cacheTable_[cachePacketData_.url];
+            cachedData.text = text;
+            cachedData.timeStamp = Time.realtimeSinceStartup;
+            cachedData.timeOut = cacheTimeout_;
+        }
 
         if (null != cachePacketData_.receiver)
         {
