@@ -81,6 +81,33 @@ public class GameModeTests
 	}
 
 	[Fact]
+	public void PvPStartWithoutLifeSendsToTheCashShopWhenCashIsShortOfThePvPCostNotTheNewbieCost()
+	{
+		int pvpCost = CommonData.pvpStartCrystal, newbieCost = CommonData.newbiepvpStartCrystal;
+		using (server = new TestGameServer())
+			try
+			{
+				Ready(101, "pvpstart", "{\"err\":0}");
+				CommonData.ParseData(new LitJson.JsonReader("[{\"pvpStartCrystal\":10,\"newbiepvpStartCrystal\":1}]")); // the server file's common_data
+				MyData me = FriendManager.instance.myData;
+				me.pvp_life = 0;
+				me.cash = 5;
+				me.slot2csn = 2; me.slot3csn = 3;
+				Click();
+				Assert.Equal("LOBBY19", PopupUI.instance.msgLabel.text);
+				PopupUI.instance.SendMessage("onPressOk");
+				TestHost.Run(0.2f);
+				Assert.True(PopupUI.instance.rootCamera.gameObject.activeSelf);
+				Assert.Equal("SHOP3", PopupUI.instance.msgLabel.text);
+				Assert.Empty(server.Seen());
+			}
+			finally
+			{
+				CommonData.ParseData(new LitJson.JsonReader("[{\"pvpStartCrystal\":" + pvpCost + ",\"newbiepvpStartCrystal\":" + newbieCost + "}]"));
+			}
+	}
+
+	[Fact]
 	public void SurvivalLastRoundEndAsksForTheNextAreaAndWithoutOneTheRunIsReportedAndScored()
 	{
 		using (server = new TestGameServer())
@@ -122,6 +149,8 @@ public class GameModeTests
 			BossLevelResultPanel boss = result.bossResultPanel;
 			Assert.Equal(new[] { "4,000", "12,000", "3", "00:01" }, new[] { boss._gamePoint, boss._totalPoint, boss._totalPlayCount, boss._playTime }.Select(l => l.text));
 			Assert.Equal(12000, FriendManager.instance.myData.boss_score);
+			TestHost.Run(2f);
+			Assert.Equal("2,000", LevelUIManager.instance.scoreLabel.text); // the final round's bonus, once
 		}
 	}
 
@@ -148,6 +177,12 @@ public class GameModeTests
 		level.AddEnemyDeadCount();
 		TestHost.Run(0.1f);
 		Assert.True(LevelUIManager.instance.levelClear.gameObject.activeSelf);
+		Assert.True(LevelScoreData.instance.isCleared);
+
+		// Fighters still engaged after the end can knock out more; the result stays as sent.
+		for (int i = 0; i < 3; i++)
+			level.AddPvPDeadCount();
+		TestHost.Run(0.1f);
 		Assert.True(LevelScoreData.instance.isCleared);
 	}
 
