@@ -24,6 +24,23 @@ public class FrameLoopTests
 	}
 
 	[Fact]
+	public void TimerPopupClosedWithTheBackKeyStopsItsCountdownAndFreesOk()
+	{
+		TestHost.Reset();
+		TestHost.UiPrefabs();
+		PopupUI popup = PopupUI.instance;
+		UIButton ok = popup.okButton.AddComponent<UIButton>();
+
+		popup.ShowTimer("wait {0}", 3);
+		TestHost.Run(1f);
+		popup.SendMessage("onPressCancel"); // the back key's route
+		popup.ShowOk("hello");
+		Assert.True(ok.isEnabled);
+		TestHost.Run(3f);
+		Assert.Equal("hello", popup.msgLabel.text);
+	}
+
+	[Fact]
 	public void RecyclingListFillsOnlyTheRowsInsideThePanelClipAndRefillsThemOnScroll()
 	{
 		TestHost.Reset();

@@ -287,6 +287,36 @@ public class StagePlayTests
 			Assert.Equal(new[] { 4, 900 - 100, 80, 10102, 120 }, new[] { me.life, me.coin, me.character_list[0].exp, me.stage, LevelScoreData.instance.coin }); // coin read net of the auto-play item
 			Assert.Equal(LobbyEnterBehavior.Dungeon, SharedData.lobbyEnterBehavior);
 			Assert.DoesNotContain("[Exception]", TestHost.Log.ToString());
+
+			// The dice has no ending clip for one reward: a tap on it still brings the result with the reward.
+			TestHost.Run(1.1f);
+			result.stageRewardPanel.SendMessage("ClickDice");
+			Assert.True(TestHost.RunUntil(() => result.clearedResult.gameObject.activeSelf), TestHost.Log.ToString());
+			Assert.Equal("50", result.clearedResult.rewardItems[0].rewardItem.coinLabel.text);
+			Assert.DoesNotContain("[Exception]", TestHost.Log.ToString());
+		}
+	}
+
+	[Fact]
+	public void FinalMapClearedAsTheGamePausesComesOnceItResumes()
+	{
+		using (TestGameServer server = new TestGameServer())
+		{
+			Begin(10102);
+			server.Replies["startgame"] = "{\"err\":0,\"gamekey\":\"K2\",\"life\":4,\"coin\":700,\"now\":1000,\"lifecharge\":1300}";
+			SharedData.SetItemInfo(ONESHOT_ITEM_TYPE.AUTOPLAY, true);
+			Battle();
+			TestHost.WriteResource("text/level/10102.txt", "[{\"level\":\"nature_1\",\"detail\":[{\"round\":[{\"mobs\":[{\"mob\":\"501\",\"point\":\"1-2\",\"keymob\":true,\"firstattack\":true,\"sight\":8}]}]}]}]");
+			TestHost.UnitPrefabs("slime", "_MobAI", "Patrol");
+
+			new GameObject("StartButton").AddComponent<ClickStartGame>().SendMessage("OnClick");
+			// The pause comes on the frame the key monster falls, before the level has seen it.
+			Assert.True(TestHost.RunUntil(() => LevelManager.instance?.GetMonsterAIList()?.Length > 0 && LevelManager.instance.GetMonsterAIList()[0].IsDead()), TestHost.Log.ToString());
+			LevelUIManager.instance.PauseGame(true);
+			TestHost.Run(0.1f);
+			Assert.False(LevelScoreData.instance.isCleared);
+			LevelUIManager.instance.PauseGame(false);
+			Assert.True(TestHost.RunUntil(() => LevelScoreData.instance.isCleared), TestHost.Log.ToString());
 		}
 	}
 
@@ -514,14 +544,25 @@ public class StagePlayTests
 		panel.bestTexture = Add<UISprite>(go);
 		panel.bossResultPanel = Add<BossLevelResultPanel>(go);
 		panel._HUDCamera = Add<UICamera>(go);
-		panel.clearedResult = Add<StageResult>(go);
+		StageResult cleared = panel.clearedResult = TestHost.Build<StageResult>("Cleared", null, go);
+		cleared.characterSlots = new[] { TestHost.Build<StageResultCharacterSlot>("Slot1", null, cleared.gameObject), TestHost.Build<StageResultCharacterSlot>("Slot2", null, cleared.gameObject) };
+		StageResultCharacterInfo shown = TestHost.Build<StageResultCharacterInfo>("Reward", null, cleared.gameObject);
+		shown.rewardItem = TestHost.Build<StageResultRewardItem>("Item", null, shown.gameObject);
+		cleared.rewardItems = new[] { shown };
 		panel.failedResult = Add<StageResult>(go);
 		panel.clearedResult.gameObject.SetActive(false);
 		panel.failedResult.gameObject.SetActive(false);
 		StageResultRewardMain reward = panel.stageRewardPanel = Add<StageResultRewardMain>(go);
+		reward.resultPanel = panel;
+		reward.errorLabel = Add<UILabel>(reward.gameObject);
 		reward.diceCamera = Add<Camera>(reward.gameObject);
 		reward.dice = TestHost.Child(reward.gameObject, "Dice");
 		reward.dice.AddComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "start");
+		TestHost.Child(reward.dice, "Bone001");
+		reward.diceEffect = TestHost.Child(reward.gameObject, "DiceEffect");
+		reward.simpleRewardItem = TestHost.Build<StageResultRewardItem>("RewardItem", null).gameObject;
+		reward.simpleRewardItem.SetActive(true);
+		EngineHost.RegisterResource("test/RewardItem", reward.simpleRewardItem);
 		reward.uiSpriteTitle = Add<UISprite>(reward.gameObject);
 		go.SetActive(true);
 		return panel;
