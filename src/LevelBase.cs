@@ -44,7 +44,7 @@ public class LevelBase : UnityEngine.MonoBehaviour
 				UnityEngine.Object.DontDestroyOnLoad(array[i]);
 			}
 		}
-		int num = 0;
+		int slotIndex = 0;
 		bool isConnected = SharedData.isConnected;
 		// Before the stage tutorial is cleared on a connected session, a fixed two-character party
 		// and a placeholder friend are injected so the tutorial has known data.
@@ -72,7 +72,7 @@ public class LevelBase : UnityEngine.MonoBehaviour
 			data.armor_item_id = 0;
 			// Only the tutorial path fills slot 0 here; the counter is reset below, so the later
 			// slot2csn assignment overwrites the same slot.
-			SharedData.slot[num++].Set(2);
+			SharedData.slot[slotIndex++].Set(2);
 			FriendManager.instance.AddMyCharacter(data);
 			UserData userData = new UserData();
 			userData.level = 30;
@@ -86,21 +86,21 @@ public class LevelBase : UnityEngine.MonoBehaviour
 		SharedData.AddCharacter(FriendManager.instance.GetMyCharacterData(-1L));
 		// Party slots fill from index 0; with slot2csn unset, slot3csn lands in slot 0 instead of
 		// slot 1.
-		num = 0;
+		slotIndex = 0;
 		if (FriendManager.instance.myData.slot2csn > 0)
 		{
-			SharedData.slot[num++].Set(FriendManager.instance.myData.slot2csn);
+			SharedData.slot[slotIndex++].Set(FriendManager.instance.myData.slot2csn);
 			SharedData.AddCharacter(FriendManager.instance.GetMyCharacterData(FriendManager.instance.myData.slot2csn));
 		}
 		if (FriendManager.instance.myData.slot3csn > 0)
 		{
-			SharedData.slot[num].Set(FriendManager.instance.myData.slot3csn);
+			SharedData.slot[slotIndex].Set(FriendManager.instance.myData.slot3csn);
 			SharedData.AddCharacter(FriendManager.instance.GetMyCharacterData(FriendManager.instance.myData.slot3csn));
 		}
 		// Mode order matters: the tutorial check wins over any game mode, and any mode not listed
 		// falls through to the survival manager.
-		bool flag = FriendManager.instance.CheckTutorialCleared(TUTORIAL_STEP.STAGE);
-		if (!flag && SharedData.isConnected)
+		bool isStageTutorialCleared = FriendManager.instance.CheckTutorialCleared(TUTORIAL_STEP.STAGE);
+		if (!isStageTutorialCleared && SharedData.isConnected)
 		{
 			base.gameObject.AddComponent<LevelManager_Tutorial>();
 		}

@@ -28,7 +28,7 @@ public class LevelBase_pvp : UnityEngine.MonoBehaviour
 	{
 		// Enemy slot counter, kept apart from the player counter because the two sides fill
 		// separate slot arrays.
-		int num3 = 0;
+		int enemySlotIndex = 0;
 		LevelBase_pvp.instance = this;
 		this.scoreData = new LevelScoreData();
 		ConfigUI.ResetFrameRate();
@@ -42,42 +42,40 @@ public class LevelBase_pvp : UnityEngine.MonoBehaviour
 				UnityEngine.Object.DontDestroyOnLoad(array[i]);
 			}
 		}
-		int num = 0;
+		int playerSlotIndex = 0;
 		SharedData.myCsn = FriendManager.instance.myData.csn;
-		num = 0;
 		// Unlike the story stage, the main character is placed in a slot here too, so up to three
 		// player slots fill from index 0 with no gaps.
 		if (FriendManager.instance.myData.csn > 0)
 		{
-			SharedData.pvpSlot[num++].Set(FriendManager.instance.myData.csn);
+			SharedData.pvpSlot[playerSlotIndex++].Set(FriendManager.instance.myData.csn);
 			SharedData.AddCharacter(FriendManager.instance.GetMyCharacterData(FriendManager.instance.myData.csn));
 		}
 		if (FriendManager.instance.myData.slot2csn > 0)
 		{
-			SharedData.pvpSlot[num++].Set(FriendManager.instance.myData.slot2csn);
+			SharedData.pvpSlot[playerSlotIndex++].Set(FriendManager.instance.myData.slot2csn);
 			SharedData.AddCharacter(FriendManager.instance.GetMyCharacterData(FriendManager.instance.myData.slot2csn));
 		}
 		if (FriendManager.instance.myData.slot3csn > 0)
 		{
-			SharedData.pvpSlot[num].Set(FriendManager.instance.myData.slot3csn);
+			SharedData.pvpSlot[playerSlotIndex].Set(FriendManager.instance.myData.slot3csn);
 			SharedData.AddCharacter(FriendManager.instance.GetMyCharacterData(FriendManager.instance.myData.slot3csn));
 		}
-		num3 = 0;
 		// The opponent's party fills enemySlot the same way; a zero csn skips the slot and the
 		// next character moves up.
 		if (FriendManager.instance.enemyData.csn > 0)
 		{
-			SharedData.enemySlot[num3++].Set(FriendManager.instance.enemyData.csn);
+			SharedData.enemySlot[enemySlotIndex++].Set(FriendManager.instance.enemyData.csn);
 			SharedData.AddEnemy(FriendManager.instance.GetEnemyCharacterData(FriendManager.instance.enemyData.csn));
 		}
 		if (FriendManager.instance.enemyData.slot2csn > 0)
 		{
-			SharedData.enemySlot[num3++].Set(FriendManager.instance.enemyData.slot2csn);
+			SharedData.enemySlot[enemySlotIndex++].Set(FriendManager.instance.enemyData.slot2csn);
 			SharedData.AddEnemy(FriendManager.instance.GetEnemyCharacterData(FriendManager.instance.enemyData.slot2csn));
 		}
 		if (FriendManager.instance.enemyData.slot3csn > 0)
 		{
-			SharedData.enemySlot[num3].Set(FriendManager.instance.enemyData.slot3csn);
+			SharedData.enemySlot[enemySlotIndex].Set(FriendManager.instance.enemyData.slot3csn);
 			SharedData.AddEnemy(FriendManager.instance.GetEnemyCharacterData(FriendManager.instance.enemyData.slot3csn));
 		}
 		// This scene always runs the PvP manager, whatever the shared game mode says.
