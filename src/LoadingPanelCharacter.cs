@@ -60,8 +60,8 @@ public class LoadingPanelCharacter : LoadingPanelBase
 					int type=1;
 					string desc = string.Empty;
 					string bio = string.Empty;
-					// The property checks below test the current token, which is the id token
-					// itself, so they hold only if the reader points at those names here.
+					// Each property check below scans forward from the id value, so the fields are
+					// read in the order character, gettype, desc, bio.
 					if(index == JsonUtil.GetValueInt(reader))
 					{
 						if (JsonUtil.IsPropertyName(reader, "character"))

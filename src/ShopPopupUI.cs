@@ -158,9 +158,8 @@ public class ShopPopupUI : MonoBehaviour {
 	private bool LoadTabData(JsonReader reader, StringDictionary strDic) {
 		ShopItemData data;
 		
-		// A single ShopItemData is created and added on every ObjectEnd, so all list entries are
-		// the same object and hold the last item's values; fields missing from a later object keep
-		// the earlier object's values.
+		// One ShopItemData (a struct, so each Add stores a copy) is filled across the objects;
+		// fields missing from a later object keep the earlier object's values.
 		data = new ShopItemData();
 		
 		SHOP_SLOT_TYPE slotType = SHOP_SLOT_TYPE.NONE;

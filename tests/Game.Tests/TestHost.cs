@@ -47,7 +47,7 @@ public static class TestHost
 		foreach (KeyValuePair<FieldInfo, object> field in SharedDataStart)
 			field.Key.SetValue(null, field.Value);
 		SharedData.Reset();
-		// A round's score data left undisposed would, once finalized, clear the next test's instance.
+		// A round's score data left by a test ends, as its level's OnDestroy would end it.
 		if (LevelScoreData.instance != null)
 			LevelScoreData.instance.Dispose();
 	}
