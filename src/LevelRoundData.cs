@@ -374,27 +374,7 @@ public class LevelRoundData : MonoBehaviour
                 roundMobCount_++;
             }
 
-            if(regenData.trigMaster != -1)
-            {
-                // Each decrement matches an increment made in RegenMob. It reaches zero once every
-                // pending spawn of that kind has appeared.
-                waitTrigMasterCount_[regenData.trigMaster]--;
-            }
-
-            if(regenData.isKeyMob)
-            {
-                waitKeyMonsterCount_--;
-            }
-
-            if(regenData.gateNo != -1)
-            {
-                waitGateKeeperCount_[regenData.gateNo]--;
-            }
-
-            if(regenData.switchNo != -1)
-            {
-                waitSwitchKeeperCount_[regenData.switchNo]--;
-            }
+            ReleaseWaitCounts(regenData);
 
             CustomEffectComponent effect = regenPoint.GetComponentInChildren<CustomEffectComponent>();
             // Adds the spawn effect to the regen point the first time it is used, and reuses it
@@ -415,6 +395,8 @@ public class LevelRoundData : MonoBehaviour
         }
     }
 
+    // Each decrement matches an increment made in RegenMob. A count reaches zero once every pending
+    // spawn of that kind has appeared or been dropped.
     private void ReleaseWaitCounts(MobRegenData regenData)
     {
         if (regenData.trigMaster != -1)
