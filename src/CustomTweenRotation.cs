@@ -30,9 +30,9 @@ public class CustomTweenRotation : UITweener
 	/// Start the tweening operation.
 	/// </summary>
 
-	static public TweenRotation Begin (GameObject go, float duration, Quaternion rot)
+	static public CustomTweenRotation Begin (GameObject go, float duration, Quaternion rot)
 	{
-		TweenRotation comp = UITweener.Begin<TweenRotation>(go, duration);
+		CustomTweenRotation comp = UITweener.Begin<CustomTweenRotation>(go, duration);
 		comp.from = comp.rotation.eulerAngles;
 		comp.to = rot.eulerAngles;
 
