@@ -192,7 +192,7 @@ public class GameModeMain : MonoBehaviour {
 	{
 		SetBoss();
 		pvpDisabled.SetActive(!pvpOpened);
-		bossDisabled.SetActive(!bossUnlocked);
+		bossDisabled.SetActive(!bossUnlocked || !bossOpen);
 		if (pvpOpened)
 		{
 			// PVP needs theme 2 cleared even after it is opened; until then the lock is shown and

@@ -27,7 +27,7 @@ public class WWWUtil : MonoBehaviour
     static List<string> cacheRemoveList = new List<string>();
 
     /// <summary>
-    /// Holds the receiver of the CachedGet whose reply is pending. Every cache miss overwrites it.
+    /// Holds the receiver of the CachedGet whose reply is pending; its url is null when none is.
     /// </summary>
     WWWData cachePacketData_ = new WWWData();
     float cacheTimeout_ = 0;
@@ -257,6 +257,14 @@ public class WWWUtil : MonoBehaviour
         // through onSuccessCache and onFailCache on this object.
         if (!cacheTable_.ContainsKey(param))
         {
+            // While another miss waits for its reply, this one is sent uncached, straight to its
+            // receiver, so each reply reaches the caller that asked for it.
+            if (null != cachePacketData_.url)
+            {
+                Get(param, receiver, successMethod, failMethod);
+                return;
+            }
+
             cachePacketData_.url = param;
             cachePacketData_.receiver = receiver;
             cachePacketData_.successMethod = successMethod;
@@ -324,6 +332,8 @@ public class WWWUtil : MonoBehaviour
             cachedData.timeOut = cacheTimeout_;
         }
 
+        cachePacketData_.url = null;
+
         if (null != cachePacketData_.receiver)
         {
             cachePacketData_.receiver.SendMessage(cachePacketData_.successMethod, text,SendMessageOptions.DontRequireReceiver);
@@ -336,6 +346,8 @@ public class WWWUtil : MonoBehaviour
     private void onFailCache(string error)
     {
         Debug.Log(error);
+
+        cachePacketData_.url = null;
 
         if (null != cachePacketData_.receiver)
         {

@@ -225,6 +225,14 @@ public class GameModeTests
 			TestHost.Run(0.1f);
 			Assert.Equal(new[] { "getranksummary" }, server.Requests);
 			Assert.Equal("6,200", hub.survivorScoreLabel.text);
+
+			// Boss mode opened by the login, but the player has no boss yet: the boss button stays covered.
+			FriendManager.instance.Login("{\"open_boss\":1}");
+			hub.bossImg = new GameObject("Boss").AddComponent<BossIMG>();
+			hub.gameObject.SetActive(false);
+			hub.gameObject.SetActive(true);
+			TestHost.Run(0.1f);
+			Assert.True(hub.bossDisabled.activeSelf);
 		}
 	}
 
@@ -246,6 +254,16 @@ public class GameModeTests
 			TestHost.Run(0.1f);
 			Assert.Equal(3, server.Requests.Count);
 			Assert.True(games.rewardButton.gameObject.activeSelf);
+
+			// Once both caches have run out, the hub and the games screen ask again in one frame; each gets its own reply.
+			server.Replies["getranksummary"] = "{\"err\":0,\"survival_rank\":25,\"survival_user_cnt\":200}";
+			GameModeMain hub = (GameModeMain)Object.FindObjectOfType(typeof(GameModeMain));
+			hub.gameObject.SetActive(false);
+			games.gameObject.SetActive(false);
+			TestHost.Run(901f, 1f);
+			hub.gameObject.SetActive(true);
+			games.gameObject.SetActive(true);
+			Assert.True(TestHost.RunUntil(() => hub.survivorRankLabel.text == "LOBBY21 (12.5%)" && games.rankList.GetComponent<UICustomGrid>().GetItemCount() == 2), TestHost.Log.ToString());
 		}
 	}
 

@@ -47,6 +47,8 @@ public static class TestHost
 		foreach (KeyValuePair<FieldInfo, object> field in SharedDataStart)
 			field.Key.SetValue(null, field.Value);
 		SharedData.Reset();
+		// Boss mode is closed until a login reply opens it, as in a new process.
+		UnlockManager.unlock_boss = false;
 		// A round's score data left by a test ends, as its level's OnDestroy would end it.
 		if (LevelScoreData.instance != null)
 			LevelScoreData.instance.Dispose();
