@@ -676,7 +676,6 @@ public class RewardItemUI : MonoBehaviour
 	{
 		if( enable == false )
 		{
-			cameraList_.Clear();
 			// Records only cameras that were enabled, so restoring does not enable cameras that
 			// were already off. rootCamera is skipped because it drives this popup.
 			UICamera[] cameras = FindObjectsOfType(typeof(UICamera)) as UICamera[];
@@ -706,6 +705,7 @@ public class RewardItemUI : MonoBehaviour
 			{
 				camera.EnableCollision( true );
 			}
+			cameraList_.Clear();
 		}
 	}
 	

@@ -303,8 +303,6 @@ public class ShopBuyEvent : MonoBehaviour
 	{
 		if (!enable)
 		{
-			cameraList_.Clear();
-
 			// Remembers just the cameras that had collision on, so re-enabling leaves cameras that
 			// were already off unchanged.
 			UICamera [] list = UnityEngine.Object.FindObjectsOfType(typeof(UICamera)) as UICamera[];
@@ -327,6 +325,7 @@ public class ShopBuyEvent : MonoBehaviour
 			{
 				camera.EnableCollision(true);
 			}
+			cameraList_.Clear();
 		}
 	}
 }

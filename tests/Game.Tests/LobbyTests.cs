@@ -24,8 +24,10 @@ public class LobbyTests
 		{
 			server.Replies["getcharacterhistory"] = "{\"err\":0,\"char_list\":[{\"ctype\":101,\"max_lv_yn\":true}]}";
 			server.Replies["getpickupfriendshippnt"] = "{\"err\":0,\"friendship_pnt\":130}";
-			server.Replies["getshopevent"] = "{\"err\":0,\"buy_event_list\":[{\"item_id\":\"x\",\"max_recv_cnt\":2}]}";
+			server.Replies["getshopevent"] = "{\"err\":0,\"buy_event_list\":[{\"item_id\":\"x\",\"max_recv_cnt\":1},{\"item_id\":\"y\",\"max_recv_cnt\":2}]}";
+			TestHost.WriteResource("text/data/shopItemList.txt", "[]");
 			LobbyMain main = Lobby(true);
+			UICamera lobbyCamera = Add<UICamera>(main.gameObject);
 			Assert.Equal(new[] { "12,345", "1,500", "100/1000", "Kim" }, new[] { main.cashLabel.text, main.coinLabel.text, main.friendPointLabel.text, main.nickLabel.text });
 			Assert.True(TestHost.RunUntil(() => main.friendShipRewardPanel.activeSelf));
 			Assert.Equal(Chain.Take(3), server.Seen());
@@ -35,7 +37,16 @@ public class LobbyTests
 			Assert.True(TestHost.RunUntil(() => main.shopBuyEvent.gameObject.activeSelf));
 			Assert.Equal(Chain, server.Seen());
 			Assert.Equal("130/1000", main.friendPointLabel.text);
+			Assert.True(main.shopBuyEvent.buyBtn.gameObject.activeSelf);
+			Assert.False(lobbyCamera.IsCollisionEnabled());
+
+			// Closing the buy offer (confirmed) shows the special offer; closing that gives the lobby its input back.
+			main.shopBuyEvent.SendMessage("ClickClose");
+			PopupUI.instance.SendMessage("onPressOk");
 			Assert.True(main.shopBuyEvent.shopBtn.gameObject.activeSelf);
+			main.shopBuyEvent.SendMessage("ClickClose");
+			Assert.False(main.shopBuyEvent.gameObject.activeSelf);
+			Assert.True(lobbyCamera.IsCollisionEnabled());
 		}
 	}
 

@@ -251,14 +251,16 @@ public class SocialTests
 	[Fact]
 	public void HonorExchangeAsksOnlyWhenAffordableAndSendsTheChosenGoods()
 	{
-		using (TestGameServer server = Server("exchangehonorpnt", "{\"err\":0,\"honor_pnt\":200}"))
+		using (TestGameServer server = Server("exchangehonorpnt", "{\"err\":0,\"honor_pnt\":200,\"reward_list\":[{\"msg_type\":2},{\"msg_type\":3}]}"))
 		{
+			TestHost.RewardPopup();
 			// The games screen that receives the reply, kept from asking for its rankings.
 			GameObject games = new GameObject("Games");
 			games.SetActive(false);
 			GamesMain main = games.AddComponent<GamesMain>();
 			main.rewardButton = TestHost.Child(games, "Reward").AddComponent<UIButton>();
 			main.enabled = false;
+			UICamera gamesCamera = TestHost.Add<UICamera>(games);
 			games.SetActive(true);
 			FriendManager.instance.myData.honor = 500;
 			HonorChanging honor = Scene<HonorChanging>("Honor", h => h.main = games);
@@ -274,6 +276,10 @@ public class SocialTests
 			honor.SendMessage("PopupOk");
 			Assert.Equal("exchangehonorpnt?goods_index=2", Await(server, 1));
 			Assert.Equal(200, FriendManager.instance.myData.honor);
+			// Each reward of the reply is shown in turn on the one popup; closing it gives the games screen its input back.
+			Assert.Equal("REWARDNAME3", RewardItemUI.instance.countLabel.text);
+			RewardItemUI.instance.SendMessage("OnClose");
+			Assert.True(gamesCamera.IsCollisionEnabled());
 		}
 	}
 
