@@ -345,6 +345,12 @@ public class JsonUtil {
                 System.Type elementType = field.FieldType.GetElementType();
                 System.Array val = (System.Array)field.GetValue(obj);
 
+                if (null == val) {
+                    // A null array is written as null, which Parse skips, leaving the field null.
+                    sb.AppendFormat("\"{0}\":null", field.Name);
+                    return;
+                }
+
                 sb.AppendFormat("\"{0}\":[", field.Name);
 
                 if (typeof(int) == elementType || typeof(long) == elementType || typeof(float) == elementType || typeof(double) == elementType) {
@@ -408,6 +414,12 @@ public class JsonUtil {
     /// Fields are written in the order GetFields returns them, separated by commas.
     /// </summary>
     private static void MakeString(object obj, StringBuilder sb) {
+        if (null == obj) {
+            // A null nested object or element is written as null.
+            sb.Append("null");
+            return;
+        }
+
         FieldInfo[] fields = obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
         sb.Append('{');
 
