@@ -253,8 +253,8 @@ public class WWWUtil : MonoBehaviour
         // Expired entries go first so a stale reply is never served.
         UpdateCacheList();
 
-        // The key is the raw param, taken before nextkey is appended. A miss routes the reply
-        // through onSuccessCache and onFailCache on this object.
+        // The key is the raw param, taken before nextkey is appended. A miss with none other
+        // waiting routes the reply through onSuccessCache and onFailCache on this object.
         if (!cacheTable_.ContainsKey(param))
         {
             // While another miss waits for its reply, this one is sent uncached, straight to its
